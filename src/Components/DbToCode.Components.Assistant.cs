@@ -1,0 +1,190 @@
+using System;
+using System.Xml;
+using System.IO;
+using System.Text;
+using System.Collections;
+using System.Windows.Forms;
+using System.Drawing;
+namespace DbToCode.Components
+{
+    /// <summary>
+    /// Assistant 的摘要说明。
+    /// </summary>
+    public class Assistant
+    {
+        private XmlDocument xd = null;
+        private System.Collections.ArrayList keywords = null;
+        private bool caseSensitive = true;
+        /// <summary>
+        /// 构造函数
+        /// </summary>
+        public Assistant()
+        {
+        }
+        /// <summary>
+        /// Colours keywords blue and comments green or gray. Language must be "CSHARP", "SQL" or
+        /// "VB"; SQL gets keywords only.
+        /// </summary>
+        public void KeyWordFormat(System.Windows.Forms.RichTextBox richtextbox, string language, string apppath)
+        {
+			#region 读取配置文件的关键字列表
+            string xmlFileName="";
+	        switch(language)
+	        {
+		        case "CSHARP":
+			        xmlFileName="csharp.xml";
+			        break;
+		        case "SQL":
+			        xmlFileName="sql.xml";
+			        caseSensitive = false;
+                    break;
+		        case "VB":
+			        xmlFileName="vb.xml";
+			        break;
+	        }
+
+            // Load errors are swallowed. On an early failure, keywords keeps the previous call's
+            // list, which is null on the first call.
+            try
+            {
+				Stream stream=new StreamReader(apppath+"\\"+xmlFileName,System.Text.Encoding.Default).BaseStream;
+				StreamReader textreader = new StreamReader(stream);
+				xd=new System.Xml.XmlDocument();
+				xd.XmlResolver = null;
+				xd.Load(textreader);
+				keywords = new ArrayList();
+				XmlElement element = xd.DocumentElement;
+				// Each word element's first child value is one keyword. An empty word element
+				// throws and ends loading.
+				XmlNodeList xnl = element.SelectNodes("/definition/word");
+				for (int i = 0; i< xnl.Count; i++)
+				{
+					keywords.Add(xnl[i].ChildNodes[0].Value );
+				}
+                // Overrides the SQL default set above.
+                caseSensitive = bool.Parse(element.Attributes["caseSensitive"].Value);
+            }
+            catch
+            {
+            }
+            #endregion
+            //设置所有文本为黑色
+            richtextbox.ForeColor=Color.Black;
+            #region 第一次遍历：关键字处理
+            int len_keyword=keywords.Count;
+            for (int i=0;i<len_keyword;i++)
+            {
+                int index=0;    
+                // Find selects each whole-word match, ignoring case, and returns -1 when none
+                // remains. index++ restarts the search just past the match start.
+                while((index=richtextbox.Find(keywords[i].ToString(),index,RichTextBoxFinds.WholeWord))>=0)
+                {    
+                    index++;
+                    richtextbox.SelectionColor=Color.Blue;          
+                }
+            }
+            #endregion
+
+            #region 第二次遍历：备注处理
+            int linecount;
+	        switch(language)
+	        {
+		        case "CSHARP":
+					String[] lines;
+					linecount=richtextbox.Lines.Length;
+					lines = new String[linecount]; 
+					lines = richtextbox.Lines;
+
+					int start=0,end=0,index;
+					for(int i=0;i<linecount;i++)
+					{
+						string liTemp=lines[i];
+						if(liTemp==null) continue;
+
+						//一行判断有没有//
+						int commentIndex=liTemp.IndexOf("//");
+                        int summaryComment = liTemp.IndexOf("///");
+                        int startComment = liTemp.IndexOf("/*"); 
+
+						// The +1 counts the newline, so start..end spans this line in the text.
+						// For example, lines "ab" and "c" give 0..3 and 3..5.
+						end=end+liTemp.Length+1;
+
+                        // Tested before "//" because every "///" line also contains "//".
+                        // Searching only start..end leaves identical text on other lines
+                        // uncoloured.
+                        if( summaryComment >= 0 )
+                        {
+
+                            string valComment = liTemp.Substring(summaryComment);
+
+                            if (valComment.IndexOf("summary>") >= 0)
+                            {
+                                richtextbox.Find(valComment, start, end, RichTextBoxFinds.WholeWord);
+                                richtextbox.SelectionColor = Color.Gray;
+                            }
+                            else
+                            {
+                                richtextbox.Find("///", start, end, RichTextBoxFinds.WholeWord);
+                                richtextbox.SelectionColor = Color.Gray;
+                                richtextbox.Find(valComment.Substring(3), start, end, RichTextBoxFinds.WholeWord);
+                                richtextbox.SelectionColor = Color.Green;
+                            }
+
+                        }
+                        else
+						if(commentIndex==0||commentIndex>0)
+						{
+							string val="";
+							val=liTemp.Substring(commentIndex);
+							richtextbox.Find(val,start,end,RichTextBoxFinds.WholeWord);
+							richtextbox.SelectionColor=Color.Green;
+						}
+
+                        if( startComment >= 0 )
+                        {
+                            index = liTemp.IndexOf("*/");
+                            if (index < startComment) index = liTemp.Length; else index += 2;
+
+                            string valComment = liTemp.Substring(startComment, index - startComment);
+                            richtextbox.Find(valComment, start, end, RichTextBoxFinds.WholeWord);
+                            richtextbox.SelectionColor = Color.Green;
+                        }
+                        //注释完毕
+						start=end;
+					}
+                    break;
+				case "VB":
+					String[] linesvb;
+					linecount=richtextbox.Lines.Length;
+					linesvb = new String[linecount]; 
+					linesvb = richtextbox.Lines;
+
+					int startvb=0,endvb=0,indexvb;
+
+					for(int i=0;i<linecount;i++)
+					{
+						string liTemp=linesvb[i];
+						if(liTemp==null) continue;
+
+						//一行判断有没有'
+						int commentIndex=liTemp.IndexOf("'");
+
+						endvb=endvb+liTemp.Length+1;
+					
+						if(commentIndex==0||commentIndex>0)
+						{
+							string val="";
+							val=liTemp.Substring(commentIndex);
+							richtextbox.Find(val,startvb,endvb,RichTextBoxFinds.WholeWord);
+							richtextbox.SelectionColor=Color.Green;
+						}
+                        //注释完毕
+						startvb=endvb;
+					}
+                    break;
+			}	
+			#endregion
+        }
+    }
+}

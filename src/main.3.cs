@@ -1,0 +1,1080 @@
+using System;
+using System.Drawing;
+using System.IO;
+using System.Windows.Forms;
+using System.Data;
+using System.Data.SqlClient;
+using System.Data.OleDb;
+using System.Data.OracleClient;
+using System.Text;
+using System.Text.RegularExpressions;//使用命名空间
+using System.Threading;//引入这句就可以使用线程函数 
+using PinkieControls;
+using ConvCode;
+using LTP.SplashScrForm;
+using LTP.TextEditor;
+
+namespace DbToCode
+{
+	/// <summary>
+	/// 主窗体。
+	/// </summary>
+	public partial class main : System.Windows.Forms.Form
+	{
+		#region 菜单事件
+		/// <summary>
+		/// .NET存储过程
+		/// </summary>
+		private void menuTool_File_Proc_Click(object sender, System.EventArgs e)
+		{
+			this.Cursor = Cursors.WaitCursor;
+			statusBarPanel1.Text = "正在执行脚本查询，请稍候.....";
+
+			string strSql="";
+			if(TreeClickNode!=null)
+			{
+				switch(TreeClickNode.Tag.ToString().ToLower())
+				{
+					case "server":
+						break;
+					case "db":
+						SaveFileDialog sfd2=new SaveFileDialog();
+						sfd2.Title="保存当前脚本";
+						sfd2.Filter="sql files (*.sql)|*.sql|All files (*.*)|*.*";
+						DialogResult dr2 = sfd2.ShowDialog(this);
+						if(dr2==DialogResult.OK)
+						{
+							// TreeNode.ToString() returns "TreeNode: " plus the node text, and
+							// those 10 characters are dropped here to leave only the database
+							// name.
+							string procDbName=TreeClickNode.ToString().Remove(0,10);
+							strSql=dsb.GetPROCCode(procDbName);
+							//写文件
+							string filename=sfd2.FileName;
+							// Encoding.Default writes the file in the system ANSI code page, and
+							// false overwrites any existing file.
+							StreamWriter sw=new StreamWriter(filename,false,System.Text.Encoding.Default);
+							sw.Write(strSql);
+							sw.Flush();
+							sw.Close();
+							MessageBox.Show("脚本生成成功！","完成",MessageBoxButtons.OK,MessageBoxIcon.Information);
+						}
+						break;
+					case "table":
+						SaveFileDialog sfd1=new SaveFileDialog();
+						sfd1.Title="保存当前脚本";
+						sfd1.Filter="sql files (*.sql)|*.sql|All files (*.*)|*.*";
+						DialogResult dr1 = sfd1.ShowDialog(this);
+						if(dr1==DialogResult.OK)
+						{
+							// A table node sits two levels below its database node, with a folder
+							// node in between, so Parent.Parent is the database and Remove(0,10)
+							// strips the "TreeNode: " prefix.
+							string procDbName=TreeClickNode.Parent.Parent.ToString().ToString().Remove(0,10);
+							string tableName=TreeClickNode.ToString().ToString().Remove(0,10);
+							strSql=dsb.GetPROCCode(procDbName, tableName);
+							//写文件
+							string filename=sfd1.FileName;
+							StreamWriter sw=new StreamWriter(filename,false,System.Text.Encoding.Default);
+							sw.Write(strSql);
+							sw.Flush();
+							sw.Close();
+							MessageBox.Show("脚本生成成功！","完成",MessageBoxButtons.OK,MessageBoxIcon.Information);
+						}
+						break;
+					default:
+						break;
+				}
+			}
+			statusBarPanel1.Text = "查询完成。";
+			this.Cursor = Cursors.Default;
+		}
+
+		/// <summary>
+		/// Table库脚本
+		/// </summary>
+		private void menuTool_File_Tabdata_Click(object sender, System.EventArgs e)
+		{
+		}
+
+		/// <summary>
+		/// 代码生成器(MSSQL)
+		/// </summary>
+		private void menuTool_CodeExp_Click(object sender, System.EventArgs e)
+		{
+			CodeExport frm=new CodeExport();
+			frm.ShowDialog(this);
+		}
+		
+		/// <summary>
+		/// 生成类选项
+		/// </summary>
+		private void mnuCode_option_Click(object sender, System.EventArgs e)
+		{
+			OptionFrm of=new OptionFrm();
+			DialogResult d=of.ShowDialog(this);
+			// The generated code is refreshed only when the form is in code-generation mode, so
+			// that new option settings such as the font take effect right away.
+			if(d==DialogResult.OK && mainState == FormState.DbToCode)
+			{
+				SetTextBoxFont();
+				LoadDbToCode();				
+			}
+		}
+
+		/// <summary>
+		/// 打开脚本文件
+		/// </summary>
+		private void menuQuery_Open_Click(object sender, System.EventArgs e)
+		{
+			OpenFileDialog sfd=new OpenFileDialog();
+			sfd.Title = "打开sql脚本文件";
+			sfd.Filter="sql files (*.sql)|*.sql|All files (*.*)|*.*";
+			DialogResult dr = sfd.ShowDialog(this);
+			if(dr == DialogResult.OK)
+			{
+				string FilePath=sfd.FileName;
+
+				//打开文件
+				this.richTextSql.LoadFile(FilePath, true);
+			}	
+		}
+		
+		/// <summary>
+		/// 保存脚本
+		/// </summary>
+		private void menuQuery_Save_Click(object sender, System.EventArgs e)
+		{
+			SaveFileDialog sfd=new SaveFileDialog();
+			sfd.Title = "保存当前查询";
+			sfd.Filter="sql files (*.sql)|*.sql|All files (*.*)|*.*";
+			DialogResult dr = sfd.ShowDialog(this);
+			if(dr == DialogResult.OK)
+			{
+				//获取文件名
+				string SaveFilePath = sfd.FileName;
+
+				//保存文件
+				string saveStr=richTextSql.Text;
+				StreamWriter sw=new StreamWriter(SaveFilePath,false,System.Text.Encoding.Default);
+				sw.Write(saveStr);
+				sw.Flush();
+				sw.Close();
+			}	
+		}
+		
+		/// <summary>
+		/// 执行脚本
+		/// </summary>
+		private void menuQuery_Exec_Click(object sender, System.EventArgs e)
+		{
+			ExecuteSql();
+		}
+
+		/// <summary>
+		/// 显示窗口
+		/// </summary>
+		private void menuWindow_show_Click(object sender, System.EventArgs e)
+		{
+			if(tabControlSql.Visible)
+			{
+				tabControlSql.Visible = false;
+				menuWindow_show.Text="显示结果窗口";
+			}
+			else
+			{
+				tabControlSql.Visible = true;
+				menuWindow_show.Text="隐藏结果窗口";
+			}
+		}
+
+		private void meuShowMain_Click(object sender, System.EventArgs e)
+		{
+			this.Show();
+			notifyIcon1.Visible = false;
+		}
+
+		private void mnuAbout_Click(object sender, System.EventArgs e)
+		{
+			FormAbout about=new FormAbout();
+			about.ShowDialog(this);
+		}
+
+		private void mnuEXIT_Click(object sender, System.EventArgs e)
+		{
+			notifyIcon1.Visible = false;
+			// The shared connection is closed before the application exits.
+			connect.Close();
+			Application.Exit();
+		}
+
+		private void notifyIcon1_DoubleClick(object sender, System.EventArgs e)
+		{
+			this.Show();
+			notifyIcon1.Visible = false;
+			// A minimized window restored from the tray icon comes back maximized.
+			if(this.WindowState == FormWindowState.Minimized)
+			{
+				this.WindowState = FormWindowState.Maximized;
+			}		
+		}
+		#endregion
+
+		#region 运行Sql脚本执行
+		/// <summary>
+		/// 运行Sql脚本执行
+		/// </summary>
+		private void richTextSql_KeyDown(object sender, KeyEventArgs e)
+		{
+			// F5 runs the whole editor text, the same as the Execute menu item.
+			if(e.KeyValue == (int)Keys.F5)
+			{
+				ExecuteSql();
+			}
+		}
+
+		public void ExecuteSql()
+		{
+			DataSet ds = new DataSet();
+			try{ 
+				statusBar2.Panels[0].Text="正在进行批查询......";
+				string selectedDbName=this.comboBox1.Text;
+				String stmt;
+				stmt = richTextSql.Text;
+				// This second read of the same text box gives no new value, so only the check that
+				// follows decides what happens with empty input.
+				if(stmt.Trim()==""){ 
+					stmt=richTextSql.Text;
+				}
+				if(stmt.Trim()==""){ 
+					statusBar2.Panels[0].Text="查询语句为空！";
+					return;
+				}
+				int number=0;
+				// Only text that begins with "select", ignoring case, goes through Query and fills
+				// the grid. Anything else, including a select that follows a leading comment or a
+				// WITH clause, runs through ExecuteSql and only reports a count.
+				if(!stmt.Trim().StartsWith("select", StringComparison.OrdinalIgnoreCase)){
+					number= dbobj.ExecuteSql(selectedDbName,stmt);
+				}else{
+					ds=dbobj.Query(selectedDbName,stmt);
+			
+					//统计
+					if(ds.Tables.Count>0)
+					{
+						foreach (DataTable table in ds.Tables)
+						{
+							// Each pass overwrites the count, so with several result sets only the
+							// row count of the last table is shown. For example, tables of 5 and 3
+							// rows report 3.
+							number=table.Rows.Count;
+						}
+					}
+				}
+				txtSqlResult.Text="";
+				txtSqlResult.Text="（所影响的行数为 "+number+" 行）";
+				this.tabControlSql.SelectedIndex=0;
+				statusBar2.Panels[0].Text="命令已成功完成。";
+			}
+			catch(Exception e1)
+			{
+				statusBar2.Panels[0].Text="命令执行失败！";
+				txtSqlResult.Text=e1.Message;
+				this.tabControlSql.SelectedIndex=1;
+			}
+
+			this.tabControlSql.Visible = true;
+			this.dataGrid1.BackColor=Color.FromArgb(148,182,237);
+			this.dataGrid1.SelectionBackColor=Color.FromArgb(0,85,231);
+			this.dataGrid1.SelectionForeColor=Color.FromArgb(100,0,0);
+			// With more than one table the whole DataSet is bound, so the grid lets the user pick
+			// a table. With exactly one, the table is bound directly. With none, the previous
+			// DataSource stays in place.
+			if(ds.Tables.Count>1)
+				dataGrid1.DataSource=ds;
+			else if(ds.Tables.Count==1)
+				dataGrid1.DataSource=ds.Tables[0];				
+			connect.Close();
+		}
+		#endregion
+
+		#region 批显示的行和列
+		/// <summary>
+		/// 批显示的行和列
+		/// </summary>
+		private void dataGrid1_CurrentCellChanged(object sender, System.EventArgs e)
+		{
+			//行
+			string col=dataGrid1.CurrentCell.RowNumber.ToString();
+			//列
+			string row=dataGrid1.CurrentCell.ColumnNumber.ToString();
+			querybarpositionPanel5.Text="行"+col+", 列"+row;
+		}
+		#endregion
+
+		#region Model生成
+		//设置CbConst 参数
+		private bool SetCbConst()
+		{
+			string selectedDbName=this.comboBox1.Text;
+			string selectedTableName=this.comboBox2.Text;
+			//命名空间
+			string nameSpace=this.txtNamespace.Text.Trim();
+			//文件名
+			string folder=this.txtFolder.Text.Trim();
+			//实体类名
+			string modelName=this.txtModelName.Text.Trim();
+
+			string msg="";
+			// Every missing value is collected into one message, so the user sees all the problems
+			// in a single warning before cb is changed.
+			if(selectedDbName == "")
+			{
+				msg+="请先选择数据库！" + "\r\n";
+			}
+			if(selectedTableName == "")
+			{
+				msg+="请先选择数据表！" + "\r\n";
+			}
+			if(modelName == "")
+			{
+				msg+="Model实体类名不能为空！" + "\r\n";
+			}
+			if(msg!="")
+			{
+				System.Windows.Forms.MessageBox.Show(this,msg,"系统提示",MessageBoxButtons.OK,MessageBoxIcon.Warning);
+				return false;
+			}
+
+			cb.DbConnectStr = constr;
+			cb.DbName = selectedDbName;
+			cb.TableName = selectedTableName;
+			// The namespace is set only when one is entered, so an empty box keeps whatever
+			// NameSpace cb already holds.
+			if(nameSpace.Trim()!="")
+			{
+				cb.NameSpace = nameSpace;
+			}
+			cb.ModelName = modelName;
+			cb.Folder = folder;
+
+			// When no key field is entered, the generated code assumes an int column named "ID".
+			string PKeys="ID";
+			string PKtype="int";
+			if(this.txtFiledPK.Text!="")
+			{
+				PKeys=this.txtFiledPK.Text;
+				PKtype=this.lblFiledPKType.Text;
+			}
+			cb.ID = PKeys;
+			// The key type shown in the label is a database type name, and it is mapped to a C#
+			// type before being handed to the generator.
+			cb.IDType = cb.DbTypeToCS(PKtype);
+			
+			return true;
+		}
+		#endregion
+
+		#region 存储过程生成
+		/// <summary>
+		/// 生成MSsQL存储过程按钮
+		/// </summary>
+		private void btn_Proc_Creat_Click(object sender, System.EventArgs e)
+		{
+			string sql="";
+			string CommonProc="";
+
+			string selectedDbName=this.comboBox1.Text;
+			string selectedTableName=this.comboBox2.Text;
+
+			//选择数据库不能为空
+			if(selectedDbName=="")
+			{
+				System.Windows.Forms.MessageBox.Show(this,"请选择数据库！","系统提示",MessageBoxButtons.OK,MessageBoxIcon.Warning);
+				return; 
+			}
+
+			//如果表不为空，生成所选表的存储过程
+			if(selectedTableName.Trim()!="")
+			{
+				DataTable dtc=dbobj.GetColumnInfoList(selectedDbName,selectedTableName);
+
+				bool Pro_MaxId=this.chk_Proc_MaxID.Checked;
+				bool Pro_IsHas=this.chk_Proc_IsHas.Checked;
+				bool Pro_Add=this.chk_Proc_Add.Checked;
+				bool Pro_Update=this.chk_Proc_Update.Checked;
+				bool Pro_Delete=this.chk_Proc_Delete.Checked;
+				bool Pro_GetModel=this.chk_Proc_GetModel.Checked;
+				bool Pro_Getlist=this.chk_Proc_Getlist.Checked;
+
+				//设置参数
+				dsb.DbName=selectedDbName;
+				dsb.TableName=selectedTableName;
+				if(dtc!=null)
+				{
+					foreach(DataRow dr in dtc.Rows)
+					{
+						string filed=dr["ColumnName"].ToString();
+						string filedtype=dr["TypeName"].ToString();
+						string isidentity=dr["IsIdentity"].ToString();
+						string ispk=dr["isPK"].ToString();
+						string isnull=dr["cisNull"].ToString();
+
+						// A column is taken as the key when it is a primary key that does not
+						// allow nulls, or when it is an identity column. Only the first such
+						// column in column order is used, because of the break.
+						if((ispk=="√"&&isnull.Trim()=="")||(isidentity=="√"))
+						{
+							dsb.ID=filed;
+							dsb.IDType=filedtype;
+							break;
+						}
+					}
+				}
+				
+				sql=dsb.GetPROCCode(Pro_MaxId,Pro_IsHas,Pro_Add,Pro_Update,Pro_Delete,Pro_GetModel,Pro_Getlist,dtc);
+			}
+			else
+			{
+
+				sql=dsb.GetPROCCode(selectedDbName);
+			}
+			
+			//公用分页存储过程
+
+			try
+			{
+				// This is a relative path, so it depends on the current working directory. Any
+				// read failure is swallowed, and the procedure text is then output without the
+				// common paging procedure.
+				string workDir="BaseClass/UP_GetRecordByPage.txt";
+				StreamReader sr=new StreamReader(workDir,System.Text.Encoding.Default);
+				CommonProc=sr.ReadToEnd();
+
+			}
+			catch{}
+			
+			//输出到文本框
+			this.richtxt_CreatProc.Text=sql+"\r\n\r\n"+CommonProc;
+		}
+
+		/// <summary>
+		/// 生成存储过程执行按钮
+		/// </summary>
+		private void btn_Proc_Exec_Click(object sender, System.EventArgs e)
+		{
+			try{ 
+				statusBarPanel2.Text="正在进行批查询......";
+				string selectedDbName=this.comboBox1.Text;
+				string stmt=richtxt_CreatProc.Text;
+				if(stmt.Trim()==""){ 
+					stmt=richtxt_CreatProc.Text;
+				}
+				if(stmt.Trim()==""){ 
+					statusBarPanel2.Text="执行语句为空！";
+					return;
+				}
+
+				SqlCommand cmd=new SqlCommand();
+				cmd.Connection=connect;
+				if(connect.State == ConnectionState.Closed)
+				{
+					connect.Open();
+				}
+				// Closing brackets in the name are doubled so that the database name stays inside
+				// one bracketed identifier. For example, a]b becomes [a]]b].
+				cmd.CommandText="use ["+selectedDbName.Replace("]","]]")+"]";
+				// The USE statement runs on the same connection before the script, so the
+				// procedures are created in the selected database and not in the connection's
+				// default one.
+				cmd.ExecuteNonQuery();
+				cmd.CommandText=stmt;
+				cmd.ExecuteNonQuery();
+				statusBarPanel2.Text="命令已成功完成。";
+			}
+			catch(Exception e1)
+			{
+				statusBarPanel2.Text="命令执行失败！("+e1.Message+")";
+			}
+			// This line runs on both success and failure, but not when the statement is empty,
+			// because that path returns early.
+			connect.Close();
+		}
+		#endregion
+
+		#region Model类
+		/// <summary>
+		/// 生成Model类按钮
+		/// </summary>
+		private void btnModelOk_Click(object sender, System.EventArgs e)
+		{
+			if(!SetCbConst())
+			{
+				return;
+			}		
+
+			string strModelCode=cb.CreatModel();
+			this.richTextModel.Text=strModelCode;
+
+			// The namespace and folder are saved only after a model has been generated
+			// successfully, so they are preloaded next time.
+			setting.StrNameSpace = txtNamespace.Text.Trim();
+			setting.Folder = txtFolder.Text.Trim();
+			ModuleConfig.SaveSettings(setting);	
+
+		}
+		#endregion
+
+		#region 其它基本类
+		/// <summary>
+		/// 【其它基本类】文件生成按钮
+		/// </summary>
+		private void btn_ClassSave_Click(object sender, System.EventArgs e)
+		{
+
+			//当前路径
+			string dir=System.Windows.Forms.Application.StartupPath;
+			string file="";
+			
+			// The three radio checks run in order and the last one that is checked wins. If none
+			// is checked, the file stays empty and the StreamWriter below will throw.
+			if(rad_ClassDb.Checked)
+			{
+				switch (setting.DbType)
+				{
+					// SQL Server, SQL Server 2005 and any unknown DbType all map to the SQL Server
+					// helper.
+					case "SQLServer":
+					case "SQLServer2005":
+						file= dir + "\\BaseClass\\DbHelperSQL.cs";
+						break;
+					case "Oracle":
+						file= dir + "\\BaseClass\\DbHelperOra.cs";
+						break;
+					case "OleDb":
+						file= dir + "\\BaseClass\\DbHelperOleDb.cs";
+						break;
+					default:
+						file= dir + "\\BaseClass\\DbHelperSQL.cs";
+						break;
+				}
+			}
+			if(rad_ClassVal.Checked)
+			{
+				file= dir + "\\BaseClass\\PageValidate.cs";
+			}
+			if(rad_Msgbox.Checked)
+			{
+				file= dir + "\\BaseClass\\MessageBox.cs";
+			}
+		
+			string classCode=richTextDbManager.Text;
+
+			//写文件						
+			StreamWriter sw=new StreamWriter(file,false,System.Text.Encoding.Default);
+			sw.Write(classCode);
+			sw.Flush();
+			sw.Close();
+			MessageBox.Show("保存成功！","完成",MessageBoxButtons.OK,MessageBoxIcon.Information);
+
+		}
+
+		/// <summary>
+		/// 【其它基本类】单选按钮切换选中
+		/// </summary>
+		private void rad_Class_CheckedChanged(object sender, System.EventArgs e)
+		{
+			if(rad_ClassDb.Checked)
+			{
+				switch (setting.DbType)
+				{
+					case "SQLServer":
+					case "SQLServer2005":
+						LoadBaseClass("BaseClass/DbHelperSQL.cs");
+						break;
+					case "Oracle":
+						LoadBaseClass("BaseClass/DbHelperOra.cs");
+						break;
+					case "OleDb":
+						LoadBaseClass("BaseClass/DbHelperOleDb.cs");
+						break;
+					default:
+						LoadBaseClass("BaseClass/DbHelperSQL.cs");
+						break;
+				}
+				
+			}
+			if(rad_ClassVal.Checked)
+			{
+				LoadBaseClass("BaseClass/PageValidate.cs");
+			}
+			if(rad_Msgbox.Checked)
+			{
+				LoadBaseClass("BaseClass/MessageBox.cs");
+			}
+		}
+		#endregion
+
+        #region DAL
+        /// <summary>
+        /// DAL 生成
+        /// </summary>
+        private void btnDALOk_Click(object sender, System.EventArgs e)
+        {
+            if (!SetCbConst())
+            {
+                return;
+            }
+            #region 参数
+
+            bool bGetMaxId = this.chkGetMaxId.Checked;
+            bool bIsHas = this.chkIsHas.Checked;
+            bool bAdd = this.chkAdd.Checked;
+            bool bUpdate = this.chkUpdate.Checked;
+            bool bDelete = this.chkDelete.Checked;
+            bool bGetModel = this.chkGetModel.Checked;
+            bool bGetList = this.chkGetList.Checked;
+
+            string strDALCode = "";
+            string dalType = "sql";
+            if (radbtn_DAL_SQL.Checked)
+            {
+                dalType = "sql";
+            }
+            if (radbtn_DAL_Param.Checked)
+            {
+                dalType = "Param";
+            }
+            if (radbtn_DAL_Proc.Checked)
+            {
+                dalType = "Proc";
+            }
+
+            bool isF3 = false;
+            // Only "f3" selects the F3 variant. Every other value, including "s3", gives false.
+            switch (setting.AppFrame)
+            {
+                case "s3":
+                    isF3 = false;
+                    break;
+                case "f3":
+                    isF3 = true;
+                    break;
+                default:
+                    isF3 = false;
+                    break;
+            }
+            #endregion
+
+            switch (dalType)
+            {
+                case "sql":
+                    strDALCode = cb.GetDALCodeSQL(bGetMaxId, bIsHas, bAdd, bUpdate, bDelete, bGetModel, bGetList, isF3);
+                    break;
+                case "Param":
+                    strDALCode = cb.GetDALCodeParam(bGetMaxId, bIsHas, bAdd, bUpdate, bDelete, bGetModel, bGetList, isF3);
+                    break;
+                case "Proc":
+                    strDALCode = cb.GetDALCodeProc(bGetMaxId, bIsHas, bAdd, bUpdate, bDelete, bGetModel, bGetList, isF3);
+                    break;
+                default:
+                    strDALCode = cb.GetDALCodeSQL(bGetMaxId, bIsHas, bAdd, bUpdate, bDelete, bGetModel, bGetList, isF3);
+                    break;
+            }
+
+            //保存DAL类型
+            setting.DALType = dalType;
+            ModuleConfig.SaveSettings(setting);
+            this.richTextDAL.Text = strDALCode;
+        }
+        #endregion
+
+        #region IDAL按钮
+        /// <summary>
+        /// IDAL按钮
+        /// </summary>
+        private void Btn_IDAL_Click(object sender, System.EventArgs e)
+        {
+            if (!SetCbConst())
+            {
+                return;
+            }
+            #region 参数
+
+            bool bGetMaxId = this.chkGetMaxIdIDAL.Checked;
+            bool bIsHas = this.chkIsHasIDAL.Checked;
+            bool bAdd = this.chkAddIDAL.Checked;
+            bool bUpdate = this.chkUpdateIDAL.Checked;
+            bool bDelete = this.chkDeleteIDAL.Checked;
+            bool bGetModel = this.chkGetModelIDAL.Checked;
+            bool bGetList = this.chkGetListIDAL.Checked;
+            #endregion
+
+            string strIDALCode = "";
+            switch (setting.DALType)
+            {
+                case "sql":
+                    strIDALCode = cb.CreatIDAL(bGetMaxId, bIsHas, bAdd, bUpdate, bDelete, bGetModel, bGetList, false);
+                    break;
+                case "Proc":
+                    // For "Proc" the last two flags are swapped compared with the "sql" case, so
+                    // bGetList goes in the eighth argument and false goes in the seventh. The
+                    // order of CreatIDAL's parameters decides what this means.
+                    strIDALCode = cb.CreatIDAL(bGetMaxId, bIsHas, bAdd, bUpdate, bDelete, bGetModel, false, bGetList);
+                    break;
+                default:
+                    strIDALCode = cb.CreatIDAL(bGetMaxId, bIsHas, bAdd, bUpdate, bDelete, bGetModel, bGetList, false);
+                    break;
+            }
+            this.richTextBoxIDAL.Text = strIDALCode;
+        }
+        #endregion
+
+        #region DALFactory按钮
+        /// <summary>
+        /// DALFactory 按钮
+        /// </summary>
+        private void btn_DALFactory_Click(object sender, System.EventArgs e)
+        {
+            if (!SetCbConst())
+            {
+                return;
+            }
+            string strDALFactoryCode = cb.CreatDALFactory();
+            this.richTextBoxDALFact.Text = strDALFactoryCode;
+        }
+        #endregion
+
+        #region BLL按钮
+        /// <summary>
+        /// BLL按钮
+        /// </summary>
+        private void btn_BLL_Click(object sender, System.EventArgs e)
+        {
+            if (!SetCbConst())
+            {
+                return;
+            }
+            #region 参数
+
+            bool bGetMaxId = this.chkGetMaxIdBLL.Checked;
+            bool bIsHas = this.chkIsHasBLL.Checked;
+            bool bAdd = this.chkAddBLL.Checked;
+            bool bUpdate = this.chkUpdateBLL.Checked;
+            bool bDelete = this.chkDeleteBLL.Checked;
+            bool bGetModel = this.chkGetModelBLL.Checked;
+            bool bGetList = this.chkGetListBLL.Checked;
+            #endregion
+
+            string strBLLCode = "";
+            switch (setting.AppFrame)
+            {
+                case "s3":
+                    switch (setting.DALType)
+                    {
+                        case "sql":
+                            strBLLCode = cb.GetS3BLLCode(bGetMaxId, bIsHas, bAdd, bUpdate, bDelete, bGetModel, bGetList, false);
+                            break;
+                        case "Proc":
+                            // For "Proc" the last two flags are swapped, as in the IDAL handler,
+                            // so the generated BLL agrees with the interface produced for the same
+                            // DAL type.
+                            strBLLCode = cb.GetS3BLLCode(bGetMaxId, bIsHas, bAdd, bUpdate, bDelete, bGetModel, false, bGetList);
+                            break;
+                        default:
+                            strBLLCode = cb.GetS3BLLCode(bGetMaxId, bIsHas, bAdd, bUpdate, bDelete, bGetModel, bGetList, false);
+                            break;
+                    }
+                    break;
+                case "f3":
+                    switch (setting.DALType)
+                    {
+                        case "sql":
+                            strBLLCode = cb.GetBLLCode(bGetMaxId, bIsHas, bAdd, bUpdate, bDelete, bGetModel, bGetList, false);
+                            break;
+                        case "Proc":
+                            strBLLCode = cb.GetBLLCode(bGetMaxId, bIsHas, bAdd, bUpdate, bDelete, bGetModel, false, bGetList);
+                            break;
+                        default:
+                            strBLLCode = cb.GetBLLCode(bGetMaxId, bIsHas, bAdd, bUpdate, bDelete, bGetModel, bGetList, false);
+                            break;
+                    }
+                    break;
+                case "custom":
+                    strBLLCode = cb.GetBLLCode(bGetMaxId, bIsHas, bAdd, bUpdate, bDelete, bGetModel, bGetList, false);
+                    break;
+                default:
+                    strBLLCode = cb.GetBLLCode(bGetMaxId, bIsHas, bAdd, bUpdate, bDelete, bGetModel, bGetList, false);
+                    break;
+            }
+            
+            this.richTextBoxBLL.Text = strBLLCode;
+        }
+        #endregion
+
+        #region ASPNETAJAX
+		/// <summary>
+        /// 生成ASP.NET脚本按钮
+		/// </summary>
+		private void btn_HtmlOk_Click(object sender, System.EventArgs e)
+		{
+            if (!SetCbConst())
+            {
+                return;
+            }
+            #region 参数
+            bool chkKeys = this.chkHtmlKeys.Checked;
+            bool chkAdd = this.chkHtmlAdd.Checked;
+            bool chkShow = this.chkHtmlShow.Checked;
+            // The table listing is always requested and cannot be switched off from the UI.
+            bool chkGetTable = true;
+
+            string sql = cb.GetWebHtmlCode(chkKeys, chkAdd, chkShow, chkGetTable); 
+
+            #endregion
+
+            this.richTextBoxHtml.Text = sql;
+		}
+		#endregion
+
+		#region ASCXCS
+		/// <summary>
+        /// 生成业务类按钮
+		/// </summary>
+		private void btnWebOK_Click(object sender, System.EventArgs e)
+		{
+            if (!SetCbConst())
+            {
+                return;
+            }
+
+            #region 参数
+			bool chkKeys=this.chkPKeys.Checked;
+			bool chkAdd=this.chkpageAdd.Checked;
+			bool chkUpdate=this.chkpageUpdate.Checked;
+            // This reads the IDAL tab's GetModel checkbox, not a checkbox on this page.
+            bool chkShow = this.chkUpdateIDAL.Checked;
+            bool chkGetTable = true;
+
+            string sql = cb.GetWebCode(chkKeys, chkAdd, chkUpdate, chkShow, chkGetTable); 
+
+            #endregion
+            this.richTextWebcs.Text = sql;
+		}
+		#endregion
+	
+
+
+        // 浏览库中的表
+        private void 大图标_Click(object sender, System.EventArgs e)
+        {
+            //标题为库名时
+            if (treeView1.SelectedNode.Text == ip)
+            {
+                listView1.View = View.LargeIcon;
+                listView1.SmallImageList = dblarimageList;
+            }
+            else
+            {
+                // View.LargeIcon draws from LargeImageList, so setting SmallImageList here does
+                // not change the icons shown in this view.
+                listView1.View = View.LargeIcon;
+                listView1.SmallImageList = tablarimglist;
+            }
+        }
+        private void 小图标_Click(object sender, System.EventArgs e)
+        {
+            if (treeView1.SelectedNode.Text == ip)
+            {
+                listView1.View = View.SmallIcon;
+                listView1.SmallImageList = img_dbsmall;
+            }
+            else
+            {
+                listView1.View = View.SmallIcon;
+                listView1.SmallImageList = img_tabsmall;
+            }
+        }
+        private void 列表_Click(object sender, System.EventArgs e)
+        {
+            if (treeView1.SelectedNode.Text == ip)
+            {
+                listView1.View = View.List;
+                listView1.SmallImageList = img_dbsmall;
+            }
+            else
+            {
+                listView1.View = View.List;
+                listView1.SmallImageList = img_tabsmall;
+            }
+
+        }
+        private void 详细资料_Click(object sender, System.EventArgs e)
+        {
+            // The tag is lowercased before the switch, while the two script handlers below compare
+            // tags case-sensitively.
+            string tag = treeView1.SelectedNode.Tag.ToString().ToLower();
+            switch (tag)
+            {
+                case "server":
+                    listView1.View = View.List;
+                    listView1.SmallImageList = img_dbsmall;
+                    break;
+                case "db":
+                    listView1.View = View.Details;
+                    listView1.SmallImageList = img_tabsmall;
+                    break;
+                case "table":
+                    listView1.SmallImageList = img_tabsmall;
+                    listView1.View = View.Details;
+                    break;
+                default:
+                    break;
+            }
+        }
+
+        // 生成下层表的脚本
+        #region 生成下层表的脚本
+        private void mnuLview_Scrip_Click(object sender, System.EventArgs e)
+        {
+            if (listView1.SelectedItems.Count < 1)
+            {
+                System.Windows.Forms.MessageBox.Show(this, "请先选择数据项！", "系统提示", MessageBoxButtons.OK, MessageBoxIcon.Information);
+                return;
+            }
+            #region 脚本
+
+            this.Cursor = Cursors.WaitCursor;
+            statusBarPanel1.Text = "正在执行脚本查询，请稍候.....";
+
+            //ListView选中行内容
+            string listViewTreeNode = this.listView1.SelectedItems[0].Text;
+
+            // The selected list item is matched by text against the children of the selected tree
+            // node. Folder nodes ("tableroot" and "viewroot") are searched one level deeper.
+            foreach (TreeNode mainNode in this.treeView1.SelectedNode.Nodes)
+            {
+                switch (mainNode.Tag.ToString())
+                {
+                    case "db":
+                        if (mainNode.Text == listViewTreeNode)
+                        {
+                            // Scripting a whole database may be slow on large data, so the user
+                            // must confirm first.
+                            DialogResult dr = System.Windows.Forms.MessageBox.Show(this, "你确认要整个库进行操作吗？\r\n如果该库的数据量很大，建议对单表进行操作！", "系统提示", MessageBoxButtons.OKCancel, MessageBoxIcon.Question);
+                            if (dr == DialogResult.OK)
+                            {
+                                string tabName = listViewTreeNode;
+                                string strSql = dsb.CreateDBTabScript(tabName);
+                                this.richTextSql.Text = strSql;
+                                LoadDbQuery();
+                            }
+                        }
+                        break;
+                    case "table":
+                    case "view":
+                        if (mainNode.Text == listViewTreeNode)
+                        {
+                            // For a table or view listed directly under the selected node, the
+                            // database is two levels up, and Remove(0,10) strips the "TreeNode: "
+                            // prefix that ToString() adds.
+                            string proceduredb = mainNode.Parent.Parent.ToString().ToString().Remove(0, 10);
+                            string tableName = listViewTreeNode;
+                            string strSql = dsb.CreateTabScript(proceduredb, tableName);
+                            this.richTextSql.Text = strSql;
+                            LoadDbQuery();
+                        }
+                        break;
+                    case "tableroot":
+                    case "viewroot":
+                        foreach (TreeNode subNode in mainNode.Nodes)
+                        {
+                            if (subNode.Text == listViewTreeNode)
+                            {
+                                // The subnode's grandparent is used as the database because the
+                                // subnode sits under a table or view folder node, which in turn
+                                // sits under the database node.
+                                string proceduredb = subNode.Parent.Parent.ToString().ToString().Remove(0, 10);
+                                string tableName = listViewTreeNode;
+                                string strSql = dsb.CreateTabScript(proceduredb, tableName);
+                                this.richTextSql.Text = strSql;
+                                // If several subnodes share the name, each match overwrites the
+                                // editor, and only the last script remains.
+                                LoadDbQuery();
+                            }
+                        }
+                        break;
+                    default:
+                        break;
+                }
+            }
+            statusBarPanel1.Text = "查询完成。";
+            this.Cursor = Cursors.Default;
+            #endregion
+        }
+        #endregion
+        // 由库生成对应的Proc脚本
+        #region 由库生成对应的Proc脚本
+        private void mnuLview_Proc_Click(object sender, System.EventArgs e)
+        {
+            if (listView1.SelectedItems.Count < 1)
+            {
+                System.Windows.Forms.MessageBox.Show(this, "请先选择数据项！", "系统提示", MessageBoxButtons.OK, MessageBoxIcon.Information);
+                return;
+            }
+            #region 脚本
+            this.Cursor = Cursors.WaitCursor;
+            statusBarPanel1.Text = "正在执行脚本查询，请稍候.....";
+
+            //ListView选中行内容
+            string listViewTreeNode = this.listView1.SelectedItems[0].Text;
+
+            foreach (TreeNode mainNode in this.treeView1.SelectedNode.Nodes)
+            {
+                switch (mainNode.Tag.ToString())
+                {
+                    case "db":
+                        if (mainNode.Text == listViewTreeNode)
+                        {
+                            string proceduredb = listViewTreeNode;
+                            string strSql = dsb.GetPROCCode(proceduredb);
+                            this.richTextSql.Text = strSql;
+                            LoadDbQuery();
+                        }
+                        break;
+                    case "table":
+                    case "view":
+                        if (mainNode.Text == listViewTreeNode)
+                        {
+                            string proceduredb = mainNode.Parent.Parent.ToString().ToString().Remove(0, 10);
+                            string tableName = listViewTreeNode;
+                            string strSql = dsb.GetPROCCode(proceduredb, tableName);
+                            this.richTextSql.Text = strSql;
+                            LoadDbQuery();
+                        }
+                        break;
+                    case "tableroot":
+                    case "viewroot":
+                        foreach (TreeNode subNode in mainNode.Nodes)
+                        {
+                            if (subNode.Text == listViewTreeNode)
+                            {
+                                string proceduredb = subNode.Parent.Parent.ToString().ToString().Remove(0, 10);
+                                string tableName = listViewTreeNode;
+                                string strSql = dsb.GetPROCCode(proceduredb, tableName);
+                                this.richTextSql.Text = strSql;
+                                LoadDbQuery();
+                            }
+                        }
+                        break;
+                    default:
+                        break;
+                }
+            }
+            statusBarPanel1.Text = "查询完成。";
+            this.Cursor = Cursors.Default;
+            #endregion
+        }
+        #endregion
+    }
+}
