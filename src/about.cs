@@ -9,7 +9,7 @@ namespace DbToCode
 	/// <summary>
 	/// about 的摘要说明。
 	/// </summary>
-	public partial class about : System.Windows.Forms.Form
+	public partial class FormAbout : System.Windows.Forms.Form
 	{
 		private System.Windows.Forms.Timer timer1;
 		private System.ComponentModel.IContainer components;
@@ -18,6 +18,15 @@ namespace DbToCode
 		private System.Windows.Forms.ContextMenu contextMenu1;
 		private System.Windows.Forms.MenuItem menuItem1;
 		private System.Drawing.Point m_point;
+
+		public FormAbout()
+		{
+			InitializeComponent();
+		}
+
+		private void about_MouseDown(object sender, System.Windows.Forms.MouseEventArgs e)
+		{
+		}
 		/// <summary>
 		/// 清理所有正在使用的资源。
 		/// </summary>

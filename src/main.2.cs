@@ -4,7 +4,6 @@ namespace DbToCode
 	using LTP.TextEditor;
 	using Microsoft.VisualBasic;
 	using Microsoft.Win32;
-	using Model;
 	using System;
 	using System.ComponentModel;
 	using System.Data.SqlClient;

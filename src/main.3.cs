@@ -9,7 +9,6 @@ using System.Data.OracleClient;
 using System.Text;
 using System.Text.RegularExpressions;//使用命名空间
 using System.Threading;//引入这句就可以使用线程函数 
-using PinkieControls;
 using ConvCode;
 using LTP.SplashScrForm;
 using LTP.TextEditor;
@@ -1076,5 +1075,208 @@ namespace DbToCode
             #endregion
         }
         #endregion
+
+		#region 主窗体 (Build, start and CI)
+		private ModuleSettings setting;
+		private SqlConnection connect = new SqlConnection();
+
+		private void main_Load(object sender, System.EventArgs e)
+		{
+			setting = ModuleConfig.GetSettings();
+			LoadSetting();
+			mItem_Sys_Con_Click(sender, e);
+		}
+
+		/// <summary>
+		/// 最小化时隐藏到系统托盘
+		/// </summary>
+		private void main_Layout(object sender, LayoutEventArgs e)
+		{
+			if (this.WindowState == FormWindowState.Minimized)
+			{
+				this.Hide();
+				notifyIcon1.Visible = true;
+			}
+		}
+
+		private void mnuItem_Exit_Click(object sender, System.EventArgs e)
+		{
+			notifyIcon1.Visible = false;
+			connect.Close();
+			Application.Exit();
+		}
+		#endregion
+
+		#region 连接和浏览 (Connect and browse)
+		private void mItem_Sys_Con_Click(object sender, System.EventArgs e)
+		{
+		}
+
+		private void treeView1_AfterSelect(object sender, TreeViewEventArgs e)
+		{
+		}
+
+		private void treeView1_MouseUp(object sender, MouseEventArgs e)
+		{
+		}
+
+		private void listView1_DoubleClick(object sender, System.EventArgs e)
+		{
+		}
+
+		private void listView1_ColumnClick(object sender, ColumnClickEventArgs e)
+		{
+		}
+
+		private void comboBox1_SelectedValueChanged(object sender, System.EventArgs e)
+		{
+		}
+
+		private void menuTool_SqlMana_Click(object sender, System.EventArgs e)
+		{
+		}
+
+		private void toolBar1_ButtonClick(object sender, ToolBarButtonClickEventArgs e)
+		{
+		}
+		#endregion
+
+		#region 查询分析器 (Query analyzer)
+		private void menuTool_SqlQuer_Click(object sender, System.EventArgs e)
+		{
+		}
+
+		private void LoadDbQuery()
+		{
+		}
+
+		private void mItem_Sys_Save_Click(object sender, System.EventArgs e)
+		{
+		}
+		#endregion
+
+		#region 代码生成器 (Code generator)
+		private void menuTool_DbToCode_Click(object sender, System.EventArgs e)
+		{
+		}
+
+		private void LoadDbToCode()
+		{
+		}
+
+		private void comboBox2_SelectedValueChanged(object sender, System.EventArgs e)
+		{
+		}
+
+		private void SetTextBoxFont()
+		{
+		}
+
+		private void LoadBaseClass(string path)
+		{
+		}
+		#endregion
+
+		#region 系统设置 (Options and batch output)
+		private void mItem_Sys_Set_Click(object sender, System.EventArgs e)
+		{
+		}
+		#endregion
+
+		#region 脚本和存储过程 (Scripts and stored procedures)
+		private void Treemnu_Script_Click(object sender, System.EventArgs e)
+		{
+		}
+
+		private void Treemnu_Proc_Click(object sender, System.EventArgs e)
+		{
+		}
+
+		private void menuTool_Scrip_Click(object sender, System.EventArgs e)
+		{
+		}
+
+		private void menuTool_Proc_Click(object sender, System.EventArgs e)
+		{
+		}
+
+		private void Treemnu_File_Scrip_Click(object sender, System.EventArgs e)
+		{
+		}
+
+		private void Treemnu_File_Proc_Click(object sender, System.EventArgs e)
+		{
+		}
+
+		private void Treemnu_File_Tabdata_Click(object sender, System.EventArgs e)
+		{
+		}
+
+		private void menuTool_File_Scrip_Click(object sender, System.EventArgs e)
+		{
+		}
+
+		private void mnuLview_File_Scrip_Click(object sender, System.EventArgs e)
+		{
+		}
+
+		private void mnuLview_File_Proc_Click(object sender, System.EventArgs e)
+		{
+		}
+
+		private void mnuLview_File_TabData_Click(object sender, System.EventArgs e)
+		{
+		}
+
+		private void Treemnu_Rename_Click(object sender, System.EventArgs e)
+		{
+		}
+
+		private void Treemnu_Del_Click(object sender, System.EventArgs e)
+		{
+		}
+
+		private void mnuLview_Rename_Click(object sender, System.EventArgs e)
+		{
+		}
+
+		private void mnuLview_Deltab_Click(object sender, System.EventArgs e)
+		{
+		}
+
+		private void Treemnu_Bak_Click(object sender, System.EventArgs e)
+		{
+		}
+
+		private void Treemnu_Restore_Click(object sender, System.EventArgs e)
+		{
+		}
+		#endregion
+
+		#region 其它工具 (The other tools)
+		private void menuTool_DbToWord_Click(object sender, System.EventArgs e)
+		{
+		}
+
+		private void menuTool_ProExp_Click(object sender, System.EventArgs e)
+		{
+		}
+
+		private void menuTool_CS2VB_Click(object sender, System.EventArgs e)
+		{
+		}
+
+		private void mItem_Help_h_Click(object sender, System.EventArgs e)
+		{
+		}
+
+		private void mItem_Help_Advice_Click(object sender, System.EventArgs e)
+		{
+		}
+
+		private void mItem_Help_about_Click(object sender, System.EventArgs e)
+		{
+		}
+		#endregion
     }
 }

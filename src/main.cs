@@ -8,7 +8,6 @@ using System.Data.Common;
 using System.Xml;
 using System.Xml.XPath;
 using System.IO;
-using PinkieControls;
 using System.Xml.Serialization;
 using System.Resources;
 
