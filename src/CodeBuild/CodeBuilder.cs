@@ -3,6 +3,7 @@ namespace LTP.CodeBuild
 	// PLACEHOLDER: written for real by the issue "Code generator".
 	public class CodeBuilder
 	{
+		public CodeBuilder(DbToCode.IDbObject dbobj) { }
 		public string DbConnectStr, DbName, TableName, NameSpace, ModelName, Folder, ID, IDType;
 		public string DbTypeToCS(string dbtype) { return dbtype; }
 		public string CreatModel() { return ""; }
