@@ -16,5 +16,7 @@ namespace DbToCode
 		string GetPROCCode(bool GetMaxId, bool IsHas, bool Add, bool Update, bool Delete, bool GetModel, bool GetList, DataTable columns);
 		string CreateDBTabScript(string DbName);
 		string CreateTabScript(string DbName, string TableName);
+		/// <summary>表数据脚本: 每行一条 INSERT</summary>
+		string CreateTabScriptBySQL(string DbName, string TableName);
 	}
 }

@@ -94,6 +94,7 @@ namespace DbToCode
 		/// </summary>
 		private void menuTool_File_Tabdata_Click(object sender, System.EventArgs e)
 		{
+			SaveScript(TreeClickNode, 2);
 		}
 
 		/// <summary>
@@ -1186,70 +1187,280 @@ namespace DbToCode
 		#region 脚本和存储过程 (Scripts and stored procedures)
 		private void Treemnu_Script_Click(object sender, System.EventArgs e)
 		{
+			ShowScript(TreeClickNode, 0);
 		}
 
 		private void Treemnu_Proc_Click(object sender, System.EventArgs e)
 		{
+			ShowScript(TreeClickNode, 1);
 		}
 
 		private void menuTool_Scrip_Click(object sender, System.EventArgs e)
 		{
+			ShowScript(TreeClickNode, 0);
 		}
 
 		private void menuTool_Proc_Click(object sender, System.EventArgs e)
 		{
+			ShowScript(TreeClickNode, 1);
 		}
 
 		private void Treemnu_File_Scrip_Click(object sender, System.EventArgs e)
 		{
+			SaveScript(TreeClickNode, 0);
 		}
 
 		private void Treemnu_File_Proc_Click(object sender, System.EventArgs e)
 		{
+			SaveScript(TreeClickNode, 1);
 		}
 
 		private void Treemnu_File_Tabdata_Click(object sender, System.EventArgs e)
 		{
+			SaveScript(TreeClickNode, 2);
 		}
 
 		private void menuTool_File_Scrip_Click(object sender, System.EventArgs e)
 		{
+			SaveScript(TreeClickNode, 0);
 		}
 
 		private void mnuLview_File_Scrip_Click(object sender, System.EventArgs e)
 		{
+			SaveScript(ListSelectedNode(), 0);
 		}
 
 		private void mnuLview_File_Proc_Click(object sender, System.EventArgs e)
 		{
+			SaveScript(ListSelectedNode(), 1);
 		}
 
 		private void mnuLview_File_TabData_Click(object sender, System.EventArgs e)
 		{
+			SaveScript(ListSelectedNode(), 2);
 		}
 
 		private void Treemnu_Rename_Click(object sender, System.EventArgs e)
 		{
+			RenameTab(TreeClickNode);
 		}
 
 		private void Treemnu_Del_Click(object sender, System.EventArgs e)
 		{
+			DeleteTab(TreeClickNode);
 		}
 
 		private void mnuLview_Rename_Click(object sender, System.EventArgs e)
 		{
+			RenameTab(ListSelectedNode());
 		}
 
 		private void mnuLview_Deltab_Click(object sender, System.EventArgs e)
 		{
+			DeleteTab(ListSelectedNode());
 		}
 
 		private void Treemnu_Bak_Click(object sender, System.EventArgs e)
 		{
+			if(TreeClickNode==null || TreeClickNode.Tag.ToString()!="db")
+				return;
+			SaveFileDialog sfd=new SaveFileDialog();
+			sfd.Title="备份数据库";
+			sfd.Filter="bak files (*.bak)|*.bak|All files (*.*)|*.*";
+			if(sfd.ShowDialog(this)==DialogResult.OK)
+				RunBakRestore("BACKUP DATABASE ["+TreeClickNode.ToString().Remove(0,10).Replace("]","]]")+"] TO DISK = @path",sfd.FileName,"备份");
 		}
 
 		private void Treemnu_Restore_Click(object sender, System.EventArgs e)
 		{
+			if(TreeClickNode==null || TreeClickNode.Tag.ToString()!="db")
+				return;
+			OpenFileDialog ofd=new OpenFileDialog();
+			ofd.Title="恢复数据库";
+			ofd.Filter="bak files (*.bak)|*.bak|All files (*.*)|*.*";
+			if(ofd.ShowDialog(this)==DialogResult.OK)
+				RunBakRestore("RESTORE DATABASE ["+TreeClickNode.ToString().Remove(0,10).Replace("]","]]")+"] FROM DISK = @path",ofd.FileName,"恢复");
+		}
+
+		/// <summary>
+		/// 在 master 中执行备份或恢复, 文件路径作参数
+		/// </summary>
+		private void RunBakRestore(string sql,string path,string what)
+		{
+			try
+			{
+				if(connect.State == ConnectionState.Closed)
+				{
+					connect.Open();
+				}
+				SqlCommand cmd=new SqlCommand("use master",connect);
+				cmd.ExecuteNonQuery();
+				cmd.CommandText=sql;
+				cmd.Parameters.AddWithValue("@path",path);
+				cmd.ExecuteNonQuery();
+				MessageBox.Show(this,"数据库"+what+"成功！","完成",MessageBoxButtons.OK,MessageBoxIcon.Information);
+			}
+			catch(Exception ex)
+			{
+				MessageBox.Show(this,"数据库"+what+"失败！\r\n"+ex.Message,"系统提示",MessageBoxButtons.OK,MessageBoxIcon.Warning);
+			}
+			connect.Close();
+		}
+
+		/// <summary>
+		/// 节点的脚本: 0 创建脚本, 1 存储过程, 2 表数据; 库给出其所有表的, 表或视图给出它自己的
+		/// </summary>
+		private string NodeScript(TreeNode node,int kind)
+		{
+			string tag=node.Tag.ToString();
+			if(tag=="db")
+			{
+				string dbName=node.ToString().Remove(0,10);
+				if(kind==0)
+					return dsb.CreateDBTabScript(dbName);
+				if(kind==1)
+					return dsb.GetPROCCode(dbName);
+				StringBuilder sb=new StringBuilder();
+				foreach(string tab in dbobj.GetTables(dbName))
+					sb.Append(dsb.CreateTabScriptBySQL(dbName,tab));
+				return sb.ToString();
+			}
+			string procDbName=node.Parent.Parent.ToString().Remove(0,10);
+			string tableName=node.ToString().Remove(0,10);
+			if(kind==0)
+				return dsb.CreateTabScript(procDbName,tableName);
+			if(kind==1)
+				return dsb.GetPROCCode(procDbName,tableName);
+			return dsb.CreateTabScriptBySQL(procDbName,tableName);
+		}
+
+		private static bool IsScriptNode(TreeNode node)
+		{
+			return node!=null && (node.Tag.ToString()=="db" || node.Tag.ToString()=="table" || node.Tag.ToString()=="view");
+		}
+
+		/// <summary>
+		/// 脚本显示到查询窗口
+		/// </summary>
+		private void ShowScript(TreeNode node,int kind)
+		{
+			if(!IsScriptNode(node))
+				return;
+			this.Cursor = Cursors.WaitCursor;
+			statusBarPanel1.Text = "正在执行脚本查询，请稍候.....";
+			this.richTextSql.Text = NodeScript(node,kind);
+			LoadDbQuery();
+			statusBarPanel1.Text = "查询完成。";
+			this.Cursor = Cursors.Default;
+		}
+
+		/// <summary>
+		/// 脚本保存到用户选择的文件
+		/// </summary>
+		private void SaveScript(TreeNode node,int kind)
+		{
+			if(!IsScriptNode(node))
+				return;
+			SaveFileDialog sfd=new SaveFileDialog();
+			sfd.Title="保存当前脚本";
+			sfd.Filter="sql files (*.sql)|*.sql|All files (*.*)|*.*";
+			if(sfd.ShowDialog(this)==DialogResult.OK)
+			{
+				this.Cursor = Cursors.WaitCursor;
+				string strSql=NodeScript(node,kind);
+				StreamWriter sw=new StreamWriter(sfd.FileName,false,System.Text.Encoding.Default);
+				sw.Write(strSql);
+				sw.Flush();
+				sw.Close();
+				this.Cursor = Cursors.Default;
+				MessageBox.Show("脚本生成成功！","完成",MessageBoxButtons.OK,MessageBoxIcon.Information);
+			}
+		}
+
+		/// <summary>
+		/// 列表中选中项对应的树节点 (在选中树节点的下层及其表、视图目录中按名称查找)
+		/// </summary>
+		private TreeNode ListSelectedNode()
+		{
+			if (listView1.SelectedItems.Count < 1)
+			{
+				System.Windows.Forms.MessageBox.Show(this, "请先选择数据项！", "系统提示", MessageBoxButtons.OK, MessageBoxIcon.Information);
+				return null;
+			}
+			string listViewTreeNode = this.listView1.SelectedItems[0].Text;
+			foreach (TreeNode mainNode in this.treeView1.SelectedNode.Nodes)
+			{
+				string tag = mainNode.Tag.ToString();
+				if (tag == "tableroot" || tag == "viewroot")
+				{
+					foreach (TreeNode subNode in mainNode.Nodes)
+						if (subNode.Text == listViewTreeNode)
+							return subNode;
+				}
+				else if (mainNode.Text == listViewTreeNode)
+					return mainNode;
+			}
+			return null;
+		}
+
+		/// <summary>
+		/// 列表正显示该表所在的库或目录时, 返回表在列表中的项
+		/// </summary>
+		private ListViewItem TabListItem(TreeNode node)
+		{
+			if(treeView1.SelectedNode==node.Parent || treeView1.SelectedNode==node.Parent.Parent)
+				foreach(ListViewItem item in listView1.Items)
+					if(item.Text==node.Text)
+						return item;
+			return null;
+		}
+
+		/// <summary>
+		/// 重命名表
+		/// </summary>
+		private void RenameTab(TreeNode node)
+		{
+			if(node==null || node.Tag.ToString()!="table")
+				return;
+			string dbName=node.Parent.Parent.ToString().Remove(0,10);
+			string newName=Microsoft.VisualBasic.Interaction.InputBox("请输入表 "+node.Text+" 的新名称：","重命名",node.Text,-1,-1).Trim();
+			if(newName=="" || newName==node.Text)
+				return;
+			try
+			{
+				dbobj.RenameTable(dbName,node.Text,newName);
+				ListViewItem item=TabListItem(node);
+				if(item!=null)
+					item.Text=newName;
+				node.Text=newName;
+			}
+			catch(Exception ex)
+			{
+				MessageBox.Show(this,"重命名失败！\r\n"+ex.Message,"系统提示",MessageBoxButtons.OK,MessageBoxIcon.Warning);
+			}
+		}
+
+		/// <summary>
+		/// 删除表
+		/// </summary>
+		private void DeleteTab(TreeNode node)
+		{
+			if(node==null || node.Tag.ToString()!="table")
+				return;
+			if(MessageBox.Show(this,"你确认要删除表 "+node.Text+" 吗？","系统提示",MessageBoxButtons.OKCancel,MessageBoxIcon.Question)!=DialogResult.OK)
+				return;
+			try
+			{
+				dbobj.DeleteTable(node.Parent.Parent.ToString().Remove(0,10),node.Text);
+				ListViewItem item=TabListItem(node);
+				if(item!=null)
+					item.Remove();
+				node.Remove();
+			}
+			catch(Exception ex)
+			{
+				MessageBox.Show(this,"删除失败！\r\n"+ex.Message,"系统提示",MessageBoxButtons.OK,MessageBoxIcon.Warning);
+			}
 		}
 		#endregion
 
