@@ -108,7 +108,7 @@ namespace DbToCode
 				Proc(sb, "Update", string.Join(",\r\n", parms.ToArray()).Replace(" output", "") + "\r\n", "\tUPDATE " + tab + " SET\r\n\t"
 					+ string.Join(",", sets.ToArray()) + "\r\n" + where);
 			if (Delete)
-				Proc(sb, "Delete", keyParm, "\tDELETE " + tab + "\r\n" + where);
+				Proc(sb, "Delete", keyParm, "\tDELETE FROM " + tab + "\r\n" + where);
 			if (GetModel)
 				Proc(sb, "GetModel", keyParm, "\tSELECT " + string.Join(",", fields.ToArray()) + "\r\n\tFROM " + tab + "\r\n" + where);
 			if (GetList)
@@ -215,7 +215,7 @@ namespace DbToCode
 				string values = "";
 				foreach (object v in dr.ItemArray)
 					values += (values == "" ? "" : ",") + Literal(v);
-				sb.Append("INSERT [" + TableName + "] (" + fields + ") VALUES (" + values + ")\r\n");
+				sb.Append("INSERT INTO [" + TableName + "] (" + fields + ") VALUES (" + values + ")\r\n");
 			}
 			if (ident)
 				sb.Append("SET IDENTITY_INSERT [" + TableName + "] OFF\r\n");

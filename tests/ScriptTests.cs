@@ -44,7 +44,7 @@ namespace DbToCode.Tests
 		{
 			return f =>
 			{
-				Control box = All(f).FirstOrDefault(c => c is ComboBox || c is TextBox);
+				Control box = All(f).FirstOrDefault(c => c is ComboBox cb && cb.DropDownStyle == ComboBoxStyle.DropDown || c is TextBox);
 				if (box != null)
 					box.Text = text;
 				Button ok = All(f).OfType<Button>().First(b => new[] { "OK", "确定", "Save", "Open" }.Contains(b.Text.Replace("&", "")));
@@ -109,7 +109,7 @@ namespace DbToCode.Tests
 			string file = Path.Combine(db.DataDir, "goods-data.sql");
 			Ui.Answering(Answer(file), () => Ui.Click(form, "menuTool_File_Tabdata_Click"));
 			string[] lines = File.ReadAllLines(file);
-			Assert.Equal(3, lines.Count(l => l.StartsWith("INSERT [Goods]")));
+			Assert.Equal(3, lines.Count(l => l.StartsWith("INSERT INTO [Goods]")));
 			IDbObject dbobj = Ui.Get<IDbObject>(form, "dbobj");
 			string before = string.Join("\n", dbobj.Query("s8data", "select * from [Goods]").Tables[0].Rows.Cast<DataRow>().Select(r => string.Join("|", r.ItemArray)));
 			dbobj.ExecuteSql("s8data", "delete from [Goods]");
@@ -129,7 +129,7 @@ namespace DbToCode.Tests
 			TreeNode parent = tab.Parent;
 			Ui.Answering(Answer(null), () => Ui.Click(form, "Treemnu_Del_Click"));
 			Assert.Equal(new[] { "Other" }, dbobj.GetTables("s8ren").ToArray());
-			Assert.Equal(1, parent.Nodes.Count);
+			Assert.Single(parent.Nodes);
 		}
 	}
 }
