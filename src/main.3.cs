@@ -871,14 +871,12 @@ namespace DbToCode
             if (treeView1.SelectedNode.Text == ip)
             {
                 listView1.View = View.LargeIcon;
-                listView1.SmallImageList = dblarimageList;
+                listView1.LargeImageList = dblarimageList;
             }
             else
             {
-                // View.LargeIcon draws from LargeImageList, so setting SmallImageList here does
-                // not change the icons shown in this view.
                 listView1.View = View.LargeIcon;
-                listView1.SmallImageList = tablarimglist;
+                listView1.LargeImageList = tablarimglist;
             }
         }
         private void 小图标_Click(object sender, System.EventArgs e)
@@ -920,10 +918,13 @@ namespace DbToCode
                     listView1.SmallImageList = img_dbsmall;
                     break;
                 case "db":
+                case "tableroot":
+                case "viewroot":
                     listView1.View = View.Details;
                     listView1.SmallImageList = img_tabsmall;
                     break;
                 case "table":
+                case "view":
                     listView1.SmallImageList = img_tabsmall;
                     listView1.View = View.Details;
                     break;
@@ -1108,36 +1109,296 @@ namespace DbToCode
 		#endregion
 
 		#region 连接和浏览 (Connect and browse)
+		/// <summary>
+		/// 重新连接服务器：按 setting.DbType 打开对应的登录窗体
+		/// </summary>
 		private void mItem_Sys_Con_Click(object sender, System.EventArgs e)
 		{
+			switch (setting.DbType)
+			{
+				case "Oracle":
+					if (logoOra.ShowDialog(this) != DialogResult.OK)
+						return;
+					ip = logoOra.txtServer.Text;
+					constr = "Data Source=" + ip + ";User ID=" + logoOra.txtUser.Text + ";Password=" + logoOra.txtPass.Text;
+					dbobj = new DbObjectOra(constr);
+					break;
+				case "OleDb":
+					if (logoOledb.ShowDialog(this) != DialogResult.OK)
+						return;
+					constr = logoOledb.txtConstr.Text;
+					ip = logoOledb.txtFile.Text != "" ? logoOledb.txtFile.Text : constr;
+					dbobj = new DbObjectOleDb(constr);
+					break;
+				default:
+					if (logo.ShowDialog(this) != DialogResult.OK)
+						return;
+					ip = logo.txtServer.Text;
+					if (logo.radioButton1.Checked)//Windows身份验证
+					{
+						constr = "Integrated Security=SSPI;"
+							+ "Data Source=" + ip + ";"
+							+ "Initial Catalog=master";
+					}
+					else//Microsoft SQL Server身份验证
+					{
+						string user = logo.txtUser.Text;
+						string pass = logo.txtPass.Text;
+						if (pass == "")
+						{
+							constr = "user id=" + user + ";initial catalog=master;data source=" + ip + ";Connect Timeout=30";
+						}
+						else
+						{
+							constr = "user id=" + user + ";password=" + pass + ";initial catalog=master;data source=" + ip + ";Connect Timeout=30";
+						}
+					}
+					connect = new SqlConnection(constr);
+					dbobj = new DbObjectSQL(constr);
+					break;
+			}
+			dsb = new DbScriptBuilder(dbobj);
+			cb = new LTP.CodeBuild.CodeBuilder(dbobj);
+			this.CreatTree();
+			if (mainState == FormState.DBManage)
+				menuTool_SqlMana_Click(sender, e);
 		}
 
+		/// <summary>
+		/// 创建树：服务器 → 数据库 → 表/视图 文件夹 → 表、视图
+		/// </summary>
+		private void CreatTree()
+		{
+			this.Cursor = Cursors.WaitCursor;
+			treeView1.BeginUpdate();
+			treeView1.Nodes.Clear();
+			listView1.Items.Clear();
+			comboBox1.Items.Clear();
+			TreeNode root = AddTreeNode(treeView1.Nodes, ip, "server", 0);
+			try
+			{
+				foreach (string db in dbobj.GetDBList())
+				{
+					TreeNode dbnode = AddTreeNode(root.Nodes, db, "db", 1);
+					TreeNode tabroot = AddTreeNode(dbnode.Nodes, "表", "tableroot", 2);
+					foreach (string tab in dbobj.GetTables(db))
+						AddTreeNode(tabroot.Nodes, tab, "table", 3);
+					TreeNode viewroot = AddTreeNode(dbnode.Nodes, "视图", "viewroot", 2);
+					foreach (string view in dbobj.GetViews(db))
+						AddTreeNode(viewroot.Nodes, view, "view", 4);
+					comboBox1.Items.Add(db);
+				}
+			}
+			catch (Exception ex)
+			{
+				treeView1.Nodes.Clear();
+				comboBox1.Items.Clear();
+				treeView1.EndUpdate();
+				this.Cursor = Cursors.Default;
+				MessageBox.Show(this, ex.Message, "系统提示", MessageBoxButtons.OK, MessageBoxIcon.Error);
+				return;
+			}
+			root.Expand();
+			treeView1.EndUpdate();
+			this.Cursor = Cursors.Default;
+			treeView1.SelectedNode = root;
+		}
+
+		private TreeNode AddTreeNode(TreeNodeCollection nodes, string text, string tag, int image)
+		{
+			TreeNode node = new TreeNode(text);
+			node.Tag = tag;
+			node.ImageIndex = image;
+			node.SelectedImageIndex = image;
+			nodes.Add(node);
+			return node;
+		}
+
+		/// <summary>
+		/// 选中树节点：在列表中显示其内容，数据库和表的下拉框随之改变
+		/// </summary>
 		private void treeView1_AfterSelect(object sender, TreeViewEventArgs e)
 		{
+			TreeNode node = e.Node;
+			listView1.BeginUpdate();
+			listView1.ListViewItemSorter = null;
+			listSortColumn = -1;
+			listView1.Items.Clear();
+			listView1.Columns.Clear();
+			switch (node.Tag.ToString())
+			{
+				case "server":
+					listView1.Columns.Add("名称", 160, HorizontalAlignment.Left);
+					foreach (TreeNode dbnode in node.Nodes)
+						AddListItem(dbnode);
+					listView1.View = View.LargeIcon;
+					listView1.LargeImageList = dblarimageList;
+					break;
+				case "db":
+				case "tableroot":
+				case "viewroot":
+					listView1.Columns.Add("名称", 200, HorizontalAlignment.Left);
+					listView1.Columns.Add("类型", 80, HorizontalAlignment.Left);
+					foreach (TreeNode child in node.Nodes)
+					{
+						if (node.Tag.ToString() != "db")
+							AddListItem(child);
+						else
+						{
+							foreach (TreeNode tabnode in child.Nodes)
+								AddListItem(tabnode);
+						}
+					}
+					listView1.View = View.List;
+					listView1.SmallImageList = img_tabsmall;
+					break;
+				case "table":
+				case "view":
+					DataTable dt = dbobj.GetColumnInfoList(node.Parent.Parent.Text, node.Text);
+					string[] heads = { "列名", "序号", "数据类型", "长度", "精度", "小数位数", "标识", "主键", "允许空", "默认值" };
+					string[] fields = { "ColumnName", "colorder", "TypeName", "Length", "Preci", "Scale", "IsIdentity", "isPK", "cisNull", "defaultVal" };
+					foreach (string head in heads)
+						listView1.Columns.Add(head, 70, HorizontalAlignment.Left);
+					foreach (DataRow dr in dt.Rows)
+					{
+						ListViewItem item = new ListViewItem(dr[fields[0]].ToString());
+						for (int i = 1; i < fields.Length; i++)
+							item.SubItems.Add(dr[fields[i]].ToString());
+						listView1.Items.Add(item);
+					}
+					listView1.View = View.Details;
+					listView1.SmallImageList = imglist_fild;
+					break;
+			}
+			listView1.EndUpdate();
+			statusBarPanel1.Text = "共 " + listView1.Items.Count + " 项";
+
+			//数据库和表的下拉框
+			TreeNode dbNode = node;
+			while (dbNode != null && dbNode.Tag.ToString() != "db")
+				dbNode = dbNode.Parent;
+			if (dbNode != null)
+			{
+				comboBox1.SelectedIndex = comboBox1.Items.IndexOf(dbNode.Text);
+				comboBox2.SelectedIndex = node.Tag.ToString() == "table" ? comboBox2.Items.IndexOf(node.Text) : -1;
+			}
 		}
 
+		//列表项对应的树节点存于 Tag，双击时打开
+		private void AddListItem(TreeNode node)
+		{
+			ListViewItem item = new ListViewItem(node.Text);
+			if (node.Tag.ToString() != "db")
+				item.SubItems.Add(node.Tag.ToString() == "table" ? "表" : "视图");
+			item.Tag = node;
+			listView1.Items.Add(item);
+		}
+
+		/// <summary>
+		/// 树的单击节点（左右键），右键时弹出菜单
+		/// </summary>
 		private void treeView1_MouseUp(object sender, MouseEventArgs e)
 		{
+			TreeClickNode = treeView1.GetNodeAt(e.X, e.Y);
+			if (TreeClickNode == null)
+				return;
+			treeView1.SelectedNode = TreeClickNode;
+			if (e.Button == MouseButtons.Right)
+				contxtMenu_LeftTree.Show(treeView1, new Point(e.X, e.Y));
 		}
 
+		/// <summary>
+		/// 双击列表项：选中对应的树节点
+		/// </summary>
 		private void listView1_DoubleClick(object sender, System.EventArgs e)
 		{
+			if (listView1.SelectedItems.Count < 1)
+				return;
+			TreeNode node = listView1.SelectedItems[0].Tag as TreeNode;
+			if (node != null)
+			{
+				node.EnsureVisible();
+				treeView1.SelectedNode = node;
+			}
 		}
 
+		private int listSortColumn = -1;
+		private bool listSortDesc;
+
+		/// <summary>
+		/// 按列排序，再次单击同一列时反向
+		/// </summary>
 		private void listView1_ColumnClick(object sender, ColumnClickEventArgs e)
 		{
+			listSortDesc = e.Column == listSortColumn && !listSortDesc;
+			listSortColumn = e.Column;
+			listView1.ListViewItemSorter = new ListViewItemComparer(e.Column, listSortDesc);
+			listView1.Sort();
 		}
 
+		/// <summary>
+		/// 列表排序：两边都是数字时按数值比较，否则按文字比较
+		/// </summary>
+		private class ListViewItemComparer : System.Collections.IComparer
+		{
+			private int col;
+			private bool desc;
+			public ListViewItemComparer(int column, bool desc)
+			{
+				this.col = column;
+				this.desc = desc;
+			}
+			public int Compare(object x, object y)
+			{
+				string a = ((ListViewItem)x).SubItems[col].Text;
+				string b = ((ListViewItem)y).SubItems[col].Text;
+				decimal da, db;
+				int r = decimal.TryParse(a, out da) && decimal.TryParse(b, out db) ? da.CompareTo(db) : string.Compare(a, b);
+				return desc ? -r : r;
+			}
+		}
+
+		/// <summary>
+		/// 数据库选择改变：列出该库的表
+		/// </summary>
 		private void comboBox1_SelectedValueChanged(object sender, System.EventArgs e)
 		{
+			comboBox2.Items.Clear();
+			if (comboBox1.Text == "")
+				return;
+			foreach (string tab in dbobj.GetTables(comboBox1.Text))
+				comboBox2.Items.Add(tab);
 		}
 
+		/// <summary>
+		/// 数据库管理器：显示树和列表
+		/// </summary>
 		private void menuTool_SqlMana_Click(object sender, System.EventArgs e)
 		{
+			mainState = FormState.DBManage;
+			panel_SqlQuery.Visible = false;
+			tabControlmain.Visible = false;
+			listView1.Visible = true;
 		}
 
 		private void toolBar1_ButtonClick(object sender, ToolBarButtonClickEventArgs e)
 		{
+			if (e.Button == toolBarBtn_connect)
+				mItem_Sys_Con_Click(sender, e);
+			else if (e.Button == toolBarBtn_SqlMana)
+				menuTool_SqlMana_Click(sender, e);
+			else if (e.Button == toolBarBtn_Query)
+				menuTool_SqlQuer_Click(sender, e);
+			else if (e.Button == toolBarBtn_DbToCode)
+				menuTool_DbToCode_Click(sender, e);
+			else if (e.Button == toolBarBtn_ExecSql)
+				menuQuery_Exec_Click(sender, e);
+			else if (e.Button == toolBarBtn_word)
+				menuTool_DbToWord_Click(sender, e);
+			else if (e.Button == toolBarBtn_ProExp)
+				menuTool_ProExp_Click(sender, e);
+			else if (e.Button == toolBarBtn_Exit)
+				mnuItem_Exit_Click(sender, e);
 		}
 		#endregion
 
