@@ -87,6 +87,26 @@ namespace DbToCode.Tests
 		}
 
 		[Fact]
+		public void ColumnClickSortsNumbersByValueAndAgainReverses()
+		{
+			standIn.Exec("master", "create database [BrowseSort]");
+			standIn.Exec("BrowseSort", "create table [Lens] (A nvarchar(50), B int, C nvarchar(6))");
+			main form = Connect(StandIn.Password, new List<string>());
+			try
+			{
+				TreeView tree = Ui.Get<TreeView>(form, "treeView1");
+				ListView list = Ui.Get<ListView>(form, "listView1");
+				tree.SelectedNode = Child(Child(Child(tree.Nodes[0], "BrowseSort"), "表"), "Lens");
+				// 长度 (Length) holds 100, 4, 12: by value 4 < 12 < 100, where text order puts "100" first.
+				Ui.Call(form, "listView1_ColumnClick", list, new ColumnClickEventArgs(3));
+				Assert.Equal(new[] { "B", "C", "A" }, list.Items.Cast<ListViewItem>().Select(i => i.Text));
+				Ui.Call(form, "listView1_ColumnClick", list, new ColumnClickEventArgs(3));
+				Assert.Equal(new[] { "A", "C", "B" }, list.Items.Cast<ListViewItem>().Select(i => i.Text));
+			}
+			finally { form.Close(); form.Dispose(); }
+		}
+
+		[Fact]
 		public void WrongPasswordLeavesTheTreeEmptyWithTheServersMessage()
 		{
 			List<string> messages = new List<string>();
