@@ -1258,7 +1258,7 @@ namespace DbToCode
 					string[] heads = { "列名", "序号", "数据类型", "长度", "精度", "小数位数", "标识", "主键", "允许空", "默认值" };
 					string[] fields = { "ColumnName", "colorder", "TypeName", "Length", "Preci", "Scale", "IsIdentity", "isPK", "cisNull", "defaultVal" };
 					foreach (string head in heads)
-						listView1.Columns.Add(head, 70, HorizontalAlignment.Left);
+						listView1.Columns.Add(head, head == heads[0] ? 110 : 70, HorizontalAlignment.Left);
 					foreach (DataRow dr in dt.Rows)
 					{
 						ListViewItem item = new ListViewItem(dr[fields[0]].ToString());
