@@ -24,8 +24,12 @@ namespace DbToCode
 			InitializeComponent();
 		}
 
+		/// <summary>
+		/// Remembers where in the window the mouse went down, so that about_MouseMove drags it.
+		/// </summary>
 		private void about_MouseDown(object sender, System.Windows.Forms.MouseEventArgs e)
 		{
+			m_point = new Point(e.X, e.Y);
 		}
 		/// <summary>
 		/// 清理所有正在使用的资源。
@@ -103,14 +107,14 @@ namespace DbToCode
 		{
 			Graphics g=e.Graphics ;		
 			// Loaded relative to the current directory on every repaint.
-			Bitmap b = new Bitmap("img\\i.bmp");
+			Bitmap b = new Bitmap(System.IO.Path.Combine("img", "i.bmp"));
 			g.DrawImage(b,0,0,b.Width,b.Height ); 		
 		}
 
 		private void drawimg()
 		{
 			GraphicsPath GP = new GraphicsPath();
-			Bitmap b = new Bitmap("img\\i.bmp");
+			Bitmap b = new Bitmap(System.IO.Path.Combine("img", "i.bmp"));
 			System.Drawing.Rectangle r = new Rectangle();
 			// Pixel (1,1) is taken as the background colour. Every other pixel becomes a 1×1
 			// region rectangle, so the window takes the image's outline. The image must be at

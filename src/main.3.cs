@@ -1254,28 +1254,131 @@ namespace DbToCode
 		#endregion
 
 		#region 其它工具 (The other tools)
+		/// <summary>
+		/// 生成数据库文档（Word可以打开的网页文件）
+		/// </summary>
 		private void menuTool_DbToWord_Click(object sender, System.EventArgs e)
 		{
+			string dbName = this.comboBox1.Text;
+			// 没有选择数据库时，取树中所点节点所在的数据库
+			for(TreeNode node = TreeClickNode; dbName == "" && node != null; node = node.Parent)
+			{
+				if(node.Tag.ToString() == "db")
+					dbName = node.Text;
+			}
+			if(dbName == "")
+			{
+				MessageBox.Show(this, "请先选择数据库！", "系统提示", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+				return;
+			}
+			SaveFileDialog sfd = new SaveFileDialog();
+			sfd.Title = "保存数据库文档";
+			sfd.Filter = "Word文档 (*.doc)|*.doc|网页文件 (*.htm)|*.htm|All files (*.*)|*.*";
+			sfd.FileName = dbName + ".doc";
+			if(sfd.ShowDialog(this) != DialogResult.OK)
+				return;
+			this.Cursor = Cursors.WaitCursor;
+			statusBarPanel1.Text = "正在生成数据库文档，请稍候.....";
+			StreamWriter sw = new StreamWriter(sfd.FileName, false, System.Text.Encoding.UTF8);
+			sw.Write(GetDbDocument(dbName));
+			sw.Close();
+			statusBarPanel1.Text = "文档生成完成。";
+			this.Cursor = Cursors.Default;
+			MessageBox.Show(this, "数据库文档生成成功！", "完成", MessageBoxButtons.OK, MessageBoxIcon.Information);
 		}
 
+		/// <summary>
+		/// 数据库文档：每个表一节，列出各列的信息
+		/// </summary>
+		private string GetDbDocument(string dbName)
+		{
+			string[] heads = {"序号", "列名", "类型", "长度", "小数位数", "标识", "主键", "允许空", "默认值"};
+			string[] cols = {"colorder", "ColumnName", "TypeName", "Length", "Scale", "IsIdentity", "isPK", "cisNull", "defaultVal"};
+			StringBuilder html = new StringBuilder();
+			html.Append("<html xmlns:o=\"urn:schemas-microsoft-com:office:office\" xmlns:w=\"urn:schemas-microsoft-com:office:word\">\r\n<head>\r\n");
+			html.Append("<meta http-equiv=\"Content-Type\" content=\"text/html; charset=utf-8\">\r\n<title>" + HtmlText(dbName) + "</title>\r\n");
+			html.Append("<style>table{border-collapse:collapse;font-size:9pt} th,td{border:1px solid #000;padding:2px 6px}</style>\r\n</head>\r\n<body>\r\n");
+			html.Append("<h2>数据库 " + HtmlText(dbName) + " 表结构</h2>\r\n");
+			foreach(string table in dbobj.GetTables(dbName))
+			{
+				html.Append("<h3>表：" + HtmlText(table) + "</h3>\r\n<table>\r\n<tr>");
+				foreach(string head in heads)
+					html.Append("<th>" + head + "</th>");
+				html.Append("</tr>\r\n");
+				foreach(DataRow row in dbobj.GetColumnInfoList(dbName, table).Rows)
+				{
+					html.Append("<tr>");
+					foreach(string col in cols)
+					{
+						string val = row[col].ToString();
+						html.Append("<td>" + (val == "" ? "&nbsp;" : HtmlText(val)) + "</td>");
+					}
+					html.Append("</tr>\r\n");
+				}
+				html.Append("</table>\r\n");
+			}
+			html.Append("</body>\r\n</html>\r\n");
+			return html.ToString();
+		}
+
+		private static string HtmlText(string text)
+		{
+			return text.Replace("&", "&amp;").Replace("<", "&lt;").Replace(">", "&gt;");
+		}
+
+		/// <summary>
+		/// WEB项目发布
+		/// </summary>
 		private void menuTool_ProExp_Click(object sender, System.EventArgs e)
 		{
+			ProExport frm = new ProExport();
+			frm.ShowDialog(this);
 		}
 
+		/// <summary>
+		/// C#代码转换为VB.NET
+		/// </summary>
 		private void menuTool_CS2VB_Click(object sender, System.EventArgs e)
 		{
+			CodeConvert frm = new CodeConvert();
+			frm.ShowDialog(this);
 		}
 
+		/// <summary>
+		/// 帮助手册：程序目录下的help.htm
+		/// </summary>
 		private void mItem_Help_h_Click(object sender, System.EventArgs e)
 		{
+			OpenShell(Path.Combine(Application.StartupPath, "help.htm"));
 		}
 
+		/// <summary>
+		/// 意见和建议：新建一封邮件
+		/// </summary>
 		private void mItem_Help_Advice_Click(object sender, System.EventArgs e)
 		{
+			OpenShell("mailto:?subject=" + Uri.EscapeDataString("代码生成器的意见和建议"));
+		}
+
+		/// <summary>
+		/// 用系统关联的程序打开文件或链接
+		/// </summary>
+		private void OpenShell(string target)
+		{
+			try
+			{
+				System.Diagnostics.Process.Start(target);
+			}
+			catch(Exception ex)
+			{
+				MessageBox.Show(this, "无法打开：" + target + "\r\n" + ex.Message, "系统提示", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+			}
 		}
 
 		private void mItem_Help_about_Click(object sender, System.EventArgs e)
 		{
+			FormAbout about = new FormAbout();
+			about.ShowDialog(this);
 		}
 		#endregion
     }

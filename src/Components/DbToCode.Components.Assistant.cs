@@ -22,6 +22,17 @@ namespace DbToCode.Components
         {
         }
         /// <summary>
+        /// RichTextBox.Find selects the text it finds on Windows but not under Mono, so the match is
+        /// selected here.
+        /// </summary>
+        private static int Find(System.Windows.Forms.RichTextBox richtextbox, string text, int start, int end)
+        {
+            int index = richtextbox.Find(text, start, end, RichTextBoxFinds.WholeWord);
+            if (index >= 0)
+                richtextbox.Select(index, text.Length);
+            return index;
+        }
+        /// <summary>
         /// Colours keywords blue and comments green or gray. Language must be "CSHARP", "SQL" or
         /// "VB"; SQL gets keywords only.
         /// </summary>
@@ -77,7 +88,7 @@ namespace DbToCode.Components
                 int index=0;    
                 // Find selects each whole-word match, ignoring case, and returns -1 when none
                 // remains. index++ restarts the search just past the match start.
-                while((index=richtextbox.Find(keywords[i].ToString(),index,RichTextBoxFinds.WholeWord))>=0)
+                while((index=Find(richtextbox,keywords[i].ToString(),index,-1))>=0)
                 {    
                     index++;
                     richtextbox.SelectionColor=Color.Blue;          
@@ -120,14 +131,14 @@ namespace DbToCode.Components
 
                             if (valComment.IndexOf("summary>") >= 0)
                             {
-                                richtextbox.Find(valComment, start, end, RichTextBoxFinds.WholeWord);
+                                Find(richtextbox, valComment, start, end);
                                 richtextbox.SelectionColor = Color.Gray;
                             }
                             else
                             {
-                                richtextbox.Find("///", start, end, RichTextBoxFinds.WholeWord);
+                                Find(richtextbox, "///", start, end);
                                 richtextbox.SelectionColor = Color.Gray;
-                                richtextbox.Find(valComment.Substring(3), start, end, RichTextBoxFinds.WholeWord);
+                                Find(richtextbox, valComment.Substring(3), start, end);
                                 richtextbox.SelectionColor = Color.Green;
                             }
 
@@ -137,7 +148,7 @@ namespace DbToCode.Components
 						{
 							string val="";
 							val=liTemp.Substring(commentIndex);
-							richtextbox.Find(val,start,end,RichTextBoxFinds.WholeWord);
+							Find(richtextbox, val, start, end);
 							richtextbox.SelectionColor=Color.Green;
 						}
 
@@ -147,7 +158,7 @@ namespace DbToCode.Components
                             if (index < startComment) index = liTemp.Length; else index += 2;
 
                             string valComment = liTemp.Substring(startComment, index - startComment);
-                            richtextbox.Find(valComment, start, end, RichTextBoxFinds.WholeWord);
+                            Find(richtextbox, valComment, start, end);
                             richtextbox.SelectionColor = Color.Green;
                         }
                         //注释完毕
@@ -176,7 +187,7 @@ namespace DbToCode.Components
 						{
 							string val="";
 							val=liTemp.Substring(commentIndex);
-							richtextbox.Find(val,startvb,endvb,RichTextBoxFinds.WholeWord);
+							Find(richtextbox, val, startvb, endvb);
 							richtextbox.SelectionColor=Color.Green;
 						}
                         //注释完毕
