@@ -138,11 +138,14 @@ namespace DbToCode.Tests
 			dbs.Items.Add("toolsdoc");
 			dbs.SelectedIndex = 0;
 			string html = (string)Ui.Call(form, "GetDbDocument", "toolsdoc");
-			foreach (string name in new[] { "Users", "Orders", "ID", "Name", "Price", "OrderNo", "Memo", "nvarchar", "decimal" })
-				Assert.Contains(">" + name + "<", html);
-			Assert.Contains("<td>50</td>", html);
-			Assert.Contains("<td>2</td>", html);
-			Assert.Contains("<td>√</td>", html);
+			Assert.Contains("<h3>表：Orders</h3>", html);
+			Assert.Contains("<h3>表：Users</h3>", html);
+			Assert.Contains("<tr><td>1</td><td>ID</td><td>int</td><td>4</td><td>0</td><td>√</td><td>√</td><td>&nbsp;</td><td>&nbsp;</td></tr>", html);
+			Assert.Contains("<tr><td>2</td><td>Name</td><td>nvarchar</td><td>100</td><td>0</td><td>&nbsp;</td><td>&nbsp;</td><td>√</td><td>&nbsp;</td></tr>", html);
+			Assert.Contains("<tr><td>3</td><td>Price</td><td>decimal</td><td>9</td><td>2</td><td>&nbsp;</td><td>&nbsp;</td><td>√</td><td>(0)</td></tr>", html);
+			Assert.Contains("<td>OrderNo</td>", html);
+			Assert.Contains("<td>Memo</td>", html);
+			Assert.Equal(5, html.Split(new[] { "<tr><td>" }, StringSplitOptions.None).Length - 1);
 
 			string file = Path.Combine(Path.GetTempPath(), "dbtocode-toolsdoc.doc");
 			var seen = Ui.Answering(ToolsTests.SaveAs(file), () => Ui.Click(form, "menuTool_DbToWord_Click"));
