@@ -45,8 +45,10 @@ namespace ConvCode
 			this.panel1.Dock = System.Windows.Forms.DockStyle.Top;
 			this.panel1.Height = 36;
 			this.txtCS.Dock = System.Windows.Forms.DockStyle.Fill;
+			this.txtCS.Size = new System.Drawing.Size(634, 240);
 			this.txtCS.Language = LTP.TextEditor.TextEditorControl.Languages.CS;
 			this.txtVB.Dock = System.Windows.Forms.DockStyle.Fill;
+			this.txtVB.Size = new System.Drawing.Size(634, 240);
 			this.txtVB.ReadOnly = true;
 			this.groupBox1.Controls.Add(this.txtCS);
 			this.groupBox1.Dock = System.Windows.Forms.DockStyle.Top;

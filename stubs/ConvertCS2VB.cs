@@ -100,7 +100,7 @@ namespace LTP.ConvertCS2VB
 			if ((m = Regex.Match(code, @"^foreach\s*\(\s*(" + Type + @")\s+(\w+)\s+in\s+(.+)\)$")).Success)
 				return Emit("For Each " + m.Groups[2].Value + " As " + VbType(m.Groups[1].Value) + " In " + Expr(m.Groups[3].Value), note, "next");
 			if (!braced) return null;
-			if ((top == "class" || top == "interface") && (m = Regex.Match(code, @"^(" + Mods + @")(?:(" + Type + @")\s+)?(\w+)\s*\((.*)\)$")).Success)
+			if ((top == "class" || top == "interface" || top == "") && (m = Regex.Match(code, @"^(" + Mods + @")(?:(" + Type + @")\s+)?(\w+)\s*\((.*)\)$")).Success)
 				return Method(m, note);
 			if ((top == "class" || top == "interface") && (m = Regex.Match(code, @"^(" + Mods + @")(" + Type + @")\s+(\w+)$")).Success)
 			{
@@ -139,9 +139,7 @@ namespace LTP.ConvertCS2VB
 			else if (top == "class" && (m = Regex.Match(code, @"^(" + Mods + @")(" + Type + @"\s+\w+.*)$")).Success)
 				Emit((m.Groups[1].Value == "" ? "Private " : Modifiers(m.Groups[1].Value)) + Declare(m.Groups[2].Value), note);
 			else if ((m = Regex.Match(code, @"^(return|throw)\b\s*(.*)$")).Success)
-				Emit((m.Groups[1].Value == "return" ? "Return " : "Throw ") + Expr(m.Groups[2].Value), note);
-			else if ((m = Regex.Match(code, @"^([\w.\[\]]+)\s*(\+\+|--)$")).Success)
-				Emit(Expr(m.Groups[1].Value) + (m.Groups[2].Value == "++" ? " += 1" : " -= 1"), note);
+				Emit(((m.Groups[1].Value == "return" ? "Return " : "Throw ") + Expr(m.Groups[2].Value)).Trim(), note);
 			else if ((m = Regex.Match(code, @"^(" + Type + @")\s+\w+\s*(=.+)?$")).Success && !Regex.IsMatch(m.Groups[1].Value, @"^(return|throw|new|else)$"))
 				Emit("Dim " + Declare(code), note);
 			else
@@ -178,6 +176,9 @@ namespace LTP.ConvertCS2VB
 		// C# expression -> VB; string and char literals are set aside while the operators change.
 		static string Expr(string e)
 		{
+			Match cast = Regex.Match(e.Trim(), @"^\((" + Type + @")\)\s*(\w.*)$");
+			if (cast.Success)
+				return "CType(" + Expr(cast.Groups[2].Value) + ", " + VbType(cast.Groups[1].Value) + ")";
 			List<string> lits = new List<string>();
 			StringBuilder code = new StringBuilder();
 			for (int i = 0; i < e.Length; i++)
@@ -193,7 +194,6 @@ namespace LTP.ConvertCS2VB
 			}
 			string s = code.ToString();
 			s = Regex.Replace(s, @"(\w)<([\w.,\s]+)>", mm => mm.Groups[1].Value + "(Of " + VbType(mm.Groups[2].Value) + ")");
-			s = Regex.Replace(s, @"\((int|string|decimal|bool|double|long|DateTime|object)\)\s*([\w.]+(?:\([^()]*\))?)", mm => "CType(" + mm.Groups[2].Value + ", " + VbType(mm.Groups[1].Value) + ")");
 			s = Regex.Replace(s, @"\b(int|string|decimal|bool|double|long|object)\.", mm => VbType(mm.Groups[1].Value) + ".");
 			s = Regex.Replace(s, @"\u0002\s*\+\s*", "\u0002 & ");
 			s = Regex.Replace(s, @"\s*(\+=?)\s*\u0001", mm => mm.Groups[1].Value == "+" ? " & \u0001" : " &= \u0001");
@@ -202,7 +202,8 @@ namespace LTP.ConvertCS2VB
 			s = Regex.Replace(s, @"!", "Not ");
 			s = Regex.Replace(s, @"\bthis\b", "Me");
 			s = Regex.Replace(s, @"\bnull\b", "Nothing");
-			s = Regex.Replace(s, @"\b(true|false|new|typeof)\b", mm => mm.Value == "typeof" ? "GetType" : char.ToUpper(mm.Value[0]) + mm.Value.Substring(1));
+			s = Regex.Replace(s, @"\b(out|ref)\s+", "");
+			s = Regex.Replace(s, @"\b(true|false|new)\b", mm => char.ToUpper(mm.Value[0]) + mm.Value.Substring(1));
 			s = Regex.Replace(s, @"  +", " ");
 			return Regex.Replace(s, @"\u0001(\d+)\u0002", mm => lits[int.Parse(mm.Groups[1].Value)]).Trim();
 		}
@@ -320,7 +321,7 @@ namespace LTP.ConvertCS2VB
 					i = line ? end - 1 : end + 1;
 					if (!line)
 						foreach (string t in text.Split('\n')) r.Add(new[] { "", " " + t.Trim() });
-					else if (buf.ToString().Trim() == "" && sameLine && r[r.Count - 1][1] == null)
+					else if (buf.ToString().Trim() == "" && sameLine && r[r.Count - 1][1] == null && r[r.Count - 1][0].Length > 1)
 						r[r.Count - 1][1] = text;
 					else
 						note = note == null ? text : note + " " + text;
