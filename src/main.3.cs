@@ -1367,7 +1367,11 @@ namespace DbToCode
 		{
 			try
 			{
-				System.Diagnostics.Process.Start(target);
+				// Mono 不会替文档或链接寻找关联程序，Linux 下交给 xdg-open
+				if(Environment.OSVersion.Platform == PlatformID.Unix)
+					System.Diagnostics.Process.Start("xdg-open", "\"" + target + "\"");
+				else
+					System.Diagnostics.Process.Start(target);
 			}
 			catch(Exception ex)
 			{
