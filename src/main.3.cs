@@ -786,6 +786,7 @@ namespace DbToCode
                     }
                     break;
                 case "f3":
+                case "custom":
                     switch (setting.DALType)
                     {
                         case "sql":
@@ -798,9 +799,6 @@ namespace DbToCode
                             strBLLCode = cb.GetBLLCode(bGetMaxId, bIsHas, bAdd, bUpdate, bDelete, bGetModel, bGetList, false);
                             break;
                     }
-                    break;
-                case "custom":
-                    strBLLCode = cb.GetBLLCode(bGetMaxId, bIsHas, bAdd, bUpdate, bDelete, bGetModel, bGetList, false);
                     break;
                 default:
                     strBLLCode = cb.GetBLLCode(bGetMaxId, bIsHas, bAdd, bUpdate, bDelete, bGetModel, bGetList, false);
@@ -851,8 +849,7 @@ namespace DbToCode
 			bool chkKeys=this.chkPKeys.Checked;
 			bool chkAdd=this.chkpageAdd.Checked;
 			bool chkUpdate=this.chkpageUpdate.Checked;
-            // This reads the IDAL tab's GetModel checkbox, not a checkbox on this page.
-            bool chkShow = this.chkUpdateIDAL.Checked;
+            bool chkShow = this.chkpageShow.Checked;
             bool chkGetTable = true;
 
             string sql = cb.GetWebCode(chkKeys, chkAdd, chkUpdate, chkShow, chkGetTable); 
@@ -1158,22 +1155,65 @@ namespace DbToCode
 		#region 代码生成器 (Code generator)
 		private void menuTool_DbToCode_Click(object sender, System.EventArgs e)
 		{
+			LoadDbToCode();
 		}
 
+		/// <summary>
+		/// 右侧显示代码生成器的各页
+		/// </summary>
 		private void LoadDbToCode()
 		{
+			mainState = FormState.DbToCode;
+			listView1.Visible = false;
+			panel_SqlQuery.Visible = false;
+			tabControlmain.Dock = DockStyle.Fill;
+			tabControlmain.Visible = true;
+			tabControlmain.BringToFront();
+			txtNamespace.Text = setting.StrNameSpace;
+			txtFolder.Text = setting.Folder;
+			rad_Class_CheckedChanged(this, System.EventArgs.Empty);
+			SetTextBoxFont();
 		}
 
+		/// <summary>
+		/// 选择表：类名取表名，主键取第一个（非空主键或自增）列
+		/// </summary>
 		private void comboBox2_SelectedValueChanged(object sender, System.EventArgs e)
 		{
+			string selectedTableName = this.comboBox2.Text;
+			txtModelName.Text = selectedTableName;
+			txtFiledPK.Text = "";
+			lblFiledPKType.Text = "";
+			if (selectedTableName == "")
+			{
+				return;
+			}
+			DataTable dtc = dbobj.GetColumnInfoList(this.comboBox1.Text, selectedTableName);
+			foreach (DataRow dr in dtc.Rows)
+			{
+				if ((dr["isPK"].ToString() == "√" && dr["cisNull"].ToString().Trim() == "") || (dr["IsIdentity"].ToString() == "√"))
+				{
+					txtFiledPK.Text = dr["ColumnName"].ToString();
+					lblFiledPKType.Text = dr["TypeName"].ToString();
+					break;
+				}
+			}
 		}
 
 		private void SetTextBoxFont()
 		{
+			Font font = new Font(setting.EditFont, setting.EditFontSize);
+			foreach (TextEditorControl editor in new TextEditorControl[] { richTextModel, richTextDAL, richTextBoxIDAL, richTextBoxDALFact, richTextBoxBLL, richTextBoxHtml, richTextWebcs, richTextDbManager, richtxt_CreatProc })
+			{
+				editor.Font = font;
+			}
 		}
 
 		private void LoadBaseClass(string path)
 		{
+			StreamReader sr = new StreamReader(path, System.Text.Encoding.Default);
+			richTextDbManager.Text = sr.ReadToEnd();
+			sr.Close();
 		}
 		#endregion
 

@@ -1,0 +1,106 @@
+using System;
+using System.Configuration;
+using System.Data;
+using System.Data.OracleClient;
+
+/// <summary>
+/// 数据访问基础类(基于Oracle)
+/// 连接字符串取自配置文件 appSettings 的 ConnectionString
+/// </summary>
+public abstract class DbHelperOra
+{
+	public static string connectionString = ConfigurationManager.AppSettings["ConnectionString"];
+
+	/// <summary>
+	/// 字段的最大值加一，表为空时为1
+	/// </summary>
+	public static int GetMaxID(string FieldName, string TableName)
+	{
+		object obj = GetSingle("select max(" + FieldName + ")+1 from " + TableName);
+		return obj == null ? 1 : int.Parse(obj.ToString());
+	}
+
+	/// <summary>
+	/// 查询结果（count）不为0时返回true
+	/// </summary>
+	public static bool Exists(string strSql, params OracleParameter[] cmdParms)
+	{
+		object obj = GetSingle(strSql, cmdParms);
+		return obj != null && int.Parse(obj.ToString()) != 0;
+	}
+
+	/// <summary>
+	/// 执行SQL语句，返回影响的记录数
+	/// </summary>
+	public static int ExecuteSql(string SQLString, params OracleParameter[] cmdParms)
+	{
+		using (OracleConnection connection = new OracleConnection(connectionString))
+		{
+			return PrepareCommand(connection, SQLString, CommandType.Text, cmdParms).ExecuteNonQuery();
+		}
+	}
+
+	/// <summary>
+	/// 执行查询，返回第一行第一列（空值为null）
+	/// </summary>
+	public static object GetSingle(string SQLString, params OracleParameter[] cmdParms)
+	{
+		using (OracleConnection connection = new OracleConnection(connectionString))
+		{
+			object obj = PrepareCommand(connection, SQLString, CommandType.Text, cmdParms).ExecuteScalar();
+			return obj == DBNull.Value ? null : obj;
+		}
+	}
+
+	/// <summary>
+	/// 执行查询，返回DataSet
+	/// </summary>
+	public static DataSet Query(string SQLString, params OracleParameter[] cmdParms)
+	{
+		using (OracleConnection connection = new OracleConnection(connectionString))
+		{
+			DataSet ds = new DataSet();
+			new OracleDataAdapter(PrepareCommand(connection, SQLString, CommandType.Text, cmdParms)).Fill(ds, "ds");
+			return ds;
+		}
+	}
+
+	/// <summary>
+	/// 执行存储过程，返回影响的记录数
+	/// </summary>
+	public static int RunProcedure(string storedProcName, IDataParameter[] parameters, out int rowsAffected)
+	{
+		using (OracleConnection connection = new OracleConnection(connectionString))
+		{
+			rowsAffected = PrepareCommand(connection, storedProcName, CommandType.StoredProcedure, parameters).ExecuteNonQuery();
+			return rowsAffected;
+		}
+	}
+
+	/// <summary>
+	/// 执行存储过程，返回DataSet
+	/// </summary>
+	public static DataSet RunProcedure(string storedProcName, IDataParameter[] parameters, string tableName)
+	{
+		using (OracleConnection connection = new OracleConnection(connectionString))
+		{
+			DataSet ds = new DataSet();
+			new OracleDataAdapter(PrepareCommand(connection, storedProcName, CommandType.StoredProcedure, parameters)).Fill(ds, tableName);
+			return ds;
+		}
+	}
+
+	private static OracleCommand PrepareCommand(OracleConnection connection, string cmdText, CommandType cmdType, IDataParameter[] cmdParms)
+	{
+		connection.Open();
+		OracleCommand cmd = new OracleCommand(cmdText, connection);
+		cmd.CommandType = cmdType;
+		foreach (IDataParameter parm in cmdParms)
+		{
+			if (parm.Value == null && parm.Direction == ParameterDirection.Input)
+				parm.Value = DBNull.Value;
+			cmd.Parameters.Add(parm);
+		}
+		return cmd;
+	}
+}
