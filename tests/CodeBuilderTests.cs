@@ -54,9 +54,10 @@ namespace DbToCode.Tests
 		{
 			using (main f = Open())
 			{
-				Assert.True(Ui.Get<TabControl>(f, "tabControlmain").Visible);
-				Assert.Equal(DockStyle.Fill, Ui.Get<TabControl>(f, "tabControlmain").Dock);
-				Assert.False(Ui.Get<ListView>(f, "listView1").Visible);
+				TabControl tabs = Ui.Get<TabControl>(f, "tabControlmain");
+				Assert.Equal(FormState.DbToCode, Ui.Get<FormState>(f, "mainState"));
+				Assert.Equal(DockStyle.Fill, tabs.Dock);
+				Assert.Equal(0, tabs.Parent.Controls.GetChildIndex(tabs));
 				Assert.Equal("Demo", Ui.Get<TextBox>(f, "txtNamespace").Text);
 				Assert.Equal("Folder", Ui.Get<TextBox>(f, "txtFolder").Text);
 				Assert.Equal(12, Ui.Get<TextEditorControl>(f, "richTextBoxBLL").Font.Size);
