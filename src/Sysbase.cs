@@ -102,6 +102,7 @@ namespace DbToCode
 			this.btnCreaSQL.Name = "btnCreaSQL";
 			this.btnCreaSQL.TabIndex = 17;
 			this.btnCreaSQL.Text = "生成DALSQL";
+			this.btnCreaSQL.Click += this.btnCreaSQL_Click;
 			//
 			//btnCreatModel
 			//
@@ -110,6 +111,7 @@ namespace DbToCode
 			this.btnCreatModel.Name = "btnCreatModel";
 			this.btnCreatModel.TabIndex = 16;
 			this.btnCreatModel.Text = "生成Model";
+			this.btnCreatModel.Click += this.btnCreatModel_Click;
 			//
 			//btnExit
 			//
@@ -325,6 +327,7 @@ namespace DbToCode
 				reader2.Close();
 				connect.Close();
 			}
+			connect.Open();
 		}
 
 		public void SqlCheckFormat()
@@ -357,9 +360,14 @@ namespace DbToCode
 				return;
 			}
 
-			if (count == 0 && treeView1.SelectedNode.Parent.Text == ip)
+			if (count != 0 || treeView1.SelectedNode.Parent.Text == ip)
 			{
+				this.comboBox2.Text = "";
+				this.comboBox1.Text = parenttext;
+				return;
 			}
+			this.comboBox1.Text = treeView1.SelectedNode.Parent.Text;
+			this.comboBox2.Text = parenttext;
 		}
 
         /// <summary>
@@ -708,10 +716,21 @@ namespace DbToCode
 
 		private void comboBox2_SelectedIndexChanged(System.Object sender, System.EventArgs e)
 		{
+			btnCreatModel_Click(sender, e);
 		}
 
 		private void comboBox1_SelectedIndexChanged(System.Object sender, System.EventArgs e)
 		{
+			OdbcCommand sqlcom = new OdbcCommand("use [" + comboBox1.Text.Replace("]", "]]") + "]", connect);
+			sqlcom.ExecuteNonQuery();
+			sqlcom.CommandText = "select name from sysobjects where xtype='U' order by name";
+			OdbcDataReader reader = sqlcom.ExecuteReader();
+			comboBox2.Items.Clear();
+			while (reader.Read())
+			{
+				comboBox2.Items.Add(reader.GetString(0));
+			}
+			reader.Close();
 		}
 	}
 }
