@@ -200,7 +200,6 @@ namespace DbToCode
 			//comboBox2
 			//
 			this.comboBox2.DropDownStyle = ComboBoxStyle.DropDownList;
-			this.comboBox2.ItemHeight = 12;
 			this.comboBox2.Location = new System.Drawing.Point(264, 16);
 			this.comboBox2.Name = "comboBox2";
 			this.comboBox2.Size = new System.Drawing.Size(160, 20);
@@ -210,7 +209,6 @@ namespace DbToCode
 			//comboBox1
 			//
 			this.comboBox1.DropDownStyle = ComboBoxStyle.DropDownList;
-			this.comboBox1.ItemHeight = 12;
 			this.comboBox1.Location = new System.Drawing.Point(72, 16);
 			this.comboBox1.Name = "comboBox1";
 			this.comboBox1.Size = new System.Drawing.Size(152, 20);

@@ -50,11 +50,13 @@ namespace DbToCode.Tests
 			Form3 form = new Form3();
 			var seen = Ui.Answering(f =>
 			{
-				LoginForm login = (LoginForm)f;
-				login.txtServer.Text = standIn.Server;
-				login.radioButton1.Checked = false;
-				login.txtUser.Text = StandIn.User;
-				login.txtPass.Text = StandIn.Password;
+				if (f is LoginForm login)
+				{
+					login.txtServer.Text = standIn.Server;
+					login.radioButton1.Checked = false;
+					login.txtUser.Text = StandIn.User;
+					login.txtPass.Text = StandIn.Password;
+				}
 				f.DialogResult = DialogResult.OK;
 			}, () => { form.Show(); Ui.Pump(); });
 			try
