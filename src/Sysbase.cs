@@ -102,6 +102,7 @@ namespace DbToCode
 			this.btnCreaSQL.Name = "btnCreaSQL";
 			this.btnCreaSQL.TabIndex = 17;
 			this.btnCreaSQL.Text = "生成DALSQL";
+			this.btnCreaSQL.Click += this.btnCreaSQL_Click;
 			//
 			//btnCreatModel
 			//
@@ -110,6 +111,7 @@ namespace DbToCode
 			this.btnCreatModel.Name = "btnCreatModel";
 			this.btnCreatModel.TabIndex = 16;
 			this.btnCreatModel.Text = "生成Model";
+			this.btnCreatModel.Click += this.btnCreatModel_Click;
 			//
 			//btnExit
 			//
@@ -198,7 +200,6 @@ namespace DbToCode
 			//comboBox2
 			//
 			this.comboBox2.DropDownStyle = ComboBoxStyle.DropDownList;
-			this.comboBox2.ItemHeight = 12;
 			this.comboBox2.Location = new System.Drawing.Point(264, 16);
 			this.comboBox2.Name = "comboBox2";
 			this.comboBox2.Size = new System.Drawing.Size(160, 20);
@@ -208,7 +209,6 @@ namespace DbToCode
 			//comboBox1
 			//
 			this.comboBox1.DropDownStyle = ComboBoxStyle.DropDownList;
-			this.comboBox1.ItemHeight = 12;
 			this.comboBox1.Location = new System.Drawing.Point(72, 16);
 			this.comboBox1.Name = "comboBox1";
 			this.comboBox1.Size = new System.Drawing.Size(152, 20);
@@ -325,6 +325,7 @@ namespace DbToCode
 				reader2.Close();
 				connect.Close();
 			}
+			connect.Open();
 		}
 
 		public void SqlCheckFormat()
@@ -357,9 +358,14 @@ namespace DbToCode
 				return;
 			}
 
-			if (count == 0 && treeView1.SelectedNode.Parent.Text == ip)
+			if (count != 0 || treeView1.SelectedNode.Parent.Text == ip)
 			{
+				this.comboBox2.Text = "";
+				this.comboBox1.Text = parenttext;
+				return;
 			}
+			this.comboBox1.Text = treeView1.SelectedNode.Parent.Text;
+			this.comboBox2.Text = parenttext;
 		}
 
         /// <summary>
@@ -708,10 +714,21 @@ namespace DbToCode
 
 		private void comboBox2_SelectedIndexChanged(System.Object sender, System.EventArgs e)
 		{
+			btnCreatModel_Click(sender, e);
 		}
 
 		private void comboBox1_SelectedIndexChanged(System.Object sender, System.EventArgs e)
 		{
+			OdbcCommand sqlcom = new OdbcCommand("use [" + comboBox1.Text.Replace("]", "]]") + "]", connect);
+			sqlcom.ExecuteNonQuery();
+			sqlcom.CommandText = "select name from sysobjects where xtype='U' order by name";
+			OdbcDataReader reader = sqlcom.ExecuteReader();
+			comboBox2.Items.Clear();
+			while (reader.Read())
+			{
+				comboBox2.Items.Add(reader.GetString(0));
+			}
+			reader.Close();
 		}
 	}
 }
