@@ -1393,16 +1393,16 @@ namespace DbToCode
 			this.chkPKeys.Size = new Size(80, 0x18);
 			this.chkPKeys.TabIndex = 6;
 			this.chkPKeys.Text = "包括主键";
+			this.panel_SqlQuery.Controls.Add(this.richTextSql);
 			this.panel_SqlQuery.Controls.Add(this.splitter2);
 			this.panel_SqlQuery.Controls.Add(this.tabControlSql);
-			this.panel_SqlQuery.Controls.Add(this.richTextSql);
 			this.panel_SqlQuery.Controls.Add(this.statusBar2);
 			this.panel_SqlQuery.Location = new Point(0x10, 0x19);
 			this.panel_SqlQuery.Name = "panel_SqlQuery";
 			this.panel_SqlQuery.Size = new Size(0x1cd, 0x15c);
 			this.panel_SqlQuery.TabIndex = 6;
 			this.panel_SqlQuery.Visible = false;
-			this.splitter2.Dock = DockStyle.Top;
+			this.splitter2.Dock = DockStyle.Bottom;
 			this.splitter2.Location = new Point(0, 0xb3);
 			this.splitter2.Name = "splitter2";
 			this.splitter2.Size = new Size(0x1cd, 3);
@@ -1411,7 +1411,7 @@ namespace DbToCode
 			this.tabControlSql.Alignment = TabAlignment.Bottom;
 			this.tabControlSql.Controls.Add(this.tabPage2);
 			this.tabControlSql.Controls.Add(this.tabPage3);
-			this.tabControlSql.Dock = DockStyle.Top;
+			this.tabControlSql.Dock = DockStyle.Bottom;
 			this.tabControlSql.ImageList = this.imageList3;
 			this.tabControlSql.ItemSize = new Size(0, 0x11);
 			this.tabControlSql.Location = new Point(0, 0xb6);

@@ -1144,14 +1144,65 @@ namespace DbToCode
 		#region 查询分析器 (Query analyzer)
 		private void menuTool_SqlQuer_Click(object sender, System.EventArgs e)
 		{
+			LoadDbQuery();
 		}
 
+		/// <summary>
+		/// 右侧显示查询分析器
+		/// </summary>
 		private void LoadDbQuery()
 		{
+			mainState = FormState.DBQuery;
+			listView1.Visible = false;
+			tabControlmain.Visible = false;
+			panel_SqlQuery.Visible = true;
+			panel_SqlQuery.Dock = DockStyle.Fill;
+			panel_SqlQuery.BringToFront();
+			querybarserverPanel2.Text = ip;
+			querybardbPanel3.Text = this.comboBox1.Text;
 		}
 
+		/// <summary>
+		/// 保存当前编辑器的内容
+		/// </summary>
 		private void mItem_Sys_Save_Click(object sender, System.EventArgs e)
 		{
+			TextEditorControl editor = richTextSql;
+			if(mainState != FormState.DBQuery)
+			{
+				editor = FindEditor(tabControlmain.SelectedTab);
+			}
+			if(editor == null)
+			{
+				return;
+			}
+			SaveFileDialog sfd=new SaveFileDialog();
+			sfd.Title = "保存为";
+			sfd.Filter="All files (*.*)|*.*";
+			if(sfd.ShowDialog(this) == DialogResult.OK)
+			{
+				StreamWriter sw=new StreamWriter(sfd.FileName,false,System.Text.Encoding.Default);
+				sw.Write(editor.Text);
+				sw.Flush();
+				sw.Close();
+			}
+		}
+
+		private TextEditorControl FindEditor(Control parent)
+		{
+			if(parent == null)
+			{
+				return null;
+			}
+			foreach(Control c in parent.Controls)
+			{
+				TextEditorControl editor = c as TextEditorControl ?? FindEditor(c);
+				if(editor != null)
+				{
+					return editor;
+				}
+			}
+			return null;
 		}
 		#endregion
 
