@@ -1630,17 +1630,20 @@ namespace DbToCode
 			OpenFileDialog ofd=new OpenFileDialog();
 			ofd.Title="恢复数据库";
 			ofd.Filter="bak files (*.bak)|*.bak|All files (*.*)|*.*";
-			if(ofd.ShowDialog(this)==DialogResult.OK)
-				RunBakRestore("RESTORE DATABASE ["+TreeClickNode.ToString().Remove(0,10).Replace("]","]]")+"] FROM DISK = @path",ofd.FileName,"恢复");
+			if(ofd.ShowDialog(this)==DialogResult.OK && RunBakRestore("RESTORE DATABASE ["+TreeClickNode.ToString().Remove(0,10).Replace("]","]]")+"] FROM DISK = @path",ofd.FileName,"恢复"))
+				CreatTree();
 		}
 
 		/// <summary>
 		/// 在 master 中执行备份或恢复, 文件路径作参数
 		/// </summary>
-		private void RunBakRestore(string sql,string path,string what)
+		private bool RunBakRestore(string sql,string path,string what)
 		{
+			bool ok=false;
 			try
 			{
+				// 连接池中还连着该库的连接会使恢复失败
+				SqlConnection.ClearAllPools();
 				if(connect.State == ConnectionState.Closed)
 				{
 					connect.Open();
@@ -1650,6 +1653,7 @@ namespace DbToCode
 				cmd.CommandText=sql;
 				cmd.Parameters.AddWithValue("@path",path);
 				cmd.ExecuteNonQuery();
+				ok=true;
 				MessageBox.Show(this,"数据库"+what+"成功！","完成",MessageBoxButtons.OK,MessageBoxIcon.Information);
 			}
 			catch(Exception ex)
@@ -1657,6 +1661,7 @@ namespace DbToCode
 				MessageBox.Show(this,"数据库"+what+"失败！\r\n"+ex.Message,"系统提示",MessageBoxButtons.OK,MessageBoxIcon.Warning);
 			}
 			connect.Close();
+			return ok;
 		}
 
 		/// <summary>
@@ -1730,7 +1735,7 @@ namespace DbToCode
 		}
 
 		/// <summary>
-		/// 列表中选中项对应的树节点 (在选中树节点的下层及其表、视图目录中按名称查找)
+		/// 列表中选中项对应的树节点
 		/// </summary>
 		private TreeNode ListSelectedNode()
 		{
@@ -1739,31 +1744,19 @@ namespace DbToCode
 				System.Windows.Forms.MessageBox.Show(this, "请先选择数据项！", "系统提示", MessageBoxButtons.OK, MessageBoxIcon.Information);
 				return null;
 			}
-			string listViewTreeNode = this.listView1.SelectedItems[0].Text;
-			foreach (TreeNode mainNode in this.treeView1.SelectedNode.Nodes)
-			{
-				string tag = mainNode.Tag.ToString();
-				if (tag == "tableroot" || tag == "viewroot")
-				{
-					foreach (TreeNode subNode in mainNode.Nodes)
-						if (subNode.Text == listViewTreeNode)
-							return subNode;
-				}
-				else if (mainNode.Text == listViewTreeNode)
-					return mainNode;
-			}
-			return null;
+			return listView1.SelectedItems[0].Tag as TreeNode;
 		}
 
 		/// <summary>
-		/// 列表正显示该表所在的库或目录时, 返回表在列表中的项
+		/// 表改名或删除后, 列表中它的项和表的下拉框随之改变
 		/// </summary>
-		private ListViewItem TabListItem(TreeNode node)
+		private ListViewItem FollowTab(TreeNode node,string dbName)
 		{
-			if(treeView1.SelectedNode==node.Parent || treeView1.SelectedNode==node.Parent.Parent)
-				foreach(ListViewItem item in listView1.Items)
-					if(item.Text==node.Text)
-						return item;
+			if(comboBox1.Text==dbName)
+				comboBox1_SelectedValueChanged(null,null);
+			foreach(ListViewItem item in listView1.Items)
+				if(item.Tag==node)
+					return item;
 			return null;
 		}
 
@@ -1781,10 +1774,10 @@ namespace DbToCode
 			try
 			{
 				dbobj.RenameTable(dbName,node.Text,newName);
-				ListViewItem item=TabListItem(node);
+				node.Text=newName;
+				ListViewItem item=FollowTab(node,dbName);
 				if(item!=null)
 					item.Text=newName;
-				node.Text=newName;
 			}
 			catch(Exception ex)
 			{
@@ -1803,8 +1796,9 @@ namespace DbToCode
 				return;
 			try
 			{
-				dbobj.DeleteTable(node.Parent.Parent.ToString().Remove(0,10),node.Text);
-				ListViewItem item=TabListItem(node);
+				string dbName=node.Parent.Parent.ToString().Remove(0,10);
+				dbobj.DeleteTable(dbName,node.Text);
+				ListViewItem item=FollowTab(node,dbName);
 				if(item!=null)
 					item.Remove();
 				node.Remove();

@@ -14,7 +14,7 @@ namespace DbToCode.Tests
 
 		public ScriptTests(StandIn db) { this.db = db; }
 
-		// A database with a table Goods (identity key, a few rows), shown in the tree as issue 4 builds it.
+		// A database with a table Goods (identity key, a few rows) and another, shown in the tree.
 		main Open(string dbName, out TreeNode tab)
 		{
 			db.Exec("master", "create database [" + dbName + "]");
@@ -27,14 +27,10 @@ namespace DbToCode.Tests
 			Ui.Set(form, "dsb", new DbScriptBuilder(dbobj));
 			Ui.Set(form, "connect", new System.Data.SqlClient.SqlConnection(db.ConnectionString()));
 			Ui.Set(typeof(main), "constr", db.ConnectionString());
-			TreeNode dbNode = new TreeNode(dbName) { Tag = "db" };
-			TreeNode root = new TreeNode("表") { Tag = "tableroot" };
-			dbNode.Nodes.Add(root);
-			foreach (string t in new[] { "Goods", "Other" })
-				root.Nodes.Add(new TreeNode(t) { Tag = "table" });
-			TreeView tree = Ui.Get<TreeView>(form, "treeView1");
-			tree.Nodes.Add(new TreeNode(db.Server, new[] { dbNode }) { Tag = "server" });
-			tab = root.Nodes[0];
+			Ui.Set(typeof(main), "ip", db.Server);
+			Ui.Call(form, "CreatTree");
+			TreeNode dbNode = Ui.Get<TreeView>(form, "treeView1").Nodes[0].Nodes.Cast<TreeNode>().First(n => n.Text == dbName);
+			tab = dbNode.Nodes[0].Nodes.Cast<TreeNode>().First(n => n.Text == "Goods");
 			Ui.Set(form, "TreeClickNode", tab);
 			return form;
 		}
@@ -126,9 +122,17 @@ namespace DbToCode.Tests
 			Ui.Answering(Answer("Goods2"), () => Ui.Click(form, "Treemnu_Rename_Click"));
 			Assert.Equal("Goods2", tab.Text);
 			Assert.Equal(new[] { "Goods2", "Other" }, dbobj.GetTables("s8ren").OrderBy(t => t).ToArray());
+			// Delete from the list of the database's tables.
 			TreeNode parent = tab.Parent;
-			Ui.Answering(Answer(null), () => Ui.Click(form, "Treemnu_Del_Click"));
+			TreeView tree = Ui.Get<TreeView>(form, "treeView1");
+			tree.SelectedNode = parent.Parent;
+			Ui.Call(form, "treeView1_AfterSelect", tree, new TreeViewEventArgs(parent.Parent));
+			ListView list = Ui.Get<ListView>(form, "listView1");
+			IntPtr handle = list.Handle;
+			list.Items.Cast<ListViewItem>().First(i => i.Text == "Goods2").Selected = true;
+			Ui.Answering(Answer(null), () => Ui.Click(form, "mnuLview_Deltab_Click"));
 			Assert.Equal(new[] { "Other" }, dbobj.GetTables("s8ren").ToArray());
+			Assert.Equal(new[] { "Other" }, list.Items.Cast<ListViewItem>().Select(i => i.Text).ToArray());
 			Assert.Single(parent.Nodes);
 		}
 	}
