@@ -112,6 +112,7 @@ namespace DbToCode
 		{
 			OptionFrm of=new OptionFrm();
 			DialogResult d=of.ShowDialog(this);
+			if(d==DialogResult.OK) setting = ModuleConfig.GetSettings();
 			// The generated code is refreshed only when the form is in code-generation mode, so
 			// that new option settings such as the font take effect right away.
 			if(d==DialogResult.OK && mainState == FormState.DbToCode)
@@ -1180,6 +1181,7 @@ namespace DbToCode
 		#region 系统设置 (Options and batch output)
 		private void mItem_Sys_Set_Click(object sender, System.EventArgs e)
 		{
+			mnuCode_option_Click(sender, e);
 		}
 		#endregion
 
