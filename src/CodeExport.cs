@@ -308,7 +308,8 @@ namespace DbToCode
 			WriteFile(OutFolder, "Model", TableName, cb.CreatModel());
 			WriteFile(OutFolder, "DAL", TableName, strDAL);
 			WriteFile(OutFolder, "IDAL", TableName, strIDAL);
-			WriteFile(OutFolder, "DALFactory", "DataAccess", cb.CreatDALFactory());
+			// DataAccess 是 partial 类：每个表一个文件，各表的 Create 方法都保留。
+			WriteFile(OutFolder, "DALFactory", TableName, cb.CreatDALFactory());
 			WriteFile(OutFolder, "BLL", TableName, strBLL);
 		}
 

@@ -65,7 +65,9 @@ namespace DbToCode.Tests
 					f.Show();
 					Ui.Pump();
 					Ui.Get<ComboBox>(f, "cmbDB").SelectedItem = "optexport";
-					Func<string> clickOk = () => string.Join("\n", Ui.Answering(m => m.Close(), () => Ui.Click(f, "btnOk_Click")));
+					// Mono's message box draws its text: read it from the box.
+					string said = null;
+					Func<string> clickOk = () => { Ui.Answering(m => { said = Ui.Get<string>(m, "msgbox_text"); m.Close(); }, () => Ui.Click(f, "btnOk_Click")); return said; };
 					// No table or no folder chosen: it says so and writes nothing.
 					Ui.Get<TextBox>(f, "txtFolder").Text = dir;
 					Assert.Contains("请先选择数据表", clickOk());
@@ -85,7 +87,7 @@ namespace DbToCode.Tests
 					Assert.Contains("class " + t, File.ReadAllText(Path.Combine(dir, "DAL", t + ".cs")));
 					Assert.Contains("interface I" + t, File.ReadAllText(Path.Combine(dir, "IDAL", t + ".cs")));
 					Assert.Contains("class " + t, File.ReadAllText(Path.Combine(dir, "BLL", t + ".cs")));
-					Assert.Contains("Create" + t, File.ReadAllText(Path.Combine(dir, "DALFactory", "DataAccess.cs")));
+					Assert.Contains("Create" + t, File.ReadAllText(Path.Combine(dir, "DALFactory", t + ".cs")));
 				}
 				Assert.Contains("GoodsId", File.ReadAllText(Path.Combine(dir, "DAL", "Goods.cs")));
 			}
