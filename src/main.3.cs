@@ -787,6 +787,7 @@ namespace DbToCode
                     }
                     break;
                 case "f3":
+                case "custom":
                     switch (setting.DALType)
                     {
                         case "sql":
@@ -799,9 +800,6 @@ namespace DbToCode
                             strBLLCode = cb.GetBLLCode(bGetMaxId, bIsHas, bAdd, bUpdate, bDelete, bGetModel, bGetList, false);
                             break;
                     }
-                    break;
-                case "custom":
-                    strBLLCode = cb.GetBLLCode(bGetMaxId, bIsHas, bAdd, bUpdate, bDelete, bGetModel, bGetList, false);
                     break;
                 default:
                     strBLLCode = cb.GetBLLCode(bGetMaxId, bIsHas, bAdd, bUpdate, bDelete, bGetModel, bGetList, false);
@@ -852,8 +850,7 @@ namespace DbToCode
 			bool chkKeys=this.chkPKeys.Checked;
 			bool chkAdd=this.chkpageAdd.Checked;
 			bool chkUpdate=this.chkpageUpdate.Checked;
-            // This reads the IDAL tab's GetModel checkbox, not a checkbox on this page.
-            bool chkShow = this.chkUpdateIDAL.Checked;
+            bool chkShow = this.chkpageShow.Checked;
             bool chkGetTable = true;
 
             string sql = cb.GetWebCode(chkKeys, chkAdd, chkUpdate, chkShow, chkGetTable); 
@@ -872,14 +869,12 @@ namespace DbToCode
             if (treeView1.SelectedNode.Text == ip)
             {
                 listView1.View = View.LargeIcon;
-                listView1.SmallImageList = dblarimageList;
+                listView1.LargeImageList = dblarimageList;
             }
             else
             {
-                // View.LargeIcon draws from LargeImageList, so setting SmallImageList here does
-                // not change the icons shown in this view.
                 listView1.View = View.LargeIcon;
-                listView1.SmallImageList = tablarimglist;
+                listView1.LargeImageList = tablarimglist;
             }
         }
         private void 小图标_Click(object sender, System.EventArgs e)
@@ -921,10 +916,13 @@ namespace DbToCode
                     listView1.SmallImageList = img_dbsmall;
                     break;
                 case "db":
+                case "tableroot":
+                case "viewroot":
                     listView1.View = View.Details;
                     listView1.SmallImageList = img_tabsmall;
                     break;
                 case "table":
+                case "view":
                     listView1.SmallImageList = img_tabsmall;
                     listView1.View = View.Details;
                     break;
@@ -1109,72 +1107,426 @@ namespace DbToCode
 		#endregion
 
 		#region 连接和浏览 (Connect and browse)
+		/// <summary>
+		/// 重新连接服务器：按 setting.DbType 打开对应的登录窗体
+		/// </summary>
 		private void mItem_Sys_Con_Click(object sender, System.EventArgs e)
 		{
+			switch (setting.DbType)
+			{
+				case "Oracle":
+					if (logoOra.ShowDialog(this) != DialogResult.OK)
+						return;
+					ip = logoOra.txtServer.Text;
+					constr = "Data Source=" + ip + ";User ID=" + logoOra.txtUser.Text + ";Password=" + logoOra.txtPass.Text;
+					dbobj = new DbObjectOra(constr);
+					break;
+				case "OleDb":
+					if (logoOledb.ShowDialog(this) != DialogResult.OK)
+						return;
+					constr = logoOledb.txtConstr.Text;
+					ip = logoOledb.txtFile.Text != "" ? logoOledb.txtFile.Text : constr;
+					dbobj = new DbObjectOleDb(constr);
+					break;
+				default:
+					if (logo.ShowDialog(this) != DialogResult.OK)
+						return;
+					ip = logo.txtServer.Text;
+					if (logo.radioButton1.Checked)//Windows身份验证
+					{
+						constr = "Integrated Security=SSPI;"
+							+ "Data Source=" + ip + ";"
+							+ "Initial Catalog=master";
+					}
+					else//Microsoft SQL Server身份验证
+					{
+						string user = logo.txtUser.Text;
+						string pass = logo.txtPass.Text;
+						if (pass == "")
+						{
+							constr = "user id=" + user + ";initial catalog=master;data source=" + ip + ";Connect Timeout=30";
+						}
+						else
+						{
+							constr = "user id=" + user + ";password=" + pass + ";initial catalog=master;data source=" + ip + ";Connect Timeout=30";
+						}
+					}
+					connect = new SqlConnection(constr);
+					dbobj = new DbObjectSQL(constr);
+					break;
+			}
+			dsb = new DbScriptBuilder(dbobj);
+			cb = new LTP.CodeBuild.CodeBuilder(dbobj);
+			this.CreatTree();
+			if (mainState == FormState.DBManage)
+				menuTool_SqlMana_Click(sender, e);
 		}
 
+		/// <summary>
+		/// 创建树：服务器 → 数据库 → 表/视图 文件夹 → 表、视图
+		/// </summary>
+		private void CreatTree()
+		{
+			this.Cursor = Cursors.WaitCursor;
+			treeView1.BeginUpdate();
+			treeView1.Nodes.Clear();
+			listView1.Items.Clear();
+			comboBox1.Items.Clear();
+			TreeNode root = AddTreeNode(treeView1.Nodes, ip, "server", 0);
+			try
+			{
+				foreach (string db in dbobj.GetDBList())
+				{
+					TreeNode dbnode = AddTreeNode(root.Nodes, db, "db", 1);
+					TreeNode tabroot = AddTreeNode(dbnode.Nodes, "表", "tableroot", 2);
+					foreach (string tab in dbobj.GetTables(db))
+						AddTreeNode(tabroot.Nodes, tab, "table", 3);
+					TreeNode viewroot = AddTreeNode(dbnode.Nodes, "视图", "viewroot", 2);
+					foreach (string view in dbobj.GetViews(db))
+						AddTreeNode(viewroot.Nodes, view, "view", 4);
+					comboBox1.Items.Add(db);
+				}
+			}
+			catch (Exception ex)
+			{
+				treeView1.Nodes.Clear();
+				comboBox1.Items.Clear();
+				treeView1.EndUpdate();
+				this.Cursor = Cursors.Default;
+				MessageBox.Show(this, ex.Message, "系统提示", MessageBoxButtons.OK, MessageBoxIcon.Error);
+				return;
+			}
+			root.Expand();
+			treeView1.EndUpdate();
+			this.Cursor = Cursors.Default;
+			treeView1.SelectedNode = root;
+		}
+
+		private TreeNode AddTreeNode(TreeNodeCollection nodes, string text, string tag, int image)
+		{
+			TreeNode node = new TreeNode(text);
+			node.Tag = tag;
+			node.ImageIndex = image;
+			node.SelectedImageIndex = image;
+			nodes.Add(node);
+			return node;
+		}
+
+		/// <summary>
+		/// 选中树节点：在列表中显示其内容，数据库和表的下拉框随之改变
+		/// </summary>
 		private void treeView1_AfterSelect(object sender, TreeViewEventArgs e)
 		{
+			TreeNode node = e.Node;
+			listView1.BeginUpdate();
+			listView1.ListViewItemSorter = null;
+			listSortColumn = -1;
+			listView1.Items.Clear();
+			listView1.Columns.Clear();
+			switch (node.Tag.ToString())
+			{
+				case "server":
+					listView1.Columns.Add("名称", 160, HorizontalAlignment.Left);
+					foreach (TreeNode dbnode in node.Nodes)
+						AddListItem(dbnode);
+					listView1.View = View.LargeIcon;
+					listView1.LargeImageList = dblarimageList;
+					break;
+				case "db":
+				case "tableroot":
+				case "viewroot":
+					listView1.Columns.Add("名称", 200, HorizontalAlignment.Left);
+					listView1.Columns.Add("类型", 80, HorizontalAlignment.Left);
+					foreach (TreeNode child in node.Nodes)
+					{
+						if (node.Tag.ToString() != "db")
+							AddListItem(child);
+						else
+						{
+							foreach (TreeNode tabnode in child.Nodes)
+								AddListItem(tabnode);
+						}
+					}
+					listView1.View = View.List;
+					listView1.SmallImageList = img_tabsmall;
+					break;
+				case "table":
+				case "view":
+					DataTable dt = dbobj.GetColumnInfoList(node.Parent.Parent.Text, node.Text);
+					string[] heads = { "列名", "序号", "数据类型", "长度", "精度", "小数位数", "标识", "主键", "允许空", "默认值" };
+					string[] fields = { "ColumnName", "colorder", "TypeName", "Length", "Preci", "Scale", "IsIdentity", "isPK", "cisNull", "defaultVal" };
+					foreach (string head in heads)
+						listView1.Columns.Add(head, head == heads[0] ? 110 : 70, HorizontalAlignment.Left);
+					foreach (DataRow dr in dt.Rows)
+					{
+						ListViewItem item = new ListViewItem(dr[fields[0]].ToString());
+						for (int i = 1; i < fields.Length; i++)
+							item.SubItems.Add(dr[fields[i]].ToString());
+						listView1.Items.Add(item);
+					}
+					listView1.View = View.Details;
+					listView1.SmallImageList = imglist_fild;
+					break;
+			}
+			listView1.EndUpdate();
+			statusBarPanel1.Text = "共 " + listView1.Items.Count + " 项";
+
+			//数据库和表的下拉框
+			TreeNode dbNode = node;
+			while (dbNode != null && dbNode.Tag.ToString() != "db")
+				dbNode = dbNode.Parent;
+			if (dbNode != null)
+			{
+				comboBox1.SelectedIndex = comboBox1.Items.IndexOf(dbNode.Text);
+				comboBox2.SelectedIndex = node.Tag.ToString() == "table" ? comboBox2.Items.IndexOf(node.Text) : -1;
+			}
 		}
 
+		//列表项对应的树节点存于 Tag，双击时打开
+		private void AddListItem(TreeNode node)
+		{
+			ListViewItem item = new ListViewItem(node.Text);
+			if (node.Tag.ToString() != "db")
+				item.SubItems.Add(node.Tag.ToString() == "table" ? "表" : "视图");
+			item.Tag = node;
+			listView1.Items.Add(item);
+		}
+
+		/// <summary>
+		/// 树的单击节点（左右键），右键时弹出菜单
+		/// </summary>
 		private void treeView1_MouseUp(object sender, MouseEventArgs e)
 		{
+			TreeClickNode = treeView1.GetNodeAt(e.X, e.Y);
+			if (TreeClickNode == null)
+				return;
+			treeView1.SelectedNode = TreeClickNode;
+			if (e.Button == MouseButtons.Right)
+				contxtMenu_LeftTree.Show(treeView1, new Point(e.X, e.Y));
 		}
 
+		/// <summary>
+		/// 双击列表项：选中对应的树节点
+		/// </summary>
 		private void listView1_DoubleClick(object sender, System.EventArgs e)
 		{
+			if (listView1.SelectedItems.Count < 1)
+				return;
+			TreeNode node = listView1.SelectedItems[0].Tag as TreeNode;
+			if (node != null)
+			{
+				node.EnsureVisible();
+				treeView1.SelectedNode = node;
+			}
 		}
 
+		private int listSortColumn = -1;
+		private bool listSortDesc;
+
+		/// <summary>
+		/// 按列排序，再次单击同一列时反向
+		/// </summary>
 		private void listView1_ColumnClick(object sender, ColumnClickEventArgs e)
 		{
+			listSortDesc = e.Column == listSortColumn && !listSortDesc;
+			listSortColumn = e.Column;
+			listView1.ListViewItemSorter = new ListViewItemComparer(e.Column, listSortDesc);
+			listView1.Sort();
 		}
 
+		/// <summary>
+		/// 列表排序：两边都是数字时按数值比较，否则按文字比较
+		/// </summary>
+		private class ListViewItemComparer : System.Collections.IComparer
+		{
+			private int col;
+			private bool desc;
+			public ListViewItemComparer(int column, bool desc)
+			{
+				this.col = column;
+				this.desc = desc;
+			}
+			public int Compare(object x, object y)
+			{
+				string a = ((ListViewItem)x).SubItems[col].Text;
+				string b = ((ListViewItem)y).SubItems[col].Text;
+				decimal da, db;
+				int r = decimal.TryParse(a, out da) && decimal.TryParse(b, out db) ? da.CompareTo(db) : string.Compare(a, b);
+				return desc ? -r : r;
+			}
+		}
+
+		/// <summary>
+		/// 数据库选择改变：列出该库的表
+		/// </summary>
 		private void comboBox1_SelectedValueChanged(object sender, System.EventArgs e)
 		{
+			comboBox2.Items.Clear();
+			if (comboBox1.Text == "")
+				return;
+			foreach (string tab in dbobj.GetTables(comboBox1.Text))
+				comboBox2.Items.Add(tab);
 		}
 
+		/// <summary>
+		/// 数据库管理器：显示树和列表
+		/// </summary>
 		private void menuTool_SqlMana_Click(object sender, System.EventArgs e)
 		{
+			mainState = FormState.DBManage;
+			panel_SqlQuery.Visible = false;
+			tabControlmain.Visible = false;
+			listView1.Visible = true;
 		}
 
 		private void toolBar1_ButtonClick(object sender, ToolBarButtonClickEventArgs e)
 		{
+			if (e.Button == toolBarBtn_connect)
+				mItem_Sys_Con_Click(sender, e);
+			else if (e.Button == toolBarBtn_SqlMana)
+				menuTool_SqlMana_Click(sender, e);
+			else if (e.Button == toolBarBtn_Query)
+				menuTool_SqlQuer_Click(sender, e);
+			else if (e.Button == toolBarBtn_DbToCode)
+				menuTool_DbToCode_Click(sender, e);
+			else if (e.Button == toolBarBtn_ExecSql)
+				menuQuery_Exec_Click(sender, e);
+			else if (e.Button == toolBarBtn_word)
+				menuTool_DbToWord_Click(sender, e);
+			else if (e.Button == toolBarBtn_ProExp)
+				menuTool_ProExp_Click(sender, e);
+			else if (e.Button == toolBarBtn_Exit)
+				mnuItem_Exit_Click(sender, e);
 		}
 		#endregion
 
 		#region 查询分析器 (Query analyzer)
 		private void menuTool_SqlQuer_Click(object sender, System.EventArgs e)
 		{
+			LoadDbQuery();
 		}
 
+		/// <summary>
+		/// 右侧显示查询分析器
+		/// </summary>
 		private void LoadDbQuery()
 		{
+			mainState = FormState.DBQuery;
+			listView1.Visible = false;
+			tabControlmain.Visible = false;
+			panel_SqlQuery.Visible = true;
+			panel_SqlQuery.Dock = DockStyle.Fill;
+			panel_SqlQuery.BringToFront();
+			querybarserverPanel2.Text = ip;
+			querybardbPanel3.Text = this.comboBox1.Text;
 		}
 
+		/// <summary>
+		/// 保存当前编辑器的内容
+		/// </summary>
 		private void mItem_Sys_Save_Click(object sender, System.EventArgs e)
 		{
+			TextEditorControl editor = richTextSql;
+			if(mainState != FormState.DBQuery)
+			{
+				editor = FindEditor(tabControlmain.SelectedTab);
+			}
+			if(editor == null)
+			{
+				return;
+			}
+			SaveFileDialog sfd=new SaveFileDialog();
+			sfd.Title = "保存为";
+			sfd.Filter="All files (*.*)|*.*";
+			if(sfd.ShowDialog(this) == DialogResult.OK)
+			{
+				StreamWriter sw=new StreamWriter(sfd.FileName,false,System.Text.Encoding.Default);
+				sw.Write(editor.Text);
+				sw.Flush();
+				sw.Close();
+			}
+		}
+
+		private TextEditorControl FindEditor(Control parent)
+		{
+			if(parent == null)
+			{
+				return null;
+			}
+			foreach(Control c in parent.Controls)
+			{
+				TextEditorControl editor = c as TextEditorControl ?? FindEditor(c);
+				if(editor != null)
+				{
+					return editor;
+				}
+			}
+			return null;
 		}
 		#endregion
 
 		#region 代码生成器 (Code generator)
 		private void menuTool_DbToCode_Click(object sender, System.EventArgs e)
 		{
+			LoadDbToCode();
 		}
 
+		/// <summary>
+		/// 右侧显示代码生成器的各页
+		/// </summary>
 		private void LoadDbToCode()
 		{
+			mainState = FormState.DbToCode;
+			listView1.Visible = false;
+			panel_SqlQuery.Visible = false;
+			tabControlmain.Dock = DockStyle.Fill;
+			tabControlmain.Visible = true;
+			tabControlmain.BringToFront();
+			txtNamespace.Text = setting.StrNameSpace;
+			txtFolder.Text = setting.Folder;
+			rad_Class_CheckedChanged(this, System.EventArgs.Empty);
+			SetTextBoxFont();
 		}
 
+		/// <summary>
+		/// 选择表：类名取表名，主键取第一个（非空主键或自增）列
+		/// </summary>
 		private void comboBox2_SelectedValueChanged(object sender, System.EventArgs e)
 		{
+			string selectedTableName = this.comboBox2.Text;
+			txtModelName.Text = selectedTableName;
+			txtFiledPK.Text = "";
+			lblFiledPKType.Text = "";
+			if (selectedTableName == "")
+			{
+				return;
+			}
+			DataTable dtc = dbobj.GetColumnInfoList(this.comboBox1.Text, selectedTableName);
+			foreach (DataRow dr in dtc.Rows)
+			{
+				if ((dr["isPK"].ToString() == "√" && dr["cisNull"].ToString().Trim() == "") || (dr["IsIdentity"].ToString() == "√"))
+				{
+					txtFiledPK.Text = dr["ColumnName"].ToString();
+					lblFiledPKType.Text = dr["TypeName"].ToString();
+					break;
+				}
+			}
 		}
 
 		private void SetTextBoxFont()
 		{
+			Font font = new Font(setting.EditFont, setting.EditFontSize);
+			foreach (TextEditorControl editor in new TextEditorControl[] { richTextModel, richTextDAL, richTextBoxIDAL, richTextBoxDALFact, richTextBoxBLL, richTextBoxHtml, richTextWebcs, richTextDbManager, richtxt_CreatProc })
+			{
+				editor.Font = font;
+			}
 		}
 
 		private void LoadBaseClass(string path)
 		{
+			StreamReader sr = new StreamReader(path, System.Text.Encoding.Default);
+			richTextDbManager.Text = sr.ReadToEnd();
+			sr.Close();
 		}
 		#endregion
 
@@ -1256,28 +1608,135 @@ namespace DbToCode
 		#endregion
 
 		#region 其它工具 (The other tools)
+		/// <summary>
+		/// 生成数据库文档（Word可以打开的网页文件）
+		/// </summary>
 		private void menuTool_DbToWord_Click(object sender, System.EventArgs e)
 		{
+			string dbName = this.comboBox1.Text;
+			// 没有选择数据库时，取树中所点节点所在的数据库
+			for(TreeNode node = TreeClickNode; dbName == "" && node != null; node = node.Parent)
+			{
+				if(node.Tag.ToString() == "db")
+					dbName = node.Text;
+			}
+			if(dbName == "")
+			{
+				MessageBox.Show(this, "请先选择数据库！", "系统提示", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+				return;
+			}
+			SaveFileDialog sfd = new SaveFileDialog();
+			sfd.Title = "保存数据库文档";
+			sfd.Filter = "Word文档 (*.doc)|*.doc|网页文件 (*.htm)|*.htm|All files (*.*)|*.*";
+			sfd.FileName = dbName + ".doc";
+			if(sfd.ShowDialog(this) != DialogResult.OK)
+				return;
+			this.Cursor = Cursors.WaitCursor;
+			statusBarPanel1.Text = "正在生成数据库文档，请稍候.....";
+			StreamWriter sw = new StreamWriter(sfd.FileName, false, System.Text.Encoding.UTF8);
+			sw.Write(GetDbDocument(dbName));
+			sw.Close();
+			statusBarPanel1.Text = "文档生成完成。";
+			this.Cursor = Cursors.Default;
+			MessageBox.Show(this, "数据库文档生成成功！", "完成", MessageBoxButtons.OK, MessageBoxIcon.Information);
 		}
 
+		/// <summary>
+		/// 数据库文档：每个表一节，列出各列的信息
+		/// </summary>
+		private string GetDbDocument(string dbName)
+		{
+			string[] heads = {"序号", "列名", "类型", "长度", "小数位数", "标识", "主键", "允许空", "默认值"};
+			string[] cols = {"colorder", "ColumnName", "TypeName", "Length", "Scale", "IsIdentity", "isPK", "cisNull", "defaultVal"};
+			StringBuilder html = new StringBuilder();
+			html.Append("<html xmlns:o=\"urn:schemas-microsoft-com:office:office\" xmlns:w=\"urn:schemas-microsoft-com:office:word\">\r\n<head>\r\n");
+			html.Append("<meta http-equiv=\"Content-Type\" content=\"text/html; charset=utf-8\">\r\n<title>" + HtmlText(dbName) + "</title>\r\n");
+			html.Append("<style>table{border-collapse:collapse;font-size:9pt} th,td{border:1px solid #000;padding:2px 6px}</style>\r\n</head>\r\n<body>\r\n");
+			html.Append("<h2>数据库 " + HtmlText(dbName) + " 表结构</h2>\r\n");
+			foreach(string table in dbobj.GetTables(dbName))
+			{
+				html.Append("<h3>表：" + HtmlText(table) + "</h3>\r\n<table>\r\n<tr>");
+				foreach(string head in heads)
+					html.Append("<th>" + head + "</th>");
+				html.Append("</tr>\r\n");
+				foreach(DataRow row in dbobj.GetColumnInfoList(dbName, table).Rows)
+				{
+					html.Append("<tr>");
+					foreach(string col in cols)
+					{
+						string val = row[col].ToString();
+						html.Append("<td>" + (val == "" ? "&nbsp;" : HtmlText(val)) + "</td>");
+					}
+					html.Append("</tr>\r\n");
+				}
+				html.Append("</table>\r\n");
+			}
+			html.Append("</body>\r\n</html>\r\n");
+			return html.ToString();
+		}
+
+		private static string HtmlText(string text)
+		{
+			return text.Replace("&", "&amp;").Replace("<", "&lt;").Replace(">", "&gt;");
+		}
+
+		/// <summary>
+		/// WEB项目发布
+		/// </summary>
 		private void menuTool_ProExp_Click(object sender, System.EventArgs e)
 		{
+			ProExport frm = new ProExport();
+			frm.ShowDialog(this);
 		}
 
+		/// <summary>
+		/// C#代码转换为VB.NET
+		/// </summary>
 		private void menuTool_CS2VB_Click(object sender, System.EventArgs e)
 		{
+			CodeConvert frm = new CodeConvert();
+			frm.ShowDialog(this);
 		}
 
+		/// <summary>
+		/// 帮助手册：程序目录下的help.htm
+		/// </summary>
 		private void mItem_Help_h_Click(object sender, System.EventArgs e)
 		{
+			OpenShell(Path.Combine(Application.StartupPath, "help.htm"));
 		}
 
+		/// <summary>
+		/// 意见和建议：新建一封邮件
+		/// </summary>
 		private void mItem_Help_Advice_Click(object sender, System.EventArgs e)
 		{
+			OpenShell("mailto:?subject=" + Uri.EscapeDataString("代码生成器的意见和建议"));
+		}
+
+		/// <summary>
+		/// 用系统关联的程序打开文件或链接
+		/// </summary>
+		private void OpenShell(string target)
+		{
+			try
+			{
+				// Mono 不会替文档或链接寻找关联程序，Linux 下交给 xdg-open
+				if(Environment.OSVersion.Platform == PlatformID.Unix)
+					System.Diagnostics.Process.Start("xdg-open", "\"" + target + "\"");
+				else
+					System.Diagnostics.Process.Start(target);
+			}
+			catch(Exception ex)
+			{
+				MessageBox.Show(this, "无法打开：" + target + "\r\n" + ex.Message, "系统提示", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+			}
 		}
 
 		private void mItem_Help_about_Click(object sender, System.EventArgs e)
 		{
+			FormAbout about = new FormAbout();
+			about.ShowDialog(this);
 		}
 		#endregion
     }
