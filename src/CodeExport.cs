@@ -36,7 +36,12 @@ namespace DbToCode
 			// 按数据库类型取当前连接的数据库对象。
 			switch (setting.DbType)
 			{
-				// Oracle、OleDb：DbObjectOra、DbObjectOleDb 加入后在此各加一个 case。
+				case "Oracle":
+					dbobj = new DbObjectOra(main.constr);
+					break;
+				case "OleDb":
+					dbobj = new DbObjectOleDb(main.constr);
+					break;
 				default:
 					dbobj = new DbObjectSQL(main.constr);
 					break;

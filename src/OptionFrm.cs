@@ -219,6 +219,7 @@ namespace DbToCode
 			this.cmbFont.Location = new System.Drawing.Point(104, 228);
 			this.cmbFont.Name = "cmbFont";
 			this.cmbFont.Size = new System.Drawing.Size(140, 20);
+			this.cmbFont.Sorted = true;
 			// 
 			// label5
 			// 
