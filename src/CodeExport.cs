@@ -304,8 +304,8 @@ namespace DbToCode
 					break;
 			}
 			string strIDAL = cb.CreatIDAL(true, true, true, true, true, true, !proc, proc);
-			// "custom" 及未知的架构方式不看 DAL 类型。
-			bool bllProc = proc && (setting.AppFrame == "s3" || setting.AppFrame == "f3");
+			// 未知的架构方式不看 DAL 类型。
+			bool bllProc = proc && (setting.AppFrame == "s3" || setting.AppFrame == "f3" || setting.AppFrame == "custom");
 			string strBLL = setting.AppFrame == "s3"
 				? cb.GetS3BLLCode(true, true, true, true, true, true, !bllProc, bllProc)
 				: cb.GetBLLCode(true, true, true, true, true, true, !bllProc, bllProc);
