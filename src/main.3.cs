@@ -1084,6 +1084,7 @@ namespace DbToCode
 		{
 			setting = ModuleConfig.GetSettings();
 			LoadSetting();
+			menuTool_SqlMana_Click(sender, e);
 			mItem_Sys_Con_Click(sender, e);
 		}
 
@@ -1159,8 +1160,6 @@ namespace DbToCode
 			dsb = new DbScriptBuilder(dbobj);
 			cb = new LTP.CodeBuild.CodeBuilder(dbobj);
 			this.CreatTree();
-			if (mainState == FormState.DBManage)
-				menuTool_SqlMana_Click(sender, e);
 		}
 
 		/// <summary>
