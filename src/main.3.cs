@@ -1076,7 +1076,7 @@ namespace DbToCode
         }
         #endregion
 
-		#region 主窗体 (Build, start and CI)
+		#region 主窗体
 		private ModuleSettings setting;
 		private SqlConnection connect = new SqlConnection();
 
@@ -1108,7 +1108,7 @@ namespace DbToCode
 		}
 		#endregion
 
-		#region 连接和浏览 (Connect and browse)
+		#region 连接和浏览
 		/// <summary>
 		/// 重新连接服务器：按 setting.DbType 打开对应的登录窗体
 		/// </summary>
@@ -1400,7 +1400,7 @@ namespace DbToCode
 		}
 		#endregion
 
-		#region 查询分析器 (Query analyzer)
+		#region 查询分析器
 		private void menuTool_SqlQuer_Click(object sender, System.EventArgs e)
 		{
 			LoadDbQuery();
@@ -1465,7 +1465,7 @@ namespace DbToCode
 		}
 		#endregion
 
-		#region 代码生成器 (Code generator)
+		#region 代码生成器
 		private void menuTool_DbToCode_Click(object sender, System.EventArgs e)
 		{
 			LoadDbToCode();
@@ -1530,14 +1530,14 @@ namespace DbToCode
 		}
 		#endregion
 
-		#region 系统设置 (Options and batch output)
+		#region 系统设置
 		private void mItem_Sys_Set_Click(object sender, System.EventArgs e)
 		{
 			mnuCode_option_Click(sender, e);
 		}
 		#endregion
 
-		#region 脚本和存储过程 (Scripts and stored procedures)
+		#region 脚本和存储过程
 		private void Treemnu_Script_Click(object sender, System.EventArgs e)
 		{
 			ShowScript(TreeClickNode, 0);
@@ -1811,7 +1811,7 @@ namespace DbToCode
 		}
 		#endregion
 
-		#region 其它工具 (The other tools)
+		#region 其它工具
 		/// <summary>
 		/// 生成数据库文档（Word可以打开的网页文件）
 		/// </summary>
