@@ -1102,9 +1102,7 @@ namespace DbToCode
 
 		private void mnuItem_Exit_Click(object sender, System.EventArgs e)
 		{
-			notifyIcon1.Visible = false;
-			connect.Close();
-			Application.Exit();
+			mnuEXIT_Click(sender, e);
 		}
 		#endregion
 
@@ -1122,6 +1120,7 @@ namespace DbToCode
 					ip = logoOra.txtServer.Text;
 					constr = "Data Source=" + ip + ";User ID=" + logoOra.txtUser.Text + ";Password=" + logoOra.txtPass.Text;
 					dbobj = new DbObjectOra(constr);
+					connect = new SqlConnection();	//存储过程执行、备份和恢复只对 SQL Server
 					break;
 				case "OleDb":
 					if (logoOledb.ShowDialog(this) != DialogResult.OK)
@@ -1129,6 +1128,7 @@ namespace DbToCode
 					constr = logoOledb.txtConstr.Text;
 					ip = logoOledb.txtFile.Text != "" ? logoOledb.txtFile.Text : constr;
 					dbobj = new DbObjectOleDb(constr);
+					connect = new SqlConnection();	//存储过程执行、备份和恢复只对 SQL Server
 					break;
 				default:
 					if (logo.ShowDialog(this) != DialogResult.OK)
@@ -1565,7 +1565,7 @@ namespace DbToCode
 
 		private void Treemnu_File_Proc_Click(object sender, System.EventArgs e)
 		{
-			SaveScript(TreeClickNode, 1);
+			menuTool_File_Proc_Click(sender, e);
 		}
 
 		private void Treemnu_File_Tabdata_Click(object sender, System.EventArgs e)
@@ -1939,8 +1939,7 @@ namespace DbToCode
 
 		private void mItem_Help_about_Click(object sender, System.EventArgs e)
 		{
-			FormAbout about = new FormAbout();
-			about.ShowDialog(this);
+			mnuAbout_Click(sender, e);
 		}
 		#endregion
     }

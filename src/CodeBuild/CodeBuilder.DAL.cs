@@ -193,7 +193,7 @@ namespace LTP.CodeBuild
 			{
 				Col c = ps[i];
 				int len;
-				string size = int.TryParse(c.Length, out len) && len > 0 && ",text,ntext,image,xml,".IndexOf("," + c.DbType.ToLower() + ",") < 0 ? "," + len : "";
+				string size = int.TryParse(c.Length, out len) && len > 0 && ",text,ntext,image,xml,".IndexOf("," + c.DbType.ToLower() + ",") < 0 ? "," + (",nchar,nvarchar,".IndexOf("," + c.DbType.ToLower() + ",") < 0 ? len : len / 2) : "";
 				Ln(b, "\t\tnew {P}(\"" + (Kind == 1 ? "" : "@") + c.Name + "\", " + enums[Kind] + "." + DbEnum(c) + size + ")" + (i < ps.Count - 1 ? "," : "};"));
 			}
 			for (int i = 0; i < ps.Count; i++)

@@ -309,7 +309,6 @@ partial class Session
 			u = Regex.Replace(u, @"@@rowcount\b", "changes()", I);
 			u = Regex.Replace(u, @"@@spid\b", spid.ToString(), I);
 			u = Regex.Replace(u, @"@@version\b", "'Microsoft SQL Server 2005 (SQLite stand-in)'", I);
-			u = Regex.Replace(u, @"@@\w+", "0", I);
 			sb.Append(u);
 			if (q >= s.Length) break;
 			int e = q + 1;
