@@ -275,14 +275,11 @@ namespace DbToCode
 			// 主键取法同代码生成页：第一个非空主键列或标识列；没有时为 int 型的 ID。
 			string PKeys = "ID";
 			string PKtype = "int";
-			foreach (DataRow dr in dbobj.GetColumnInfoList(DbName, TableName).Rows)
+			DataRow key = DbScriptBuilder.KeyColumn(dbobj.GetColumnInfoList(DbName, TableName));
+			if (key != null)
 			{
-				if((dr["isPK"].ToString() == "√" && dr["cisNull"].ToString().Trim() == "") || dr["IsIdentity"].ToString() == "√")
-				{
-					PKeys = dr["ColumnName"].ToString();
-					PKtype = dr["TypeName"].ToString();
-					break;
-				}
+				PKeys = key["ColumnName"].ToString();
+				PKtype = key["TypeName"].ToString();
 			}
 			cb.ID = PKeys;
 			cb.IDType = cb.DbTypeToCS(PKtype);

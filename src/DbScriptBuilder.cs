@@ -43,19 +43,23 @@ namespace DbToCode
 			DataTable dtc = dbobj.GetColumnInfoList(DbName, TableName);
 			this.DbName = DbName;
 			this.TableName = TableName;
-			ID = "";
-			IDType = "";
-			// 主键(不允许空)或标识列中的第一个作为关键字段
-			foreach (DataRow dr in dtc.Rows)
+			DataRow key = KeyColumn(dtc);
+			ID = key == null ? "" : key["ColumnName"].ToString();
+			IDType = key == null ? "" : key["TypeName"].ToString();
+			return GetPROCCode(true, true, true, true, true, true, true, dtc);
+		}
+
+		/// <summary>
+		/// 关键字段：主键(不允许空)或标识列中的第一个，没有时为 null
+		/// </summary>
+		public static DataRow KeyColumn(DataTable columns)
+		{
+			foreach (DataRow dr in columns.Rows)
 			{
 				if ((dr["isPK"].ToString() == "√" && dr["cisNull"].ToString().Trim() == "") || dr["IsIdentity"].ToString() == "√")
-				{
-					ID = dr["ColumnName"].ToString();
-					IDType = dr["TypeName"].ToString();
-					break;
-				}
+					return dr;
 			}
-			return GetPROCCode(true, true, true, true, true, true, true, dtc);
+			return null;
 		}
 
 		/// <summary>

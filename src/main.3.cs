@@ -1501,15 +1501,11 @@ namespace DbToCode
 			{
 				return;
 			}
-			DataTable dtc = dbobj.GetColumnInfoList(this.comboBox1.Text, selectedTableName);
-			foreach (DataRow dr in dtc.Rows)
+			DataRow key = DbScriptBuilder.KeyColumn(dbobj.GetColumnInfoList(this.comboBox1.Text, selectedTableName));
+			if (key != null)
 			{
-				if ((dr["isPK"].ToString() == "√" && dr["cisNull"].ToString().Trim() == "") || (dr["IsIdentity"].ToString() == "√"))
-				{
-					txtFiledPK.Text = dr["ColumnName"].ToString();
-					lblFiledPKType.Text = dr["TypeName"].ToString();
-					break;
-				}
+				txtFiledPK.Text = key["ColumnName"].ToString();
+				lblFiledPKType.Text = key["TypeName"].ToString();
 			}
 		}
 
