@@ -79,6 +79,9 @@ namespace DbToCode.Tests
 	{
 		const BindingFlags All = BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic;
 
+		// Mono's file dialogs fall back to the desktop folder when the folder they remember is gone.
+		static Ui() { Directory.CreateDirectory(Environment.GetFolderPath(Environment.SpecialFolder.Desktop)); }
+
 		public static object Call(object target, string method, params object[] args)
 		{
 			Type t = target as Type ?? target.GetType();
