@@ -1,6 +1,6 @@
 // Stand-in for the outside C#-to-VB.NET converter library (LTP.ConvertCS2VB). A plain line-based
 // converter for the code this program generates: usings, namespaces, classes, interfaces, fields,
-// properties, methods, if/else, foreach, try, return, assignments, comments, strings and `new`.
+// properties, methods, if/else, for, foreach, while, try, return, assignments, comments, strings and `new`.
 using System.Collections.Generic;
 using System.Text;
 using System.Text.RegularExpressions;
@@ -39,7 +39,7 @@ namespace LTP.ConvertCS2VB
 					continue;
 				}
 				// "if(a) b;" and "else b;": the statement goes on a line of its own.
-				Match m = Regex.Match(code, @"^(if|foreach|catch|else\s+if)\s*\(");
+				Match m = Regex.Match(code, @"^(if|for|foreach|while|catch|else\s+if)\s*\(");
 				int end = m.Success ? Closing(code, m.Length - 1) : code.StartsWith("else ") && !code.StartsWith("else if") ? 3 : -1;
 				if (end >= 0 && end < code.Length - 1)
 				{
@@ -99,6 +99,10 @@ namespace LTP.ConvertCS2VB
 				return Emit("Catch" + (m.Groups[2].Value != "" ? " " + m.Groups[2].Value + " As " + VbType(m.Groups[1].Value) : ""), note, "try");
 			if ((m = Regex.Match(code, @"^foreach\s*\(\s*(" + Type + @")\s+(\w+)\s+in\s+(.+)\)$")).Success)
 				return Emit("For Each " + m.Groups[2].Value + " As " + VbType(m.Groups[1].Value) + " In " + Expr(m.Groups[3].Value), note, "next");
+			if ((m = Regex.Match(code, @"^for\s*\(\s*(" + Type + @")\s+(\w+)\s*=\s*(.+);\s*\2\s*(<=?)\s*(.+);\s*\2\s*\+\+\s*\)$")).Success)
+				return Emit("For " + m.Groups[2].Value + " As " + VbType(m.Groups[1].Value) + " = " + Expr(m.Groups[3].Value) + " To " + Expr(m.Groups[5].Value) + (m.Groups[4].Value == "<" ? " - 1" : ""), note, "next");
+			if ((m = Regex.Match(code, @"^while\s*\((.*)\)$")).Success)
+				return Emit("While " + Expr(m.Groups[1].Value), note, "while");
 			if (!braced) return null;
 			if ((top == "class" || top == "interface" || top == "") && (m = Regex.Match(code, @"^(" + Mods + @")(?:(" + Type + @")\s+)?(\w+)\s*\((.*)\)$")).Success)
 				return Method(m, note);
@@ -138,6 +142,8 @@ namespace LTP.ConvertCS2VB
 				Method(m, note);
 			else if (top == "class" && (m = Regex.Match(code, @"^(" + Mods + @")(" + Type + @"\s+\w+.*)$")).Success)
 				Emit((m.Groups[1].Value == "" ? "Private " : Modifiers(m.Groups[1].Value)) + Declare(m.Groups[2].Value), note);
+			else if ((m = Regex.Match(code, @"^([\w.]+)\s*(\+\+|--)$")).Success)
+				Emit(m.Groups[1].Value + (m.Groups[2].Value == "++" ? " += 1" : " -= 1"), note);
 			else if ((m = Regex.Match(code, @"^(return|throw)\b\s*(.*)$")).Success)
 				Emit(((m.Groups[1].Value == "return" ? "Return " : "Throw ") + Expr(m.Groups[2].Value)).Trim(), note);
 			else if ((m = Regex.Match(code, @"^(" + Type + @")\s+\w+\s*(=.+)?$")).Success && !Regex.IsMatch(m.Groups[1].Value, @"^(return|throw|new|else)$"))
