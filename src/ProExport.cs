@@ -144,7 +144,7 @@ namespace DbToCode
 			{
 				string name = Path.GetFileName(dir);
 				// 发布到项目内部时不再复制发布目录本身
-				if(name.ToLower() == "obj" || Path.GetFullPath(dir) == Path.GetFullPath(target))
+				if(name.ToLower() == "obj" || Path.GetFullPath(dir) == Path.GetFullPath(target).TrimEnd(Path.DirectorySeparatorChar))
 					continue;
 				count += CopyProject(dir, Path.Combine(target, name));
 			}
