@@ -120,6 +120,7 @@ namespace DbToCode
 			this.btnExit.Name = "btnExit";
 			this.btnExit.TabIndex = 15;
 			this.btnExit.Text = "退出";
+			this.btnExit.Click += this.btnExit_Click;
 			//
 			//panel1
 			//
@@ -693,6 +694,12 @@ namespace DbToCode
 
 			richTextBox1.Text = CreatModel(dbName, tabName);
 			SqlCheckFormat();
+		}
+
+		private void btnExit_Click(System.Object eventSender, System.EventArgs eventArgs)
+		{
+			connect.Close();
+			this.Close();
 		}
 
 		private void btnCreaSQL_Click(System.Object eventSender, System.EventArgs eventArgs)
