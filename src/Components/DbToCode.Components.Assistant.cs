@@ -25,9 +25,9 @@ namespace DbToCode.Components
         /// RichTextBox.Find selects the text it finds on Windows but not under Mono, so the match is
         /// selected here.
         /// </summary>
-        private static int Find(System.Windows.Forms.RichTextBox richtextbox, string text, int start, int end)
+        private int Find(System.Windows.Forms.RichTextBox richtextbox, string text, int start, int end)
         {
-            int index = richtextbox.Find(text, start, end, RichTextBoxFinds.WholeWord);
+            int index = richtextbox.Find(text, start, end, caseSensitive ? RichTextBoxFinds.WholeWord | RichTextBoxFinds.MatchCase : RichTextBoxFinds.WholeWord);
             if (index >= 0)
                 richtextbox.Select(index, text.Length);
             return index;
@@ -86,8 +86,8 @@ namespace DbToCode.Components
             for (int i=0;i<len_keyword;i++)
             {
                 int index=0;    
-                // Find selects each whole-word match, ignoring case, and returns -1 when none
-                // remains. index++ restarts the search just past the match start.
+                // Find selects each whole-word match, matching case when caseSensitive, and returns
+                // -1 when none remains. index++ restarts the search just past the match start.
                 while((index=Find(richtextbox,keywords[i].ToString(),index,-1))>=0)
                 {    
                     index++;
