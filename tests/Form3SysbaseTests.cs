@@ -87,8 +87,11 @@ namespace DbToCode.Tests
 				ChooseInTree(form, "sybdb");
 				Assert.Contains("public class Goods", Ui.Get<RichTextBox>(form, "richTextBox1").Text);
 				PressBothButtons(form);
+				Ui.Get<Button>(form, "btnExit").PerformClick();
+				Assert.True(form.IsDisposed);
+				Assert.Equal(ConnectionState.Closed, Sysbase.connect.State);
 			}
-			finally { form.Close(); form.Dispose(); }
+			finally { form.Dispose(); }
 		}
 	}
 }

@@ -53,7 +53,7 @@ namespace DbToCode.Tests
 		[Fact]
 		public void PublishCopiesProjectWithoutSourcesAndRemembersFolders()
 		{
-			string root = TempDir(), src = Path.Combine(root, "web"), dst = Path.Combine(root, "site");
+			string root = TempDir(), src = Path.Combine(root, "web"), dst = Path.Combine(root, "web/publish/");
 			foreach (string f in new[] { "Default.aspx", "Default.aspx.cs", "Web.config", "Web.csproj", "Web.sln", "Default.aspx.resx",
 				"bin/Web.dll", "obj/Debug/Web.dll", "css/site.css", "App_Code/Helper.cs", "App_Code/Old.vb" })
 			{
@@ -70,7 +70,7 @@ namespace DbToCode.Tests
 				frm.Close();
 				Assert.StartsWith("完成", Assert.Single(seen));
 				string[] copied = Directory.GetFiles(dst, "*", SearchOption.AllDirectories)
-					.Select(f => f.Substring(dst.Length + 1).Replace('\\', '/')).OrderBy(f => f, StringComparer.Ordinal).ToArray();
+					.Select(f => f.Substring(dst.Length).Replace('\\', '/')).OrderBy(f => f, StringComparer.Ordinal).ToArray();
 				Assert.Equal(new[] { "Default.aspx", "Web.config", "bin/Web.dll", "css/site.css" }, copied);
 
 				ProExport again = new ProExport();
@@ -89,7 +89,7 @@ namespace DbToCode.Tests
 				+ "\t\tpublic Users()\r\n\t\t{}\r\n\t\tprivate int _id;\r\n\t\tprivate string _name;\r\n"
 				+ "\t\tpublic int ID\r\n\t\t{\r\n\t\t\tset{ _id=value;}\r\n\t\t\tget{return _id;}\r\n\t\t}\r\n"
 				+ "\t\tpublic string Name\r\n\t\t{\r\n\t\t\tset{ _name=value;}\r\n\t\t\tget{return _name;}\r\n\t\t}\r\n"
-				+ "\t\tpublic string Show(int n)\r\n\t\t{\r\n\t\t\tif(this._name==null)\r\n\t\t\t{\r\n\t\t\t\treturn \"\";\r\n\t\t\t}\r\n"
+				+ "\t\tpublic string Show(int n)\r\n\t\t{\r\n\t\t\tfor (int i = 0; i < n; i++)\r\n\t\t\t{\r\n\t\t\t\t_id += i;\r\n\t\t\t}\r\n\t\t\tif(this._name==null)\r\n\t\t\t{\r\n\t\t\t\treturn \"\";\r\n\t\t\t}\r\n"
 				+ "\t\t\telse\r\n\t\t\t\treturn \"ID=\"+_id+\"\\r\\n\";\r\n\t\t}\r\n\t}\r\n}\r\n";
 			ConvCode.CodeConvert frm = new ConvCode.CodeConvert();
 			Ui.Get<Control>(frm, "txtCS").Text = cs;
@@ -99,7 +99,7 @@ namespace DbToCode.Tests
 				"Public Class Users", "Public Sub New()", "End Sub", "Private _id As Integer", "Private _name As String",
 				"Public Property ID() As Integer", "Set(ByVal Value As Integer)", "_id=value", "End Set", "Get", "Return _id", "End Get", "End Property",
 				"Public Property Name() As String", "Set(ByVal Value As String)", "_name=value", "End Set", "Get", "Return _name", "End Get", "End Property",
-				"Public Function Show(ByVal n As Integer) As String", "If Me._name Is Nothing Then", "Return \"\"",
+				"Public Function Show(ByVal n As Integer) As String", "For i As Integer = 0 To n - 1", "_id += i", "Next", "If Me._name Is Nothing Then", "Return \"\"",
 				"Else", "Return \"ID=\" & _id & vbCrLf", "End If", "End Function", "End Class", "End Namespace", "" };
 			Assert.Equal(expected, vb);
 			frm.Dispose();
@@ -109,13 +109,13 @@ namespace DbToCode.Tests
 		public void KeyWordFormatColoursKeywordsAndComments()
 		{
 			RichTextBox box = new RichTextBox();
-			box.Text = "public class Users\n{\n\t// a class note\n\tint count;\n}";
+			box.Text = "public class Default\n{\n\t// a class note\n\tint count;\n}";
 			string dir = AppDomain.CurrentDomain.BaseDirectory;
 			new DbToCode.Components.Assistant().KeyWordFormat(box, "CSHARP", dir);
 			Func<string, Color> colour = word => { box.Select(box.Text.IndexOf(word), word.Length); return box.SelectionColor; };
 			Assert.Equal(Color.Blue, colour("public"));
 			Assert.Equal(Color.Blue, colour("int"));
-			Assert.NotEqual(Color.Blue, colour("Users"));
+			Assert.NotEqual(Color.Blue, colour("Default"));
 			Assert.Equal(Color.Green, colour("// a class note"));
 		}
 	}
