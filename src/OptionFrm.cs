@@ -39,8 +39,7 @@ namespace DbToCode
 			InitializeComponent();
 
 			setting = ModuleConfig.GetSettings();
-			// 未设置或未知的数据库类型按 SQLServer 显示，程序其它地方也这样处理。
-			cmbDbType.SelectedIndex = Math.Max(0, cmbDbType.Items.IndexOf(setting.DbType ?? ""));
+			cmbDbType.Text = setting.DbType;
 			txtNameSpace.Text = setting.StrNameSpace;
 			txtFolder.Text = setting.Folder;
 			rad_s3.Checked = setting.AppFrame == "s3";
@@ -54,7 +53,7 @@ namespace DbToCode
 				cmbFont.Items.Add(ff.Name);
 			}
 			cmbFont.Text = setting.EditFont;
-			numFontSize.Value = Math.Max(numFontSize.Minimum, Math.Min(numFontSize.Maximum, (decimal)setting.EditFontSize));
+			numFontSize.Value = (decimal)setting.EditFontSize;
 		}
 
 		/// <summary>
@@ -219,7 +218,6 @@ namespace DbToCode
 			this.cmbFont.Location = new System.Drawing.Point(104, 228);
 			this.cmbFont.Name = "cmbFont";
 			this.cmbFont.Size = new System.Drawing.Size(140, 20);
-			this.cmbFont.Sorted = true;
 			// 
 			// label5
 			// 
