@@ -917,13 +917,10 @@ namespace DbToCode
                     listView1.SmallImageList = img_dbsmall;
                     break;
                 case "db":
-                case "tableroot":
-                case "viewroot":
                     listView1.View = View.Details;
                     listView1.SmallImageList = img_tabsmall;
                     break;
                 case "table":
-                case "view":
                     listView1.SmallImageList = img_tabsmall;
                     listView1.View = View.Details;
                     break;
