@@ -489,8 +489,12 @@ namespace DbToCode
 				// procedures are created in the selected database and not in the connection's
 				// default one.
 				cmd.ExecuteNonQuery();
-				cmd.CommandText=stmt;
-				cmd.ExecuteNonQuery();
+				//脚本在只含 GO 的行处分批执行
+				foreach(string batch in DbObjectSQL.Batches(stmt))
+				{
+					cmd.CommandText=batch;
+					cmd.ExecuteNonQuery();
+				}
 				statusBarPanel2.Text="命令已成功完成。";
 			}
 			catch(Exception e1)

@@ -64,9 +64,10 @@ namespace DbToCode.Tests
 			main form = Open("q5insert");
 			try
 			{
-				Assert.Equal("（所影响的行数为 1 行）", Run(form, "insert into [T1] values (3, 'c')"));
+				// A script in two batches, split at the GO line.
+				Assert.Equal("（所影响的行数为 2 行）", Run(form, "insert into [T1] values (3, 'c')\r\nGO\r\ninsert into [T1] values (4, 'd')\r\ngo\r\n"));
 				Assert.Equal("命令已成功完成。", Ui.Get<StatusBar>(form, "statusBar2").Panels[0].Text);
-				Assert.Equal(3, new DbObjectSQL(db.ConnectionString()).Query("q5insert", "select * from [T1]").Tables[0].Rows.Count);
+				Assert.Equal(4, new DbObjectSQL(db.ConnectionString()).Query("q5insert", "select * from [T1]").Tables[0].Rows.Count);
 			}
 			finally { form.Close(); form.Dispose(); }
 		}

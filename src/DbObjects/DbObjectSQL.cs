@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Data;
 using System.Data.SqlClient;
+using System.Text.RegularExpressions;
 
 namespace DbToCode
 {
@@ -56,12 +57,34 @@ namespace DbToCode
 			}
 		}
 
+		/// <summary>
+		/// 脚本在只含 GO 的行处分成批, 在一个连接上依次执行; 返回各批所影响行数之和
+		/// </summary>
 		public int ExecuteSql(string DbName, string SQLString)
 		{
 			using (SqlConnection conn = Open(DbName))
 			{
-				return new SqlCommand(SQLString, conn).ExecuteNonQuery();
+				int rows = -1;
+				foreach (string batch in Batches(SQLString))
+				{
+					int n = new SqlCommand(batch, conn).ExecuteNonQuery();
+					if (n >= 0)
+						rows = System.Math.Max(rows, 0) + n;
+				}
+				return rows;
 			}
+		}
+
+		/// <summary>
+		/// 脚本中只含 GO 的行之间的各批（空批除外）
+		/// </summary>
+		public static List<string> Batches(string SQLString)
+		{
+			List<string> list = new List<string>();
+			foreach (string batch in Regex.Split(SQLString, @"^[ \t]*GO[ \t]*\r?$", RegexOptions.Multiline | RegexOptions.IgnoreCase))
+				if (batch.Trim() != "")
+					list.Add(batch);
+			return list;
 		}
 
 		public List<string> GetDBList()

@@ -94,11 +94,13 @@ partial class Session
 		db = name;
 	}
 
+	// GO is no T-SQL: client tools split a script at it, and a command holding it fails as a whole.
 	void Batch(string sql, W o)
 	{
-		var none = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
-		foreach (var piece in Regex.Split(sql, @"^[ \t]*GO[ \t]*\r?$", RegexOptions.Multiline | RegexOptions.IgnoreCase))
-			Run(piece, none, o);
+		if (Regex.IsMatch(sql, @"^[ \t]*GO[ \t]*\r?$", RegexOptions.Multiline | RegexOptions.IgnoreCase))
+			Guard(o, () => throw new SqlErr(102, "Incorrect syntax near 'GO'."));
+		else
+			Run(sql, new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase), o);
 	}
 
 	// Runs the statements of one batch in turn; the first error ends the batch.
