@@ -191,8 +191,7 @@ namespace DbToCode
 
 		private void meuShowMain_Click(object sender, System.EventArgs e)
 		{
-			this.Show();
-			notifyIcon1.Visible = false;
+			notifyIcon1_DoubleClick(sender, e);
 		}
 
 		private void mnuAbout_Click(object sender, System.EventArgs e)
@@ -1097,7 +1096,8 @@ namespace DbToCode
 		/// </summary>
 		private void main_Layout(object sender, LayoutEventArgs e)
 		{
-			if (this.WindowState == FormWindowState.Minimized)
+			//从托盘显示时 Show() 也引发 Layout, 此时托盘图标还在, 不再隐藏
+			if (this.WindowState == FormWindowState.Minimized && !notifyIcon1.Visible)
 			{
 				this.Hide();
 				notifyIcon1.Visible = true;
