@@ -284,6 +284,7 @@ namespace DbToCode
 			}
 
 			this.tabControlSql.Visible = true;
+			menuWindow_show.Text="隐藏结果窗口";
 			this.dataGrid1.BackColor=Color.FromArgb(148,182,237);
 			this.dataGrid1.SelectionBackColor=Color.FromArgb(0,85,231);
 			this.dataGrid1.SelectionForeColor=Color.FromArgb(100,0,0);
@@ -1366,6 +1367,7 @@ namespace DbToCode
 		private void comboBox1_SelectedValueChanged(object sender, System.EventArgs e)
 		{
 			comboBox2.Items.Clear();
+			querybardbPanel3.Text = comboBox1.Text;
 			if (comboBox1.Text == "")
 				return;
 			foreach (string tab in dbobj.GetTables(comboBox1.Text))

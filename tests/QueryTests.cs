@@ -54,6 +54,11 @@ namespace DbToCode.Tests
 				Assert.Equal(new object[] { 1, 2 }, new object[] { dt.Rows[0]["id"], dt.Rows[1]["id"] });
 				Assert.Equal("b", dt.Rows[1]["name"]);
 				Assert.Equal(0, Ui.Get<TabControl>(form, "tabControlSql").SelectedIndex);
+				Assert.Equal("隐藏结果窗口", Ui.Get<MenuItem>(form, "menuWindow_show").Text);
+				// The status bar follows the database chosen afterwards.
+				ComboBox combo = Ui.Get<ComboBox>(form, "comboBox1");
+				combo.SelectedIndex = combo.Items.Add("master");
+				Assert.Equal("master", Ui.Get<StatusBarPanel>(form, "querybardbPanel3").Text);
 			}
 			finally { form.Close(); form.Dispose(); }
 		}
