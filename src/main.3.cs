@@ -1223,6 +1223,7 @@ namespace DbToCode
 		private void treeView1_AfterSelect(object sender, TreeViewEventArgs e)
 		{
 			TreeNode node = e.Node;
+			TreeClickNode = node;	//工具菜单作用于选中的节点（键盘、列表双击选中时也是）
 			listView1.BeginUpdate();
 			listView1.ListViewItemSorter = null;
 			listSortColumn = -1;

@@ -76,6 +76,21 @@ namespace DbToCode.Tests
 		}
 
 		[Fact]
+		public void ToolMenuScriptsTheTableDoubleClickedInTheList()
+		{
+			// Goods was clicked before; Other is chosen by a double-click in the list of the 表 folder.
+			using main form = Open("s8list", out TreeNode tab);
+			TreeView tree = Ui.Get<TreeView>(form, "treeView1");
+			ListView list = Ui.Get<ListView>(form, "listView1");
+			IntPtr handle = tree.Handle, handle2 = list.Handle;
+			tree.SelectedNode = tab.Parent;
+			list.Items.Cast<ListViewItem>().First(i => i.Text == "Other").Selected = true;
+			Ui.Click(form, "listView1_DoubleClick");
+			Ui.Click(form, "menuTool_Scrip_Click");
+			Assert.Contains("CREATE TABLE [Other]", Ui.Get<Control>(form, "richTextSql").Text);
+		}
+
+		[Fact]
 		public void ProceduresOfATableAreCreatedOnTheServer()
 		{
 			using main form = Open("s8proc", out TreeNode tab);
