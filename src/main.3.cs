@@ -1624,7 +1624,7 @@ namespace DbToCode
 			sfd.Title="备份数据库";
 			sfd.Filter="bak files (*.bak)|*.bak|All files (*.*)|*.*";
 			if(sfd.ShowDialog(this)==DialogResult.OK)
-				RunBakRestore("BACKUP DATABASE ["+TreeClickNode.ToString().Remove(0,10).Replace("]","]]")+"] TO DISK = @path",sfd.FileName,"备份");
+				RunBakRestore("BACKUP DATABASE ["+TreeClickNode.ToString().Remove(0,10).Replace("]","]]")+"] TO DISK = @path WITH INIT",sfd.FileName,"备份");
 		}
 
 		private void Treemnu_Restore_Click(object sender, System.EventArgs e)
