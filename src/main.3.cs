@@ -191,8 +191,7 @@ namespace DbToCode
 
 		private void meuShowMain_Click(object sender, System.EventArgs e)
 		{
-			this.Show();
-			notifyIcon1.Visible = false;
+			notifyIcon1_DoubleClick(sender, e);
 		}
 
 		private void mnuAbout_Click(object sender, System.EventArgs e)
@@ -285,6 +284,7 @@ namespace DbToCode
 			}
 
 			this.tabControlSql.Visible = true;
+			menuWindow_show.Text="隐藏结果窗口";
 			this.dataGrid1.BackColor=Color.FromArgb(148,182,237);
 			this.dataGrid1.SelectionBackColor=Color.FromArgb(0,85,231);
 			this.dataGrid1.SelectionForeColor=Color.FromArgb(100,0,0);
@@ -489,8 +489,12 @@ namespace DbToCode
 				// procedures are created in the selected database and not in the connection's
 				// default one.
 				cmd.ExecuteNonQuery();
-				cmd.CommandText=stmt;
-				cmd.ExecuteNonQuery();
+				//脚本在只含 GO 的行处分批执行
+				foreach(string batch in DbObjectSQL.Batches(stmt))
+				{
+					cmd.CommandText=batch;
+					cmd.ExecuteNonQuery();
+				}
 				statusBarPanel2.Text="命令已成功完成。";
 			}
 			catch(Exception e1)
@@ -1090,7 +1094,8 @@ namespace DbToCode
 		/// </summary>
 		private void main_Layout(object sender, LayoutEventArgs e)
 		{
-			if (this.WindowState == FormWindowState.Minimized)
+			//从托盘显示时 Show() 也引发 Layout, 此时托盘图标还在, 不再隐藏
+			if (this.WindowState == FormWindowState.Minimized && !notifyIcon1.Visible)
 			{
 				this.Hide();
 				notifyIcon1.Visible = true;
@@ -1215,6 +1220,7 @@ namespace DbToCode
 		private void treeView1_AfterSelect(object sender, TreeViewEventArgs e)
 		{
 			TreeNode node = e.Node;
+			TreeClickNode = node;	//工具菜单作用于选中的节点（键盘、列表双击选中时也是）
 			listView1.BeginUpdate();
 			listView1.ListViewItemSorter = null;
 			listSortColumn = -1;
@@ -1359,6 +1365,7 @@ namespace DbToCode
 		private void comboBox1_SelectedValueChanged(object sender, System.EventArgs e)
 		{
 			comboBox2.Items.Clear();
+			querybardbPanel3.Text = comboBox1.Text;
 			if (comboBox1.Text == "")
 				return;
 			foreach (string tab in dbobj.GetTables(comboBox1.Text))
@@ -1614,7 +1621,7 @@ namespace DbToCode
 			sfd.Title="备份数据库";
 			sfd.Filter="bak files (*.bak)|*.bak|All files (*.*)|*.*";
 			if(sfd.ShowDialog(this)==DialogResult.OK)
-				RunBakRestore("BACKUP DATABASE ["+TreeClickNode.ToString().Remove(0,10).Replace("]","]]")+"] TO DISK = @path",sfd.FileName,"备份");
+				RunBakRestore("BACKUP DATABASE ["+TreeClickNode.ToString().Remove(0,10).Replace("]","]]")+"] TO DISK = @path WITH INIT",sfd.FileName,"备份");
 		}
 
 		private void Treemnu_Restore_Click(object sender, System.EventArgs e)
