@@ -285,7 +285,7 @@ namespace DbToCode
 			cb.IDType = cb.DbTypeToCS(PKtype);
 
 			// DAL 类型与架构方式的取法同 btnDALOk_Click、Btn_IDAL_Click、btn_BLL_Click。
-			bool isF3 = setting.AppFrame == "f3";
+			bool isF3 = setting.AppFrame == "f3" || setting.AppFrame == "custom";
 			bool proc = setting.DALType == "Proc";
 			string strDAL;
 			switch (setting.DALType)

@@ -350,12 +350,7 @@ namespace DbToCode
 			cb.DbConnectStr = constr;
 			cb.DbName = selectedDbName;
 			cb.TableName = selectedTableName;
-			// The namespace is set only when one is entered, so an empty box keeps whatever
-			// NameSpace cb already holds.
-			if(nameSpace.Trim()!="")
-			{
-				cb.NameSpace = nameSpace;
-			}
+			cb.NameSpace = nameSpace;
 			cb.ModelName = modelName;
 			cb.Folder = folder;
 
@@ -652,13 +647,14 @@ namespace DbToCode
             }
 
             bool isF3 = false;
-            // Only "f3" selects the F3 variant. Every other value, including "s3", gives false.
+            // "f3" and "custom" select the F3 variant. Every other value, including "s3", gives false.
             switch (setting.AppFrame)
             {
                 case "s3":
                     isF3 = false;
                     break;
                 case "f3":
+                case "custom":
                     isF3 = true;
                     break;
                 default:
@@ -1484,6 +1480,9 @@ namespace DbToCode
 			tabControlmain.BringToFront();
 			txtNamespace.Text = setting.StrNameSpace;
 			txtFolder.Text = setting.Folder;
+			radbtn_DAL_SQL.Checked = setting.DALType == "sql";
+			radbtn_DAL_Param.Checked = setting.DALType == "Param";
+			radbtn_DAL_Proc.Checked = setting.DALType == "Proc";
 			rad_Class_CheckedChanged(this, System.EventArgs.Empty);
 			SetTextBoxFont();
 		}

@@ -25,12 +25,13 @@ namespace DbToCode.Tests
 		}
 
 		/// <summary>The main window with a connection to the stand-in, the code generator open on Users.</summary>
-		main Open(string appFrame = "f3")
+		main Open(string appFrame = "f3", string dalType = "Param")
 		{
 			main f = new main();
 			ModuleSettings setting = new ModuleSettings();
 			setting.StrNameSpace = "Demo";
 			setting.AppFrame = appFrame;
+			setting.DALType = dalType;
 			setting.EditFontSize = 12;
 			Ui.Set(f, "setting", setting);
 			IDbObject dbobj = new DbObjectSQL(db.ConnectionString());
@@ -171,13 +172,15 @@ namespace DbToCode.Tests
 			string helper = File.ReadAllText(Path.Combine(Path.GetDirectoryName(typeof(main).Assembly.Location), "BaseClass", "DbHelperSQL.cs"));
 			foreach (string frame in new[] { "s3", "f3", "custom" })
 			{
-				foreach (string dalType in new[] { "radbtn_DAL_SQL", "radbtn_DAL_Param", "radbtn_DAL_Proc" })
+				foreach (string dalType in new[] { "sql", "Param", "Proc" })
 				{
-					using (main f = Open(frame))
+					using (main f = Open(frame, dalType))
 					{
-						Ui.Get<RadioButton>(f, dalType).Checked = true;
-						foreach (string button in new[] { "btnModelOk_Click", "btnDALOk_Click", "Btn_IDAL_Click", "btn_DALFactory_Click", "btn_BLL_Click" })
+						// The DAL tab comes last and must follow the saved DAL type as the IDAL and BLL tabs do.
+						foreach (string button in new[] { "btnModelOk_Click", "Btn_IDAL_Click", "btn_DALFactory_Click", "btn_BLL_Click", "btnDALOk_Click" })
 							Ui.Click(f, button);
+						if (frame != "s3")
+							Assert.Contains("public class Users : Demo.IDAL.Folder.IUsers", Text(f, "richTextDAL"));
 						string[] sources = new[] { "richTextModel", "richTextDAL", "richTextBoxIDAL", "richTextBoxDALFact", "richTextBoxBLL" }.Select(e => Text(f, e)).Concat(new[] { helper }).ToArray();
 						CompilerParameters p = new CompilerParameters(new[] { "System.dll", "System.Data.dll", "System.Configuration.dll", "System.Xml.dll" });
 						p.OutputAssembly = Path.Combine(Path.GetTempPath(), "codegen-" + frame + dalType + ".dll");
