@@ -1,6 +1,8 @@
+using System;
 using System.CodeDom.Compiler;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using LTP.CodeBuild;
 using LTP.TextEditor;
@@ -79,9 +81,9 @@ namespace DbToCode.Tests
 				Ui.Click(f, "btnModelOk_Click");
 				string model = Text(f, "richTextModel");
 				Assert.Contains("namespace Demo.Model.Folder", model);
-				Assert.Contains("private decimal _salary;", model);
-				Assert.Contains("public DateTime Birth", model);
-				Assert.Contains("public bool Active", model);
+				Assert.Contains("private decimal? _salary;", model);
+				Assert.Contains("public DateTime? Birth", model);
+				Assert.Contains("public bool? Active", model);
 
 				Ui.Click(f, "btnDALOk_Click");
 				string dal = Text(f, "richTextDAL");
@@ -183,13 +185,30 @@ namespace DbToCode.Tests
 							Assert.Contains("public class Users : Demo.IDAL.Folder.IUsers", Text(f, "richTextDAL"));
 						string[] sources = new[] { "richTextModel", "richTextDAL", "richTextBoxIDAL", "richTextBoxDALFact", "richTextBoxBLL" }.Select(e => Text(f, e)).Concat(new[] { helper }).ToArray();
 						CompilerParameters p = new CompilerParameters(new[] { "System.dll", "System.Data.dll", "System.Configuration.dll", "System.Xml.dll" });
-						p.OutputAssembly = Path.Combine(Path.GetTempPath(), "codegen-" + frame + dalType + ".dll");
+						p.GenerateInMemory = true;
 						CompilerResults r = new Microsoft.CSharp.CSharpCodeProvider().CompileAssemblyFromSource(p, sources);
 						Assert.True(!r.Errors.HasErrors, frame + " " + dalType + ": " + string.Join("\n", r.Errors.Cast<CompilerError>().Select(e => e.ToString())));
-						File.Delete(p.OutputAssembly);
+						if (frame == "s3" && dalType != "Proc")
+							AddGetModelUpdateKeepNulls(r.CompiledAssembly);
 					}
 				}
 			}
+		}
+
+		/// <summary>A row added without Age, Birth, Salary and Active reads back with nulls and updates unchanged.</summary>
+		void AddGetModelUpdateKeepNulls(Assembly a)
+		{
+			a.GetType("DbHelperSQL").GetField("connectionString").SetValue(null, db.ConnectionString(Db));
+			Type bll = a.GetType("Demo.BLL.Folder.Users"), model = a.GetType("Demo.Model.Folder.Users");
+			object b = Activator.CreateInstance(bll), m = Activator.CreateInstance(model);
+			model.GetProperty("Name").SetValue(m, "nulls");
+			object id = bll.GetMethod("Add").Invoke(b, new[] { m });
+			m = bll.GetMethod("GetModel").Invoke(b, new[] { id });
+			bll.GetMethod("Update").Invoke(b, new[] { m });
+			m = bll.GetMethod("GetModel").Invoke(b, new[] { id });
+			Assert.Equal("nulls", model.GetProperty("Name").GetValue(m));
+			foreach (string col in new[] { "Age", "Birth", "Salary", "Active" })
+				Assert.Null(model.GetProperty(col).GetValue(m));
 		}
 
 		[Fact]

@@ -102,7 +102,7 @@ namespace LTP.CodeBuild
 						}
 						Sql(b, "insert into {Table}(", cn, ") values (");
 						for (int i = 0; i < set.Count && sql; i++)
-							Sql(b, SqlVal(set[i].CS, "model." + set[i].Name) + (i < set.Count - 1 ? "," : ""));
+							Sql(b, SqlVal(ModelType(set[i]), "model." + set[i].Name) + (i < set.Count - 1 ? "," : ""));
 						Sql(b, sql ? ")" : pn + ")");
 						if (AddReturnsId)
 							Sql(b, ";select @@IDENTITY");
@@ -111,7 +111,7 @@ namespace LTP.CodeBuild
 					case 3:
 						Sql(b, "update {Table} set ");
 						for (int i = 0; i < set.Count; i++)
-							Sql(b, set[i].Name + "=" + (sql ? SqlVal(set[i].CS, "model." + set[i].Name) : SqlPre + set[i].Name) + (i < set.Count - 1 ? "," : ""));
+							Sql(b, set[i].Name + "=" + (sql ? SqlVal(ModelType(set[i]), "model." + set[i].Name) : SqlPre + set[i].Name) + (i < set.Count - 1 ? "," : ""));
 						Sql(b, where);
 						ps.AddRange(set);
 						ps.Add(key);
@@ -171,10 +171,12 @@ namespace LTP.CodeBuild
 		}
 
 		/// <summary>
-		/// 值在拼接的SQL语句中的写法
+		/// 值在拼接的SQL语句中的写法；可空类型的值为 null 时写 NULL
 		/// </summary>
 		private string SqlVal(string cs, string expr)
 		{
+			if (cs.EndsWith("?"))
+				return "\"+(" + expr + "==null?\"null\":\"" + SqlVal(cs.TrimEnd('?'), expr + ".Value") + "\")+\"";
 			if (cs == "string" || cs == "DateTime" || cs == "Guid")
 				return "'\"+" + expr + "+\"'";
 			if (cs == "bool")

@@ -251,13 +251,21 @@ namespace LTP.CodeBuild
 			StringBuilder props = new StringBuilder();
 			foreach (Col c in Columns())
 			{
-				fields.Append("\t\tprivate " + c.CS + " _" + c.Name.ToLower() + ";\r\n");
+				fields.Append("\t\tprivate " + ModelType(c) + " _" + c.Name.ToLower() + ";\r\n");
 				props.Append("\t\t/// <summary>\r\n\t\t/// " + c.Name + "\r\n\t\t/// </summary>\r\n");
-				props.Append("\t\tpublic " + c.CS + " " + c.Name + "\r\n\t\t{\r\n");
+				props.Append("\t\tpublic " + ModelType(c) + " " + c.Name + "\r\n\t\t{\r\n");
 				props.Append("\t\t\tset{ _" + c.Name.ToLower() + "=value;}\r\n\t\t\tget{return _" + c.Name.ToLower() + ";}\r\n\t\t}\r\n");
 			}
 			return Class(Head("Model"), "实体类{Model} 。(属性说明自动提取数据库字段的描述信息)", "[Serializable]\r\n\tpublic class {Model}",
 				"\t\tpublic {Model}()\r\n\t\t{}\r\n\t\t#region Model\r\n" + fields + props + "\t\t#endregion Model\r\n");
+		}
+
+		/// <summary>
+		/// 实体中列的类型：允许空值的值类型列为可空类型
+		/// </summary>
+		private string ModelType(Col c)
+		{
+			return c.CS + (c.Null && c.CS != "string" && c.CS != "byte[]" ? "?" : "");
 		}
 		#endregion
 
