@@ -353,6 +353,7 @@ namespace DbToCode
 			cb.NameSpace = nameSpace;
 			cb.ModelName = modelName;
 			cb.Folder = folder;
+			cb.DALType = setting.DALType;
 
 			// When no key field is entered, the generated code assumes an int column named "ID".
 			string PKeys="ID";

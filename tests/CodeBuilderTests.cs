@@ -129,6 +129,7 @@ namespace DbToCode.Tests
 				Assert.Contains("if(!PageValidate.IsNumber(this.txtAge.Text))", web);
 				Assert.Contains("model.ID=int.Parse(Request.Params[\"id\"]);", web);
 				Assert.Contains("this.lblSalary.Text=model.Salary.ToString();", web);
+				Assert.Contains("gridView.DataSource=bll.GetList().Tables[0];", web);
 			}
 		}
 

@@ -94,7 +94,7 @@ namespace LTP.CodeBuild
 			if (table)
 			{
 				sb.Append("/*************** 列表页 List.aspx.cs ***************/\r\n" + load + "\t\t\t\tBindData();\r\n\t\t\t}\r\n\t\t}\r\n\r\n");
-				sb.Append("\t\tprivate void BindData()\r\n\t\t{\r\n\t\t\t{BLL} bll=new {BLL}();\r\n\t\t\tgridView.DataSource=bll.GetList(\"\").Tables[0];\r\n\t\t\tgridView.DataBind();\r\n\t\t}\r\n\r\n");
+				sb.Append("\t\tprivate void BindData()\r\n\t\t{\r\n\t\t\t{BLL} bll=new {BLL}();\r\n\t\t\tgridView.DataSource=bll.GetList(" + (DALType == "Proc" ? "" : "\"\"") + ").Tables[0];\r\n\t\t\tgridView.DataBind();\r\n\t\t}\r\n\r\n");
 			}
 			return T(sb.ToString());
 		}

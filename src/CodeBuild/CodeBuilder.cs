@@ -12,7 +12,7 @@ namespace LTP.CodeBuild
 	public partial class CodeBuilder
 	{
 		private IDbObject dbobj;
-		public string DbConnectStr, DbName, TableName, NameSpace, ModelName, Folder, ID, IDType;
+		public string DbConnectStr, DbName, TableName, NameSpace, ModelName, Folder, ID, IDType, DALType;
 
 		public CodeBuilder(IDbObject dbobj)
 		{
