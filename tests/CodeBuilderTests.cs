@@ -1,6 +1,8 @@
+using System;
 using System.CodeDom.Compiler;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using LTP.CodeBuild;
 using LTP.TextEditor;
@@ -25,12 +27,13 @@ namespace DbToCode.Tests
 		}
 
 		/// <summary>The main window with a connection to the stand-in, the code generator open on Users.</summary>
-		main Open(string appFrame = "f3")
+		main Open(string appFrame = "f3", string dalType = "Param")
 		{
 			main f = new main();
 			ModuleSettings setting = new ModuleSettings();
 			setting.StrNameSpace = "Demo";
 			setting.AppFrame = appFrame;
+			setting.DALType = dalType;
 			setting.EditFontSize = 12;
 			Ui.Set(f, "setting", setting);
 			IDbObject dbobj = new DbObjectSQL(db.ConnectionString());
@@ -78,9 +81,9 @@ namespace DbToCode.Tests
 				Ui.Click(f, "btnModelOk_Click");
 				string model = Text(f, "richTextModel");
 				Assert.Contains("namespace Demo.Model.Folder", model);
-				Assert.Contains("private decimal _salary;", model);
-				Assert.Contains("public DateTime Birth", model);
-				Assert.Contains("public bool Active", model);
+				Assert.Contains("private decimal? _salary;", model);
+				Assert.Contains("public DateTime? Birth", model);
+				Assert.Contains("public bool? Active", model);
 
 				Ui.Click(f, "btnDALOk_Click");
 				string dal = Text(f, "richTextDAL");
@@ -126,6 +129,7 @@ namespace DbToCode.Tests
 				Assert.Contains("if(!PageValidate.IsNumber(this.txtAge.Text))", web);
 				Assert.Contains("model.ID=int.Parse(Request.Params[\"id\"]);", web);
 				Assert.Contains("this.lblSalary.Text=model.Salary.ToString();", web);
+				Assert.Contains("gridView.DataSource=bll.GetList().Tables[0];", web);
 			}
 		}
 
@@ -171,22 +175,41 @@ namespace DbToCode.Tests
 			string helper = File.ReadAllText(Path.Combine(Path.GetDirectoryName(typeof(main).Assembly.Location), "BaseClass", "DbHelperSQL.cs"));
 			foreach (string frame in new[] { "s3", "f3", "custom" })
 			{
-				foreach (string dalType in new[] { "radbtn_DAL_SQL", "radbtn_DAL_Param", "radbtn_DAL_Proc" })
+				foreach (string dalType in new[] { "sql", "Param", "Proc" })
 				{
-					using (main f = Open(frame))
+					using (main f = Open(frame, dalType))
 					{
-						Ui.Get<RadioButton>(f, dalType).Checked = true;
-						foreach (string button in new[] { "btnModelOk_Click", "btnDALOk_Click", "Btn_IDAL_Click", "btn_DALFactory_Click", "btn_BLL_Click" })
+						// The DAL tab comes last and must follow the saved DAL type as the IDAL and BLL tabs do.
+						foreach (string button in new[] { "btnModelOk_Click", "Btn_IDAL_Click", "btn_DALFactory_Click", "btn_BLL_Click", "btnDALOk_Click" })
 							Ui.Click(f, button);
+						if (frame != "s3")
+							Assert.Contains("public class Users : Demo.IDAL.Folder.IUsers", Text(f, "richTextDAL"));
 						string[] sources = new[] { "richTextModel", "richTextDAL", "richTextBoxIDAL", "richTextBoxDALFact", "richTextBoxBLL" }.Select(e => Text(f, e)).Concat(new[] { helper }).ToArray();
 						CompilerParameters p = new CompilerParameters(new[] { "System.dll", "System.Data.dll", "System.Configuration.dll", "System.Xml.dll" });
-						p.OutputAssembly = Path.Combine(Path.GetTempPath(), "codegen-" + frame + dalType + ".dll");
+						p.GenerateInMemory = true;
 						CompilerResults r = new Microsoft.CSharp.CSharpCodeProvider().CompileAssemblyFromSource(p, sources);
 						Assert.True(!r.Errors.HasErrors, frame + " " + dalType + ": " + string.Join("\n", r.Errors.Cast<CompilerError>().Select(e => e.ToString())));
-						File.Delete(p.OutputAssembly);
+						if (frame == "s3" && dalType != "Proc")
+							AddGetModelUpdateKeepNulls(r.CompiledAssembly);
 					}
 				}
 			}
+		}
+
+		/// <summary>A row added without Age, Birth, Salary and Active reads back with nulls and updates unchanged.</summary>
+		void AddGetModelUpdateKeepNulls(Assembly a)
+		{
+			a.GetType("DbHelperSQL").GetField("connectionString").SetValue(null, db.ConnectionString(Db));
+			Type bll = a.GetType("Demo.BLL.Folder.Users"), model = a.GetType("Demo.Model.Folder.Users");
+			object b = Activator.CreateInstance(bll), m = Activator.CreateInstance(model);
+			model.GetProperty("Name").SetValue(m, "nulls");
+			object id = bll.GetMethod("Add").Invoke(b, new[] { m });
+			m = bll.GetMethod("GetModel").Invoke(b, new[] { id });
+			bll.GetMethod("Update").Invoke(b, new[] { m });
+			m = bll.GetMethod("GetModel").Invoke(b, new[] { id });
+			Assert.Equal("nulls", model.GetProperty("Name").GetValue(m));
+			foreach (string col in new[] { "Age", "Birth", "Salary", "Active" })
+				Assert.Null(model.GetProperty(col).GetValue(m));
 		}
 
 		[Fact]
