@@ -18,7 +18,6 @@ namespace DbToCode
 		private System.Windows.Forms.Label label3;
 		private System.Windows.Forms.ComboBox cmbDB;
 		private System.Windows.Forms.CheckedListBox chkListTable;
-		private System.Windows.Forms.CheckBox chkAll;
 		private System.Windows.Forms.TextBox txtFolder;
 		private System.Windows.Forms.Button btnBrowse;
 		private System.Windows.Forms.Button btnOk;
@@ -75,7 +74,6 @@ namespace DbToCode
 			this.label3 = new System.Windows.Forms.Label();
 			this.cmbDB = new System.Windows.Forms.ComboBox();
 			this.chkListTable = new System.Windows.Forms.CheckedListBox();
-			this.chkAll = new System.Windows.Forms.CheckBox();
 			this.txtFolder = new System.Windows.Forms.TextBox();
 			this.btnBrowse = new System.Windows.Forms.Button();
 			this.btnOk = new System.Windows.Forms.Button();
@@ -110,14 +108,6 @@ namespace DbToCode
 			this.chkListTable.Location = new System.Drawing.Point(88, 48);
 			this.chkListTable.Name = "chkListTable";
 			this.chkListTable.Size = new System.Drawing.Size(260, 196);
-			// 
-			// chkAll
-			// 
-			this.chkAll.Location = new System.Drawing.Point(16, 224);
-			this.chkAll.Name = "chkAll";
-			this.chkAll.Size = new System.Drawing.Size(64, 20);
-			this.chkAll.Text = "全选";
-			this.chkAll.CheckedChanged += new System.EventHandler(this.chkAll_CheckedChanged);
 			// 
 			// label3
 			// 
@@ -165,7 +155,6 @@ namespace DbToCode
 			this.Controls.Add(this.cmbDB);
 			this.Controls.Add(this.label2);
 			this.Controls.Add(this.chkListTable);
-			this.Controls.Add(this.chkAll);
 			this.Controls.Add(this.label3);
 			this.Controls.Add(this.txtFolder);
 			this.Controls.Add(this.btnBrowse);
@@ -186,34 +175,18 @@ namespace DbToCode
 
 		private void CodeExport_Load(object sender, System.EventArgs e)
 		{
-			try
+			foreach (string db in dbobj.GetDBList())
 			{
-				foreach (string db in dbobj.GetDBList())
-				{
-					cmbDB.Items.Add(db);
-				}
-			}
-			catch(Exception ex)
-			{
-				MessageBox.Show(this,"读取数据库列表失败，请先连接服务器！\r\n"+ex.Message,"系统提示",MessageBoxButtons.OK,MessageBoxIcon.Warning);
+				cmbDB.Items.Add(db);
 			}
 		}
 
 		private void cmbDB_SelectedIndexChanged(object sender, System.EventArgs e)
 		{
 			chkListTable.Items.Clear();
-			chkAll.Checked = false;
 			foreach (string tab in dbobj.GetTables(cmbDB.Text))
 			{
 				chkListTable.Items.Add(tab);
-			}
-		}
-
-		private void chkAll_CheckedChanged(object sender, System.EventArgs e)
-		{
-			for (int i = 0; i < chkListTable.Items.Count; i++)
-			{
-				chkListTable.SetItemChecked(i, chkAll.Checked);
 			}
 		}
 
@@ -262,7 +235,6 @@ namespace DbToCode
 		public void ExportTable(string DbName, string TableName, string OutFolder)
 		{
 			CodeBuilder cb = new CodeBuilder(dbobj);
-			cb.DbConnectStr = main.constr;
 			cb.DbName = DbName;
 			cb.TableName = TableName;
 			if(setting.StrNameSpace.Trim() != "")

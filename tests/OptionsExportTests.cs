@@ -71,7 +71,9 @@ namespace DbToCode.Tests
 					Ui.Get<TextBox>(f, "txtFolder").Text = dir;
 					Assert.Contains("请先选择数据表", clickOk());
 					Assert.False(Directory.Exists(dir));
-					Ui.Get<CheckBox>(f, "chkAll").Checked = true;
+					CheckedListBox tables = Ui.Get<CheckedListBox>(f, "chkListTable");
+					tables.SetItemChecked(0, true);
+					tables.SetItemChecked(1, true);
 					Ui.Get<TextBox>(f, "txtFolder").Text = "";
 					Assert.Contains("请先选择输出目录", clickOk());
 					Ui.Get<TextBox>(f, "txtFolder").Text = dir;
