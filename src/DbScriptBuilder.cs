@@ -12,16 +12,60 @@ namespace DbToCode
 	public class DbScriptBuilder : IDbScriptBuilder
 	{
 		private IDbObject dbobj;
+		private string _dbname;
+		private string _tablename;
+		private string _id;
+		private string _idtype;
 
 		public DbScriptBuilder(IDbObject dbobj)
 		{
 			this.dbobj = dbobj;
 		}
 
-		public string DbName { get; set; }
-		public string TableName { get; set; }
-		public string ID { get; set; }
-		public string IDType { get; set; }
+		public string DbName
+		{
+			get
+			{
+				return _dbname;
+			}
+			set
+			{
+				_dbname=value;
+			}
+		}
+		public string TableName
+		{
+			get
+			{
+				return _tablename;
+			}
+			set
+			{
+				_tablename=value;
+			}
+		}
+		public string ID
+		{
+			get
+			{
+				return _id;
+			}
+			set
+			{
+				_id=value;
+			}
+		}
+		public string IDType
+		{
+			get
+			{
+				return _idtype;
+			}
+			set
+			{
+				_idtype=value;
+			}
+		}
 
 		#region 存储过程
 		/// <summary>

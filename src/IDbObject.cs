@@ -10,7 +10,6 @@ namespace DbToCode
 	{
 		/// <summary>数据库类型: SQLServer, Oracle, OleDb</summary>
 		string DbType { get; }
-		string DbConnectStr { get; set; }
 		DataSet Query(string DbName, string SQLString);
 		int ExecuteSql(string DbName, string SQLString);
 		List<string> GetDBList();

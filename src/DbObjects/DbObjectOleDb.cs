@@ -9,13 +9,25 @@ namespace DbToCode
 	/// </summary>
 	public class DbObjectOleDb : IDbObject
 	{
+		private string _dbconnectstr;
+
 		public DbObjectOleDb(string DbConnectStr)
 		{
 			this.DbConnectStr = DbConnectStr;
 		}
 
 		public string DbType { get { return "OleDb"; } }
-		public string DbConnectStr { get; set; }
+		public string DbConnectStr
+		{
+			get
+			{
+				return _dbconnectstr;
+			}
+			set
+			{
+				_dbconnectstr=value;
+			}
+		}
 
 		private OleDbConnection Open()
 		{

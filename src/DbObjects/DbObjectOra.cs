@@ -9,13 +9,25 @@ namespace DbToCode
 	/// </summary>
 	public class DbObjectOra : IDbObject
 	{
+		private string _dbconnectstr;
+
 		public DbObjectOra(string DbConnectStr)
 		{
 			this.DbConnectStr = DbConnectStr;
 		}
 
 		public string DbType { get { return "Oracle"; } }
-		public string DbConnectStr { get; set; }
+		public string DbConnectStr
+		{
+			get
+			{
+				return _dbconnectstr;
+			}
+			set
+			{
+				_dbconnectstr=value;
+			}
+		}
 
 		private DataTable Fill(string SQLString, params OracleParameter[] parms)
 		{

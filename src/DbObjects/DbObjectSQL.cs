@@ -10,13 +10,25 @@ namespace DbToCode
 	/// </summary>
 	public class DbObjectSQL : IDbObject
 	{
+		private string _dbconnectstr;
+
 		public DbObjectSQL(string DbConnectStr)
 		{
 			this.DbConnectStr = DbConnectStr;
 		}
 
 		public string DbType { get { return "SQLServer"; } }
-		public string DbConnectStr { get; set; }
+		public string DbConnectStr
+		{
+			get
+			{
+				return _dbconnectstr;
+			}
+			set
+			{
+				_dbconnectstr=value;
+			}
+		}
 
 		private SqlConnection Open(string DbName)
 		{
