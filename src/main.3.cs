@@ -1818,12 +1818,6 @@ namespace DbToCode
 		private void menuTool_DbToWord_Click(object sender, System.EventArgs e)
 		{
 			string dbName = this.comboBox1.Text;
-			// 没有选择数据库时，取树中所点节点所在的数据库
-			for(TreeNode node = TreeClickNode; dbName == "" && node != null; node = node.Parent)
-			{
-				if(node.Tag.ToString() == "db")
-					dbName = node.Text;
-			}
 			if(dbName == "")
 			{
 				MessageBox.Show(this, "请先选择数据库！", "系统提示", MessageBoxButtons.OK, MessageBoxIcon.Warning);
