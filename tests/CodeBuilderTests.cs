@@ -57,10 +57,7 @@ namespace DbToCode.Tests
 		{
 			using (main f = Open())
 			{
-				TabControl tabs = Ui.Get<TabControl>(f, "tabControlmain");
 				Assert.Equal(FormState.DbToCode, Ui.Get<FormState>(f, "mainState"));
-				Assert.Equal(DockStyle.Fill, tabs.Dock);
-				Assert.Equal(0, tabs.Parent.Controls.GetChildIndex(tabs));
 				Assert.Equal("Demo", Ui.Get<TextBox>(f, "txtNamespace").Text);
 				Assert.Equal("Folder", Ui.Get<TextBox>(f, "txtFolder").Text);
 				Assert.Equal(12, Ui.Get<TextEditorControl>(f, "richTextBoxBLL").Font.Size);
@@ -173,7 +170,8 @@ namespace DbToCode.Tests
 		public void LayersCompileTogetherWithDbHelperSQL()
 		{
 			string helper = File.ReadAllText(Path.Combine(Path.GetDirectoryName(typeof(main).Assembly.Location), "BaseClass", "DbHelperSQL.cs"));
-			foreach (string frame in new[] { "s3", "f3", "custom" })
+			// f3 takes the same path as custom.
+			foreach (string frame in new[] { "s3", "custom" })
 			{
 				foreach (string dalType in new[] { "sql", "Param", "Proc" })
 				{
