@@ -22,62 +22,64 @@ namespace LTP.CodeBuild
 		/// <summary>
 		/// 一列的信息
 		/// </summary>
-		private class Col
+		private class ColumnInfo
 		{
-			public string Name, DbType, CS, Length;
-			public bool Identity, Key, Null;
+			public string Name, DbType, CSType, Length;
+			public bool IsIdentity, IsPK, AllowNull;
 		}
 
-		private List<Col> cols;
+		private List<ColumnInfo> columns;
 
 		/// <summary>
 		/// 读取 DbName.TableName 的列
 		/// </summary>
-		private List<Col> Columns()
+		private List<ColumnInfo> GetColumns()
 		{
-			cols = new List<Col>();
+			columns = new List<ColumnInfo>();
 			foreach (DataRow dr in dbobj.GetColumnInfoList(DbName, TableName).Rows)
 			{
-				Col c = new Col();
-				c.Name = dr["ColumnName"].ToString();
-				c.DbType = dr["TypeName"].ToString();
-				c.CS = DbTypeToCS(c.DbType);
-				c.Length = dr["Length"].ToString();
-				c.Identity = dr["IsIdentity"].ToString() == "√";
-				c.Null = dr["cisNull"].ToString() == "√";
-				c.Key = string.Compare(c.Name, ID, true) == 0;
-				if (c.Key)
-					ID = c.Name;
-				cols.Add(c);
+				ColumnInfo column = new ColumnInfo();
+				column.Name = dr["ColumnName"].ToString();
+				column.DbType = dr["TypeName"].ToString();
+				column.CSType = DbTypeToCS(column.DbType);
+				column.Length = dr["Length"].ToString();
+				column.IsIdentity = dr["IsIdentity"].ToString() == "√";
+				column.AllowNull = dr["cisNull"].ToString() == "√";
+				column.IsPK = string.Compare(column.Name, ID, true) == 0;
+				if (column.IsPK)
+					ID = column.Name;
+				columns.Add(column);
 			}
-			return cols;
+			return columns;
 		}
 
 		/// <summary>
 		/// 主键列（表中没有时按 ID、IDType 补一个）
 		/// </summary>
-		private Col Key()
+		private ColumnInfo GetKeyColumn()
 		{
-			foreach (Col c in cols)
+			foreach (ColumnInfo column in columns)
 			{
-				if (c.Key)
-					return c;
+				if (column.IsPK)
+					return column;
 			}
-			Col k = new Col();
-			k.Name = ID;
-			k.DbType = "";
-			k.CS = IDType;
-			k.Length = "";
-			k.Key = true;
-			return k;
+			ColumnInfo key = new ColumnInfo();
+			key.Name = ID;
+			key.DbType = "";
+			key.CSType = IDType;
+			key.Length = "";
+			key.IsPK = true;
+			return key;
 		}
+
+		private const int SQLServerKind = 0, OracleKind = 1, OleDbKind = 2;
 
 		/// <summary>
 		/// 0 SQL Server, 1 Oracle, 2 OleDb
 		/// </summary>
-		private int Kind
+		private int DbKind
 		{
-			get { return dbobj.DbType == "Oracle" ? 1 : dbobj.DbType == "OleDb" ? 2 : 0; }
+			get { return dbobj.DbType == "Oracle" ? OracleKind : dbobj.DbType == "OleDb" ? OleDbKind : SQLServerKind; }
 		}
 
 		/// <summary>
@@ -123,7 +125,7 @@ namespace LTP.CodeBuild
 				case "dbtimestamp":
 					return "DateTime";
 				case "timestamp":
-					return Kind == 1 ? "DateTime" : "byte[]";
+					return DbKind == OracleKind ? "DateTime" : "byte[]";
 				case "uniqueidentifier":
 				case "guid":
 					return "Guid";
@@ -146,53 +148,54 @@ namespace LTP.CodeBuild
 		/// <summary>
 		/// 某层的命名空间：NameSpace.层[.Folder]
 		/// </summary>
-		private string Ns(string layer)
+		private string GetNameSpace(string layer)
 		{
-			string ns = layer;
+			string nameSpace = layer;
 			if (NameSpace != null && NameSpace != "")
-				ns = NameSpace + "." + ns;
+				nameSpace = NameSpace + "." + nameSpace;
 			if (Folder != null && Folder != "")
-				ns += "." + Folder;
-			return ns;
+				nameSpace += "." + Folder;
+			return nameSpace;
 		}
 
 		/// <summary>
 		/// 替换模板中的标记，换行统一为\r\n
 		/// </summary>
-		private string T(string s, params string[] pairs)
+		private string ReplaceMarks(string strCode, params string[] pairs)
 		{
 			for (int i = 0; i < pairs.Length; i += 2)
-				s = s.Replace(pairs[i], pairs[i + 1]);
-			int k = Kind;
-			s = s.Replace("{M}", Ns("Model") + "." + ModelName).Replace("{IM}", Ns("IDAL") + ".I" + ModelName)
-				.Replace("{DAL}", Ns("DAL") + "." + ModelName).Replace("{BLL}", Ns("BLL") + "." + ModelName)
-				.Replace("{Factory}", Ns("DALFactory") + ".DataAccess").Replace("{Model}", ModelName)
+				strCode = strCode.Replace(pairs[i], pairs[i + 1]);
+			int kind = DbKind;
+			strCode = strCode.Replace("{M}", GetNameSpace("Model") + "." + ModelName).Replace("{IM}", GetNameSpace("IDAL") + ".I" + ModelName)
+				.Replace("{DAL}", GetNameSpace("DAL") + "." + ModelName).Replace("{BLL}", GetNameSpace("BLL") + "." + ModelName)
+				.Replace("{Factory}", GetNameSpace("DALFactory") + ".DataAccess").Replace("{Model}", ModelName)
 				.Replace("{Table}", TableName).Replace("{IDType}", IDType).Replace("{ID}", ID)
-				.Replace("{H}", new string[] { "DbHelperSQL", "DbHelperOra", "DbHelperOleDb" }[k])
-				.Replace("{P}", new string[] { "SqlParameter", "OracleParameter", "OleDbParameter" }[k]);
-			return s.Replace("\r\n", "\n").Replace("\n", "\r\n");
+				.Replace("{H}", new string[] { "DbHelperSQL", "DbHelperOra", "DbHelperOleDb" }[kind])
+				.Replace("{P}", new string[] { "SqlParameter", "OracleParameter", "OleDbParameter" }[kind]);
+			return strCode.Replace("\r\n", "\n").Replace("\n", "\r\n");
 		}
 
 		/// <summary>
 		/// 文件头：using 和命名空间
 		/// </summary>
-		private string Head(string layer, params string[] usings)
+		private string GetFileHead(string layer, params string[] usings)
 		{
-			string s = "using System;\r\n";
-			foreach (string u in usings)
-				s += "using " + u + ";\r\n";
-			return s + "namespace " + Ns(layer) + "\r\n{\r\n";
+			string strCode = "using System;\r\n";
+			foreach (string name in usings)
+				strCode += "using " + name + ";\r\n";
+			return strCode + "namespace " + GetNameSpace(layer) + "\r\n{\r\n";
 		}
 
 		/// <summary>
 		/// 类：文件头、说明、类头、成员、结尾
 		/// </summary>
-		private string Class(string head, string summary, string decl, string body)
+		private string GetClassCode(string head, string summary, string decl, string body)
 		{
-			return T(head + "\t/// <summary>\r\n\t/// " + summary + "\r\n\t/// </summary>\r\n\t" + decl + "\r\n\t{\r\n" + body + "\t}\r\n}\r\n");
+			return ReplaceMarks(head + "\t/// <summary>\r\n\t/// " + summary + "\r\n\t/// </summary>\r\n\t" + decl + "\r\n\t{\r\n" + body + "\t}\r\n}\r\n");
 		}
 
 		#region 方法表
+		private const int GetMaxIdMethod = 0, ExistsMethod = 1, AddMethod = 2, UpdateMethod = 3, DeleteMethod = 4, GetModelMethod = 5, GetListMethod = 6, GetListProcMethod = 7;
 		private static readonly string[] Summary = { "得到最大ID", "是否存在该记录", "增加一条数据", "更新一条数据", "删除一条数据", "得到一个对象实体", "获得数据列表", "获得数据列表" };
 
 		/// <summary>
@@ -200,23 +203,23 @@ namespace LTP.CodeBuild
 		/// </summary>
 		private bool AddReturnsId
 		{
-			get { return Key().Identity && Kind == 0; }
+			get { return GetKeyColumn().IsIdentity && DbKind == SQLServerKind; }
 		}
 
 		/// <summary>
 		/// 方法的签名，DAL、IDAL、BLL 共用
 		/// </summary>
-		private string Sig(int m)
+		private string GetSignature(int method)
 		{
-			switch (m)
+			switch (method)
 			{
-				case 0: return "int GetMaxId()";
-				case 1: return "bool Exists({IDType} {ID})";
-				case 2: return (AddReturnsId ? "{IDType}" : "void") + " Add({M} model)";
-				case 3: return "void Update({M} model)";
-				case 4: return "void Delete({IDType} {ID})";
-				case 5: return "{M} GetModel({IDType} {ID})";
-				case 6: return "DataSet GetList(string strWhere)";
+				case GetMaxIdMethod: return "int GetMaxId()";
+				case ExistsMethod: return "bool Exists({IDType} {ID})";
+				case AddMethod: return (AddReturnsId ? "{IDType}" : "void") + " Add({M} model)";
+				case UpdateMethod: return "void Update({M} model)";
+				case DeleteMethod: return "void Delete({IDType} {ID})";
+				case GetModelMethod: return "{M} GetModel({IDType} {ID})";
+				case GetListMethod: return "DataSet GetList(string strWhere)";
 				default: return "DataSet GetList()";
 			}
 		}
@@ -224,20 +227,20 @@ namespace LTP.CodeBuild
 		/// <summary>
 		/// 选中的方法：7个选项加第8个（不带条件的 GetList）
 		/// </summary>
-		private List<int> Chosen(bool[] f)
+		private List<int> GetSelectedMethods(bool[] selected)
 		{
 			List<int> list = new List<int>();
-			for (int i = 0; i < f.Length; i++)
+			for (int i = 0; i < selected.Length; i++)
 			{
-				if (f[i])
+				if (selected[i])
 					list.Add(i);
 			}
 			return list;
 		}
 
-		private string Doc(int m)
+		private string GetSummary(int method)
 		{
-			return "\t\t/// <summary>\r\n\t\t/// " + Summary[m] + "\r\n\t\t/// </summary>\r\n";
+			return "\t\t/// <summary>\r\n\t\t/// " + Summary[method] + "\r\n\t\t/// </summary>\r\n";
 		}
 		#endregion
 
@@ -249,23 +252,23 @@ namespace LTP.CodeBuild
 		{
 			StringBuilder fields = new StringBuilder();
 			StringBuilder props = new StringBuilder();
-			foreach (Col c in Columns())
+			foreach (ColumnInfo column in GetColumns())
 			{
-				fields.Append("\t\tprivate " + ModelType(c) + " _" + c.Name.ToLower() + ";\r\n");
-				props.Append("\t\t/// <summary>\r\n\t\t/// " + c.Name + "\r\n\t\t/// </summary>\r\n");
-				props.Append("\t\tpublic " + ModelType(c) + " " + c.Name + "\r\n\t\t{\r\n");
-				props.Append("\t\t\tset{ _" + c.Name.ToLower() + "=value;}\r\n\t\t\tget{return _" + c.Name.ToLower() + ";}\r\n\t\t}\r\n");
+				fields.Append("\t\tprivate " + ModelType(column) + " _" + column.Name.ToLower() + ";\r\n");
+				props.Append("\t\t/// <summary>\r\n\t\t/// " + column.Name + "\r\n\t\t/// </summary>\r\n");
+				props.Append("\t\tpublic " + ModelType(column) + " " + column.Name + "\r\n\t\t{\r\n");
+				props.Append("\t\t\tset{ _" + column.Name.ToLower() + "=value;}\r\n\t\t\tget{return _" + column.Name.ToLower() + ";}\r\n\t\t}\r\n");
 			}
-			return Class(Head("Model"), "实体类{Model} 。(属性说明自动提取数据库字段的描述信息)", "[Serializable]\r\n\tpublic class {Model}",
+			return GetClassCode(GetFileHead("Model"), "实体类{Model} 。(属性说明自动提取数据库字段的描述信息)", "[Serializable]\r\n\tpublic class {Model}",
 				"\t\tpublic {Model}()\r\n\t\t{}\r\n\t\t#region Model\r\n" + fields + props + "\t\t#endregion Model\r\n");
 		}
 
 		/// <summary>
 		/// 实体中列的类型：允许空值的值类型列为可空类型
 		/// </summary>
-		private string ModelType(Col c)
+		private string ModelType(ColumnInfo column)
 		{
-			return c.CS + (c.Null && c.CS != "string" && c.CS != "byte[]" ? "?" : "");
+			return column.CSType + (column.AllowNull && column.CSType != "string" && column.CSType != "byte[]" ? "?" : "");
 		}
 		#endregion
 
@@ -275,11 +278,11 @@ namespace LTP.CodeBuild
 		/// </summary>
 		public string CreatIDAL(bool GetMaxId, bool Exists, bool Add, bool Update, bool Delete, bool GetModel, bool GetList, bool GetListProc)
 		{
-			Columns();
+			GetColumns();
 			StringBuilder sb = new StringBuilder();
-			foreach (int m in Chosen(new bool[] { GetMaxId, Exists, Add, Update, Delete, GetModel, GetList, GetListProc }))
-				sb.Append(Doc(m) + "\t\t" + Sig(m) + ";\r\n");
-			return Class(Head("IDAL", "System.Data"), "接口层I{Model} 的摘要说明。", "public interface I{Model}",
+			foreach (int method in GetSelectedMethods(new bool[] { GetMaxId, Exists, Add, Update, Delete, GetModel, GetList, GetListProc }))
+				sb.Append(GetSummary(method) + "\t\t" + GetSignature(method) + ";\r\n");
+			return GetClassCode(GetFileHead("IDAL", "System.Data"), "接口层I{Model} 的摘要说明。", "public interface I{Model}",
 				"\t\t#region  成员方法\r\n" + sb + "\t\t#endregion  成员方法\r\n");
 		}
 		#endregion
@@ -291,7 +294,7 @@ namespace LTP.CodeBuild
 		public string CreatDALFactory()
 		{
 			string folder = (Folder != null && Folder != "") ? "." + Folder : "";
-			return Class(Head("DALFactory", "System.Configuration", "System.Reflection"),
+			return GetClassCode(GetFileHead("DALFactory", "System.Configuration", "System.Reflection"),
 				"抽象工厂：按 web.config 中 appSettings 的 DAL（数据访问层的程序集名）反射创建数据访问类。", "public sealed partial class DataAccess", @"		/// <summary>
 		/// 创建{Model}数据层接口
 		/// </summary>
@@ -311,7 +314,7 @@ namespace LTP.CodeBuild
 		/// </summary>
 		public string GetS3BLLCode(bool GetMaxId, bool Exists, bool Add, bool Update, bool Delete, bool GetModel, bool GetList, bool GetListProc)
 		{
-			return BLL("private readonly {DAL} dal=new {DAL}();", GetMaxId, Exists, Add, Update, Delete, GetModel, GetList, GetListProc);
+			return CreatBLL("private readonly {DAL} dal=new {DAL}();", GetMaxId, Exists, Add, Update, Delete, GetModel, GetList, GetListProc);
 		}
 
 		/// <summary>
@@ -319,22 +322,22 @@ namespace LTP.CodeBuild
 		/// </summary>
 		public string GetBLLCode(bool GetMaxId, bool Exists, bool Add, bool Update, bool Delete, bool GetModel, bool GetList, bool GetListProc)
 		{
-			return BLL("private readonly {IM} dal={Factory}.Create{Model}();", GetMaxId, Exists, Add, Update, Delete, GetModel, GetList, GetListProc);
+			return CreatBLL("private readonly {IM} dal={Factory}.Create{Model}();", GetMaxId, Exists, Add, Update, Delete, GetModel, GetList, GetListProc);
 		}
 
-		private string BLL(string dal, params bool[] f)
+		private string CreatBLL(string dalField, params bool[] selected)
 		{
-			Columns();
+			GetColumns();
 			StringBuilder sb = new StringBuilder();
-			foreach (int m in Chosen(f))
+			foreach (int method in GetSelectedMethods(selected))
 			{
-				string sig = Sig(m);
-				string args = sig.Substring(sig.IndexOf('(') + 1).TrimEnd(')');
-				string call = "dal." + sig.Substring(sig.IndexOf(' ') + 1, sig.IndexOf('(') - sig.IndexOf(' ') - 1) + "(" + (args == "" ? "" : args.Split(' ')[1]) + ");";
-				sb.Append(Doc(m) + "\t\tpublic " + sig + "\r\n\t\t{\r\n\t\t\t" + (sig.StartsWith("void") ? "" : "return ") + call + "\r\n\t\t}\r\n");
+				string signature = GetSignature(method);
+				string args = signature.Substring(signature.IndexOf('(') + 1).TrimEnd(')');
+				string call = "dal." + signature.Substring(signature.IndexOf(' ') + 1, signature.IndexOf('(') - signature.IndexOf(' ') - 1) + "(" + (args == "" ? "" : args.Split(' ')[1]) + ");";
+				sb.Append(GetSummary(method) + "\t\tpublic " + signature + "\r\n\t\t{\r\n\t\t\t" + (signature.StartsWith("void") ? "" : "return ") + call + "\r\n\t\t}\r\n");
 			}
-			return Class(Head("BLL", "System.Data"), "业务逻辑类{Model} 的摘要说明。", "public class {Model}",
-				"\t\t" + dal + "\r\n\t\tpublic {Model}()\r\n\t\t{}\r\n\t\t#region  成员方法\r\n" + sb + "\t\t#endregion  成员方法\r\n");
+			return GetClassCode(GetFileHead("BLL", "System.Data"), "业务逻辑类{Model} 的摘要说明。", "public class {Model}",
+				"\t\t" + dalField + "\r\n\t\tpublic {Model}()\r\n\t\t{}\r\n\t\t#region  成员方法\r\n" + sb + "\t\t#endregion  成员方法\r\n");
 		}
 		#endregion
 	}
