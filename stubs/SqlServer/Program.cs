@@ -69,7 +69,7 @@ partial class Session
 	readonly TcpClient client;
 	readonly Stream net;
 	readonly int spid;
-	int ver = 0x71, lastDone;
+	int lastDone;
 	bool inProc;
 	string loginDb;
 
@@ -158,11 +158,10 @@ partial class Session
 					inProc = false;
 					if (type == 1)
 					{
-						int skip = ver >= 0x72 ? BitConverter.ToInt32(m, 0) : 0;
+						int skip = BitConverter.ToInt32(m, 0);
 						Batch(Encoding.Unicode.GetString(m, skip, m.Length - skip), o);
 					}
 					else if (type == 3) Rpc(m, o);
-					else Done(o, type == 6 ? 0x20 : 0, 0, 0);
 					Reply(o);
 				}
 			}
@@ -179,7 +178,6 @@ partial class Session
 	bool Login(byte[] m, W o, string who)
 	{
 		uint v = BitConverter.ToUInt32(m, 4);
-		ver = Math.Min((int)(v >> 24), 0x73);
 		string F(int at) => Encoding.Unicode.GetString(m, BitConverter.ToUInt16(m, at), BitConverter.ToUInt16(m, at + 2) * 2);
 		string user = F(40), want = F(68);
 		var pw = new byte[BitConverter.ToUInt16(m, 46) * 2];
@@ -205,9 +203,9 @@ partial class Session
 		db = loginDb = dbn;
 		lock (Program.Lock) Program.Sessions.Add(this);
 		Env(o, 1, db, "master");
-		if (ver >= 0x71) { o.B(0xE3); o.S(8); o.B(7); o.B(5); o.Write(Collation); o.B(0); }
+		o.B(0xE3); o.S(8); o.B(7); o.B(5); o.Write(Collation); o.B(0);
 		// LOGINACK: the TDS version as the spec writes it for each level, then the server program and version 9.0.1399.
-		uint ack = v == 0x70000000 ? 0x07000000 : v == 0x71000000 ? 0x07010000 : v >= 0x74000000 ? 0x730B0003 : v;
+		uint ack = v >= 0x74000000 ? 0x730B0003 : v;
 		var a = new W();
 		a.B(1);
 		a.B((int)(ack >> 24)); a.B((int)(ack >> 16)); a.B((int)(ack >> 8)); a.B((int)ack);
@@ -229,7 +227,7 @@ partial class Session
 	{
 		var e = new W();
 		e.I(num); e.B(1); e.B(cls); e.UV(msg); e.BV(Environment.MachineName); e.BV("");
-		if (ver >= 0x72) e.I(1); else e.S(1);
+		e.I(1);
 		o.B(0xAA); o.S((int)e.Length); e.WriteTo(o);
 	}
 
@@ -239,7 +237,7 @@ partial class Session
 		o.B(token != 0 ? token : inProc ? 0xFF : 0xFD);
 		lastDone = (int)o.Position;
 		o.S(status | 1); o.S(cmd);
-		if (ver >= 0x72) o.L(count); else o.I(count);
+		o.L(count);
 	}
 
 	// One result set: column kinds are chosen from the values (int/bigint, float, nvarchar/ntext, varbinary/image).
@@ -271,17 +269,17 @@ partial class Session
 		o.B(0x81); o.S(n);
 		for (int i = 0; i < n; i++)
 		{
-			if (ver >= 0x72) o.I(0); else o.S(0);
+			o.I(0);
 			o.S(1);
 			switch (k[i])
 			{
 				case 0: case 1: o.B(0x26); o.B(k[i] == 0 ? 4 : 8); break;
 				case 2: o.B(0x6D); o.B(8); break;
-				case 3: case 5: o.B(k[i] == 3 ? 0xE7 : 0xA5); o.S(8000); if (k[i] == 3 && ver >= 0x71) o.Write(Collation); break;
+				case 3: case 5: o.B(k[i] == 3 ? 0xE7 : 0xA5); o.S(8000); if (k[i] == 3) o.Write(Collation); break;
 				default:
 					o.B(k[i] == 4 ? 0x63 : 0x22); o.I(0x7FFFFFFE);
-					if (k[i] == 4 && ver >= 0x71) o.Write(Collation);
-					if (ver >= 0x72) o.B(1);
+					if (k[i] == 4) o.Write(Collation);
+					o.B(1);
 					o.UV("t");
 					break;
 			}
@@ -319,12 +317,12 @@ partial class Session
 	// RPC request: sp_executesql (by id 10 or name) and the few system procedures the stand-in knows.
 	void Rpc(byte[] m, W o)
 	{
-		int p = ver >= 0x72 ? BitConverter.ToInt32(m, 0) : 0;
+		int p = BitConverter.ToInt32(m, 0);
 		while (p < m.Length)
 		{
 			int nl = BitConverter.ToUInt16(m, p); p += 2;
 			string name;
-			if (nl == 0xFFFF) { int id = BitConverter.ToUInt16(m, p); p += 2; name = id >= 10 && id <= 15 ? new[] { "sp_executesql", "sp_prepare", "sp_execute", "sp_prepexec", "sp_prepexecrpc", "sp_unprepare" }[id - 10] : "#" + id; }
+			if (nl == 0xFFFF) { int id = BitConverter.ToUInt16(m, p); p += 2; name = id == 10 ? "sp_executesql" : "#" + id; }
 			else { name = Encoding.Unicode.GetString(m, p, nl * 2); p += nl * 2; }
 			p += 2;
 			var args = new List<KeyValuePair<string, object>>();
@@ -337,19 +335,9 @@ partial class Session
 			}
 			p++;
 			inProc = true;
-			handle = 0;
 			bool ok = Guard(o, () => Proc(name, args, o));
 			inProc = false;
 			o.B(0x79); o.I(ok ? 0 : -6);
-			if (handle > 0)
-			{
-				// RETURNVALUE of the @handle output parameter (int).
-				var r = new W();
-				r.S(0); r.BV(args.Count > 0 ? args[0].Key : ""); r.B(1);
-				if (ver >= 0x72) r.I(0); else r.S(0);
-				r.S(0); r.B(0x26); r.B(4); r.B(4); r.I(handle);
-				o.B(0xAC); o.Write(r.ToArray());
-			}
 			Done(o, 0, 0, 0, 0xFE);
 		}
 	}
@@ -361,11 +349,6 @@ partial class Session
 		int len = 0;
 		switch (t)
 		{
-			case 0x1F: return null;
-			case 0x30: case 0x32: len = 1; break;
-			case 0x34: len = 2; break;
-			case 0x38: case 0x3B: case 0x7A: case 0x3A: len = 4; break;
-			case 0x7F: case 0x3E: case 0x3C: case 0x3D: len = 8; break;
 			case 0x26: case 0x68: case 0x6D: case 0x6E: case 0x6F:
 				p++; len = m[p++];
 				if (len == 0) return null;
@@ -375,7 +358,7 @@ partial class Session
 			case 0x24:
 				p++; len = m[p++]; p += len;
 				return len == 0 ? null : new Guid(m.AsSpan(p - len, 16)).ToString();
-			case 0x6A: case 0x6C:
+			case 0x6C:
 				{
 					p += 3; len = m[p++];
 					if (len == 0) return null;
@@ -403,7 +386,7 @@ partial class Session
 				{
 					int max = BitConverter.ToUInt16(m, p); p += 2;
 					bool chars = t != 0xA5 && t != 0xAD;
-					if (chars && ver >= 0x71) p += 5;
+					if (chars) p += 5;
 					byte[] b;
 					if (max == 0xFFFF)
 					{
@@ -425,7 +408,7 @@ partial class Session
 			case 0x23: case 0x63: case 0x22:
 				{
 					p += 4;
-					if (t != 0x22 && ver >= 0x71) p += 5;
+					if (t != 0x22) p += 5;
 					len = BitConverter.ToInt32(m, p); p += 4;
 					if (len < 0) return null;
 					p += len;
@@ -437,7 +420,7 @@ partial class Session
 		p += len;
 		switch (t)
 		{
-			case 0x30: case 0x32: return (long)s[0];
+			case 0x30: return (long)s[0];
 			case 0x34: return (long)BitConverter.ToInt16(s);
 			case 0x38: return (long)BitConverter.ToInt32(s);
 			case 0x7F: return BitConverter.ToInt64(s);

@@ -29,7 +29,6 @@ static class Db
 	{
 		var c = new SqliteConnection(new SqliteConnectionStringBuilder { DataSource = file, Mode = mode, Pooling = false }.ToString());
 		c.Open();
-		c.CreateFunction("getdate", () => DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.fff"));
 		if (mode != SqliteOpenMode.ReadOnly)
 			using (var k = c.CreateCommand())
 			{
@@ -45,7 +44,7 @@ static class Db
 partial class Session
 {
 	const RegexOptions I = RegexOptions.IgnoreCase | RegexOptions.Singleline;
-	const string NameRx = @"(?:(?:\[dbo\]|dbo)\s*\.\s*)?(\[[^\]]+\]|""[^""]+""|[^\s;,()=]+)";
+	const string NameRx = @"(\[[^\]]+\]|[^\s;,()=]+)";
 	static readonly Regex CatalogRx = new Regex(@"\bsys(databases|objects|columns|types|comments)\b|\bobject_id\b", I);
 	static readonly string[] Types = ("image 34 16,text 35 16,uniqueidentifier 36 16,date 40 3 10,time 41 5 16 7,datetime2 42 8 27 7,"
 		+ "datetimeoffset 43 10 34 7,tinyint 48 1 3,smallint 52 2 5,int 56 4 10,smalldatetime 58 4 16,real 59 4 24,money 60 8 19 4,"
@@ -54,8 +53,6 @@ partial class Session
 		+ "nvarchar 231 2,nchar 239 2,xml 241 -1,sysname 231 256").Split(',');
 	SqliteConnection conn;
 	string db;
-	int handle;
-	readonly Dictionary<int, string[]> prepared = new Dictionary<int, string[]>();
 	readonly Dictionary<string, int> objIds = new Dictionary<string, int>(StringComparer.OrdinalIgnoreCase);
 
 	SqliteConnection Conn
@@ -66,7 +63,6 @@ partial class Session
 			{
 				conn = Db.Open(db, false);
 				conn.CreateFunction("object_id", (string n) => objIds.TryGetValue(Unq(n ?? ""), out int id) ? id : (int?)null);
-				conn.CreateFunction("object_id", (string n, string t) => objIds.TryGetValue(Unq(n ?? ""), out int id) ? id : (int?)null);
 			}
 			return conn;
 		}
@@ -76,8 +72,8 @@ partial class Session
 
 	static string Unq(string n)
 	{
-		n = Regex.Replace(n.Trim(), @"^(\[dbo\]|dbo)\s*\.\s*", "", I);
-		return n.Length > 1 && (n[0] == '[' || n[0] == '"') ? n.Substring(1, n.Length - 2) : n;
+		n = n.Trim();
+		return n.Length > 1 && n[0] == '[' ? n.Substring(1, n.Length - 2) : n;
 	}
 
 	static int Id(string s)
@@ -142,7 +138,7 @@ partial class Session
 		return p;
 	}
 
-	static readonly Regex NextRx = new Regex(@"\G\s*(insert|update|delete|drop|create|alter|exec|execute|use|print|if|declare|backup|restore|truncate|begin|commit|rollback|set)\b", I);
+	static readonly Regex NextRx = new Regex(@"\G\s*(insert|update|delete|drop|create|alter|exec|use|if|declare|backup|restore|truncate|begin|commit|rollback|set)\b", I);
 
 	// Index after a statement starting at i: up to ';' or a line that starts another statement (mode 0),
 	// ';' or line end (mode 1), or the ')' matching s[i] (mode 2). SET on a new line goes on an UPDATE.
@@ -164,22 +160,22 @@ partial class Session
 
 	static int End(string s, int p)
 	{
-		if (new Regex(@"\Gcreate\s+(proc|procedure|view|trigger|function)\b", I).IsMatch(s, p)) return s.Length;
-		var m = new Regex(@"\Gif\s+(not\s+)?exists\s*\(", I).Match(s, p);
+		if (new Regex(@"\Gcreate\s+(proc|procedure|view)\b", I).IsMatch(s, p)) return s.Length;
+		var m = new Regex(@"\Gif\s+exists\s*\(", I).Match(s, p);
 		if (m.Success) return End(s, Skip(s, Math.Min(s.Length, Scan(s, m.Index + m.Length - 1, 2) + 1)));
-		return Scan(s, p, new Regex(@"\G(use|set|drop|exec|execute|backup|restore|print|create\s+database)\b", I).IsMatch(s, p) ? 1 : 0, new Regex(@"\Gupdate\b", I).IsMatch(s, p));
+		return Scan(s, p, new Regex(@"\G(use|set|drop|exec|backup|restore|create\s+database)\b", I).IsMatch(s, p) ? 1 : 0, new Regex(@"\Gupdate\b", I).IsMatch(s, p));
 	}
 
 	void Do(string st, Dictionary<string, object> prms, W o)
 	{
 		if (st.Length == 0) return;
 		Match m;
-		if ((m = Regex.Match(st, @"^if\s+(not\s+)?exists\s*\(", I)).Success)
+		if ((m = Regex.Match(st, @"^if\s+exists\s*\(", I)).Success)
 		{
 			int q = Scan(st, m.Length - 1, 2);
 			if (q >= st.Length) throw new SqlErr(102, "Incorrect syntax near 'exists'.");
 			bool has = Query("select 1 where exists (" + Translate(st.Substring(m.Length, q - m.Length)) + ")", prms).Count > 0;
-			if (has != m.Groups[1].Success) Do(st.Substring(q + 1).Trim(), prms, o);
+			if (has) Do(st.Substring(q + 1).Trim(), prms, o);
 			return;
 		}
 		if ((m = Regex.Match(st, @"^create\s+proc(edure)?\s+" + NameRx, I)).Success)
@@ -200,7 +196,7 @@ partial class Session
 			Env(o, 1, n, old);
 			Done(o, 0, 0, 0);
 		}
-		else if (Regex.IsMatch(st, @"^(set|print)\s", I)) Done(o, 0, 0, 0);
+		else if (Regex.IsMatch(st, @"^set\s", I)) Done(o, 0, 0, 0);
 		else if ((m = Regex.Match(st, @"^create\s+database\s+" + NameRx, I)).Success)
 		{
 			string n = Unq(m.Groups[1].Value);
@@ -218,17 +214,17 @@ partial class Session
 			File.Delete(Db.PathOf(n));
 			Done(o, 0, 0, 0);
 		}
-		else if ((m = Regex.Match(st, @"^drop\s+proc(edure)?\s+" + NameRx, I)).Success)
+		else if ((m = Regex.Match(st, @"^drop\s+procedure\s+" + NameRx, I)).Success)
 		{
-			string n = Unq(m.Groups[2].Value);
+			string n = Unq(m.Groups[1].Value);
 			if (Exec("delete from __tds_procs where name = @p0", n) == 0)
 				throw new SqlErr(3701, "Cannot drop the procedure '" + n + "', because it does not exist or you do not have permission.");
 			Done(o, 0, 0, 0);
 		}
-		else if ((m = Regex.Match(st, @"^(backup|restore)\s+database\s+" + NameRx + @"\s+(to|from)\s+disk\s*=\s*('(?:[^']|'')*'|@\w+)", I)).Success)
+		else if ((m = Regex.Match(st, @"^(backup|restore)\s+database\s+" + NameRx + @"\s+(to|from)\s+disk\s*=\s*(@\w+)", I)).Success)
 			Backup(m.Groups[1].Value.ToLowerInvariant() == "backup", Unq(m.Groups[2].Value), m.Groups[4].Value, prms, o);
-		else if ((m = Regex.Match(st, @"^exec(ute)?\s+" + NameRx, I)).Success)
-			Proc(m.Groups[2].Value, Args(st.Substring(m.Length), prms), o);
+		else if ((m = Regex.Match(st, @"^exec\s+" + NameRx, I)).Success)
+			Proc(m.Groups[1].Value, Args(st.Substring(m.Length), prms), o);
 		else if (Regex.IsMatch(st, @"^create\s+table\s", I)) CreateTable(st, prms, o);
 		else Sql(st, prms, o);
 	}
@@ -254,7 +250,7 @@ partial class Session
 				Rows(o, names, hints, rows);
 				Done(o, 0x10, 0xC1, rows.Count);
 			}
-			else if (Regex.IsMatch(st, @"^(insert|update|delete|replace)\b", I)) Done(o, 0x10, 0xC3, r.RecordsAffected);
+			else if (Regex.IsMatch(st, @"^(insert|update|delete)\b", I)) Done(o, 0x10, 0xC3, r.RecordsAffected);
 			else Done(o, 0, 0, 0);
 		}
 	}
@@ -274,8 +270,8 @@ partial class Session
 		k.CommandText = sql;
 		for (int i = 0; i < pos.Length; i++) k.Parameters.AddWithValue("@p" + i, pos[i] ?? DBNull.Value);
 		if (prms != null)
-			foreach (Match m in Regex.Matches(sql, @"[@:$]\w+"))
-				if (prms.TryGetValue("@" + m.Value.Substring(1), out object v) && !k.Parameters.Contains(m.Value))
+			foreach (Match m in Regex.Matches(sql, @"@\w+"))
+				if (prms.TryGetValue(m.Value, out object v) && !k.Parameters.Contains(m.Value))
 					k.Parameters.AddWithValue(m.Value, v ?? DBNull.Value);
 		return k;
 	}
@@ -295,7 +291,7 @@ partial class Session
 		using (var k = Command(sql, null, pos)) return k.ExecuteNonQuery();
 	}
 
-	// T-SQL forms SQLite lacks, outside string literals: N'..', dbo., @@ variables, SCOPE_IDENTITY().
+	// T-SQL forms SQLite lacks, outside string literals: N'..', @@IDENTITY.
 	string Translate(string s)
 	{
 		var sb = new StringBuilder();
@@ -306,11 +302,7 @@ partial class Session
 			string u = s.Substring(i, q - i);
 			if (q < s.Length && u.Length > 0 && (u[^1] == 'N' || u[^1] == 'n') && (u.Length == 1 || !char.IsLetterOrDigit(u[^2]) && u[^2] != '_'))
 				u = u.Substring(0, u.Length - 1);
-			u = Regex.Replace(u, @"(\[dbo\]|\bdbo)\s*\.\s*(?=[\[\w""])", "", I);
-			u = Regex.Replace(u, @"@@identity\b|\bscope_identity\s*\(\s*\)", "last_insert_rowid()", I);
-			u = Regex.Replace(u, @"@@rowcount\b", "changes()", I);
-			u = Regex.Replace(u, @"@@spid\b", spid.ToString(), I);
-			u = Regex.Replace(u, @"@@version\b", "'Microsoft SQL Server 2005 (SQLite stand-in)'", I);
+			u = Regex.Replace(u, @"@@identity\b", "last_insert_rowid()", I);
 			sb.Append(u);
 			if (q >= s.Length) break;
 			int e = q + 1;
@@ -322,20 +314,14 @@ partial class Session
 		return sb.ToString();
 	}
 
-	// Arguments of EXEC: 'x', N'x', numbers, NULL, @var, bare words; positional or @name = value.
+	// Arguments of EXEC: @var, positional or @name = @var.
 	static List<KeyValuePair<string, object>> Args(string s, Dictionary<string, object> prms)
 	{
 		var l = new List<KeyValuePair<string, object>>();
-		var rx = new Regex(@"\G\s*(?:(@\w+)\s*=\s*)?(N?'(?:[^']|'')*'|0x[0-9a-f]*|[-+]?\d+(?:\.\d+)?(?:e[-+]?\d+)?|@\w+|[^\s,;]+)\s*(?:,|;|$)", I);
-		for (Match m; (m = rx.Match(s, 0)).Success && m.Length > 0 && s.Trim().Length > 0;)
+		var rx = new Regex(@"\G\s*(?:(@\w+)\s*=\s*)?(@\w+)\s*(?:,|;|$)", I);
+		for (Match m; (m = rx.Match(s, 0)).Success;)
 		{
-			string v = m.Groups[2].Value;
-			object val = v.EndsWith("'") ? v.Substring(v.IndexOf('\'') + 1, v.Length - v.IndexOf('\'') - 2).Replace("''", "'")
-				: v.StartsWith("0x", StringComparison.OrdinalIgnoreCase) ? Convert.FromHexString(v.Substring(2))
-				: Regex.IsMatch(v, @"^[-+]?\d+$") ? long.Parse(v)
-				: Regex.IsMatch(v, @"^[-+]?\d") ? double.Parse(v, System.Globalization.CultureInfo.InvariantCulture)
-				: Same(v, "null") ? null
-				: v.StartsWith("@") ? (prms.TryGetValue(v, out object pv) ? pv : null) : Unq(v);
+			object val = prms.TryGetValue(m.Groups[2].Value, out object pv) ? pv : null;
 			l.Add(new KeyValuePair<string, object>(m.Groups[1].Success ? m.Groups[1].Value : null, val));
 			s = s.Substring(m.Length);
 		}
@@ -354,29 +340,17 @@ partial class Session
 			for (int i = skip; i < a.Count; i++)
 			{
 				string k = string.IsNullOrEmpty(a[i].Key) ? (i - skip < names.Count ? names[i - skip] : null) : a[i].Key;
-				if (k != null) d[k.StartsWith("@") ? k : "@" + k] = a[i].Value;
+				if (k != null) d[k] = a[i].Value;
 			}
 			return d;
 		}
 		if (Same(n, "sp_executesql")) Run(Arg(0, "@stmt") as string ?? "", Prms(2, Arg(1, "@params") as string), o);
-		else if (Same(n, "sp_prepare") || Same(n, "sp_prepexec"))
-		{
-			// Prepared statements (as FreeTDS's ODBC driver sends them): the handle goes back as an output parameter.
-			var t = prepared[handle = prepared.Count == 0 ? 1 : prepared.Keys.Max() + 1] = new[] { Arg(2, "@stmt") as string ?? "", Arg(1, "@params") as string };
-			if (Same(n, "sp_prepexec")) Run(t[0], Prms(3, t[1]), o);
-		}
-		else if (Same(n, "sp_execute"))
-		{
-			var t = prepared.GetValueOrDefault(Convert.ToInt32(Arg(0, "@handle"))) ?? throw new SqlErr(8179, "Could not find prepared statement with handle " + Arg(0, "@handle") + ".");
-			Run(t[0], Prms(1, t[1]), o);
-		}
-		else if (Same(n, "sp_unprepare")) prepared.Remove(Convert.ToInt32(Arg(0, "@handle")));
 		else if (Same(n, "sp_pkeys"))
 		{
 			string t = Unq(Convert.ToString(Arg(0, "@table_name")) ?? "");
-			var rows = Query("select @p0, 'dbo', @p1, name, pk, 'PK_' || @p1 from pragma_table_info(@p1) where pk > 0"
-				+ " and name not in (select col from __tds_cols where tbl = @p1 collate nocase and addedpk = 1) order by pk", null, db, t);
-			Rows(o, new[] { "TABLE_QUALIFIER", "TABLE_OWNER", "TABLE_NAME", "COLUMN_NAME", "KEY_SEQ", "PK_NAME" }, new string[6], rows);
+			var rows = Query("select name, pk from pragma_table_info(@p0) where pk > 0"
+				+ " and name not in (select col from __tds_cols where tbl = @p0 collate nocase and addedpk = 1) order by pk", null, t);
+			Rows(o, new[] { "COLUMN_NAME", "KEY_SEQ" }, new string[2], rows);
 			Done(o, 0x10, 0xC1, rows.Count);
 		}
 		else if (Same(n, "sp_rename"))
@@ -391,7 +365,7 @@ partial class Session
 
 	void Backup(bool backup, string name, string dest, Dictionary<string, object> prms, W o)
 	{
-		string path = dest.StartsWith("@") ? (prms.TryGetValue(dest, out object v) ? Convert.ToString(v) : "") : dest.Substring(1, dest.Length - 2).Replace("''", "'");
+		string path = prms.TryGetValue(dest, out object v) ? Convert.ToString(v) : "";
 		string n = Db.Find(name);
 		if (backup)
 		{
@@ -411,8 +385,8 @@ partial class Session
 		Done(o, 0, 0, 0);
 	}
 
-	// CREATE TABLE: the declared types are kept in __tds_cols; SQLite gets them without IDENTITY, (max),
-	// CLUSTERED, ON [PRIMARY] and the like; an IDENTITY column becomes the INTEGER PRIMARY KEY (rowid).
+	// CREATE TABLE: the declared types are kept in __tds_cols; SQLite gets them without IDENTITY and (max);
+	// an IDENTITY column becomes the INTEGER PRIMARY KEY (rowid).
 	void CreateTable(string st, Dictionary<string, object> prms, W o)
 	{
 		var m = Regex.Match(st, @"^create\s+table\s+" + NameRx + @"\s*\(", I);
@@ -436,11 +410,10 @@ partial class Session
 			}
 			string it = body.Substring(p, e - p);
 			p = e + 1;
-			it = Regex.Replace(it, @"\b(non)?clustered\b|\bwith\s*\([^)]*\)|\bon\s+\[?primary\]?|\bcollate\s+\w+|\browguidcol\b|\bnot\s+for\s+replication\b", " ", I);
-			var c2 = Regex.Match(it, @"^\s*(\[[^\]]+\]|""[^""]+""|\w+)\s+(\[?\w+\]?)(\s*\([^)]*\))?", I);
-			if (!c2.Success || Regex.IsMatch(it, @"^\s*(constraint|primary|unique|foreign|check|index)\b", I)) { parts.Add(it); continue; }
-			string rest = it.Substring(c2.Length), decl = (c2.Groups[2].Value.Trim('[', ']') + c2.Groups[3].Value).Trim();
-			var im = Regex.Match(rest, @"\bidentity\b(\s*\(\s*\d+\s*,\s*\d+\s*\))?", I);
+			var c2 = Regex.Match(it, @"^\s*(\[[^\]]+\]|\w+)\s+(\w+)(\s*\([^)]*\))?", I);
+			if (!c2.Success || Regex.IsMatch(it, @"^\s*primary\b", I)) { parts.Add(it); continue; }
+			string rest = it.Substring(c2.Length), decl = (c2.Groups[2].Value + c2.Groups[3].Value).Trim();
+			var im = Regex.Match(rest, @"\bidentity\s*\(\s*\d+\s*,\s*\d+\s*\)", I);
 			int added = 0;
 			if (im.Success)
 			{
@@ -497,11 +470,10 @@ partial class Session
 						(long)c[3] == 0 && (long)c[5] == 0 ? 1 : 0, d != null && (long)d[3] == 1 ? 1 : 0, cd);
 				}
 			}
-			foreach (var p in Query("select name, text from __tds_procs", null))
+			foreach (var p in Query("select name from __tds_procs", null))
 			{
 				int id = objIds[(string)p[0]] = Id((string)p[0]);
 				Exec("insert into temp.sysobjects values(@p0, @p1, 'P')", id, p[0]);
-				Exec("insert into temp.syscomments values(@p0, @p1)", id, p[1]);
 			}
 		}
 		finally { Exec("release cat"); }
