@@ -1297,10 +1297,10 @@ namespace DbToCode
 		/// </summary>
 		private void treeView1_MouseUp(object sender, MouseEventArgs e)
 		{
-			TreeClickNode = treeView1.GetNodeAt(e.X, e.Y);
-			if (TreeClickNode == null)
+			TreeNode node = treeView1.GetNodeAt(e.X, e.Y);
+			if (node == null)
 				return;
-			treeView1.SelectedNode = TreeClickNode;
+			treeView1.SelectedNode = node;
 			if (e.Button == MouseButtons.Right)
 				contxtMenu_LeftTree.Show(treeView1, new Point(e.X, e.Y));
 		}
