@@ -1,6 +1,7 @@
 // Stand-in for the outside C#-to-VB.NET converter library (LTP.ConvertCS2VB). A plain line-based
 // converter for the code this program generates: usings, namespaces, classes, interfaces, fields,
-// properties, methods, if/else, for, foreach, while, try, return, assignments, comments, strings and `new`.
+// properties, methods, if/else, for, foreach, while, try, return, assignments, comments, strings, `new`,
+// nullable types, the conditional operator and the interface methods of a class.
 using System.Collections.Generic;
 using System.Text;
 using System.Text.RegularExpressions;
@@ -10,12 +11,13 @@ namespace LTP.ConvertCS2VB
 	public class Converter
 	{
 		const string Mods = @"(?:(?:public|private|protected|internal|static|readonly|const|override|virtual|abstract|sealed|partial)\s+)*";
-		const string Type = @"[A-Za-z_][\w.]*(?:<[\w.,\s<>]*>)?(?:\[\])*";
+		const string Type = @"[A-Za-z_][\w.]*(?:<[\w.,\s<>?]*>)?\??(?:\[\])*";
 		static readonly Dictionary<string, string> Words = new Dictionary<string, string> {
 			{"public","Public"}, {"private","Private"}, {"protected","Protected"}, {"internal","Friend"}, {"static","Shared"},
 			{"readonly","ReadOnly"}, {"const","Const"}, {"override","Overrides"}, {"virtual","Overridable"}, {"abstract","MustInherit"},
 			{"sealed","NotInheritable"}, {"partial","Partial"}, {"int","Integer"}, {"string","String"}, {"bool","Boolean"},
 			{"decimal","Decimal"}, {"double","Double"}, {"float","Single"}, {"long","Long"}, {"object","Object"}, {"char","Char"} };
+		// Type: a property's type, or the interface that a class implements.
 		class Block { public string Kind, Type; public bool Single; }
 
 		List<Block> stack;
@@ -83,8 +85,8 @@ namespace LTP.ConvertCS2VB
 				{
 					bool iface = Regex.IsMatch(b.Trim(), @"(^|\.)I[A-Z]") && kind == "class";
 					Emit("\t" + (iface ? "Implements " : "Inherits ") + VbType(b), null);
+					type = iface && type == null ? VbType(b) : type;
 				}
-				type = m.Groups[3].Value;
 				return kind;
 			}
 			if (top == "property" && (code == "get" || code == "set"))
@@ -118,14 +120,16 @@ namespace LTP.ConvertCS2VB
 		string Method(Match m, string note)
 		{
 			string ps = "", mods = Modifiers(m.Groups[1].Value).Replace("MustInherit", "MustOverride"), t = m.Groups[2].Value;
+			Block top = stack.Count > 0 ? stack[stack.Count - 1] : new Block();
+			string impl = top.Kind == "class" && top.Type != null && mods.StartsWith("Public") ? " Implements " + top.Type + "." + m.Groups[3].Value : "";
 			foreach (string p in Args(m.Groups[4].Value))
 			{
 				Match pm = Regex.Match(p.Trim(), @"^(" + Type + @")\s+(\w+)$");
 				ps += (ps == "" ? "" : ", ") + "ByVal " + pm.Groups[2].Value + " As " + VbType(pm.Groups[1].Value);
 			}
 			if (t == "" || t == "void")
-				return Emit(mods + "Sub " + (t == "" ? "New" : m.Groups[3].Value) + "(" + ps + ")", note, "sub");
-			return Emit(mods + "Function " + m.Groups[3].Value + "(" + ps + ") As " + VbType(t), note, "function");
+				return Emit(mods + "Sub " + (t == "" ? "New" : m.Groups[3].Value) + "(" + ps + ")" + (t == "" ? "" : impl), note, "sub");
+			return Emit(mods + "Function " + m.Groups[3].Value + "(" + ps + ") As " + VbType(t) + impl, note, "function");
 		}
 
 		void Statement(string code, string note)
@@ -167,6 +171,7 @@ namespace LTP.ConvertCS2VB
 			t = t.Trim();
 			Match m = Regex.Match(t, @"^([\w.]+)<(.+)>$");
 			string vb;
+			if (t.EndsWith("?")) return VbType(t.Substring(0, t.Length - 1)) + "?";
 			if (t.EndsWith("[]")) return VbType(t.Substring(0, t.Length - 2)) + "()";
 			if (m.Success) return m.Groups[1].Value + "(Of " + string.Join(", ", Args(m.Groups[2].Value).ConvertAll(VbType).ToArray()) + ")";
 			return Words.TryGetValue(t, out vb) ? vb : t;
@@ -198,8 +203,8 @@ namespace LTP.ConvertCS2VB
 				code.Append("\u0001" + (lits.Count - 1) + "\u0002");
 				i = j;
 			}
-			string s = code.ToString();
-			s = Regex.Replace(s, @"(\w)<([\w.,\s]+)>", mm => mm.Groups[1].Value + "(Of " + VbType(mm.Groups[2].Value) + ")");
+			string s = Conditional(code.ToString());
+			s = Regex.Replace(s, @"(\w)<([\w.,\s?]+)>", mm => mm.Groups[1].Value + "(Of " + VbType(mm.Groups[2].Value) + ")");
 			s = Regex.Replace(s, @"\b(int|string|decimal|bool|double|long|object)\.", mm => VbType(mm.Groups[1].Value) + ".");
 			s = Regex.Replace(s, @"\u0002\s*\+\s*", "\u0002 & ");
 			s = Regex.Replace(s, @"\s*(\+=?)\s*\u0001", mm => mm.Groups[1].Value == "+" ? " & \u0001" : " &= \u0001");
@@ -212,6 +217,38 @@ namespace LTP.ConvertCS2VB
 			s = Regex.Replace(s, @"\b(true|false|new)\b", mm => char.ToUpper(mm.Value[0]) + mm.Value.Substring(1));
 			s = Regex.Replace(s, @"  +", " ");
 			return Regex.Replace(s, @"\u0001(\d+)\u0002", mm => lits[int.Parse(mm.Groups[1].Value)]).Trim();
+		}
+
+		// "c ? a : b" -> "If(c, a, b)", the brackets' contents first; s holds no literals.
+		static string Conditional(string s)
+		{
+			StringBuilder r = new StringBuilder();
+			int depth = 0, start = 0;
+			for (int i = 0; i < s.Length; i++)
+			{
+				if ("([".IndexOf(s[i]) >= 0 && depth++ == 0) { r.Append(s, start, i + 1 - start); start = i + 1; }
+				else if (")]".IndexOf(s[i]) >= 0 && --depth == 0) { r.Append(Conditional(s.Substring(start, i - start))); start = i; }
+			}
+			s = r.Append(s.Substring(start)).ToString();
+			// Outside brackets: the condition begins after an assignment or a comma, each "?" pairs with a ":",
+			// and the last branch ends at a comma.
+			int from = 0, q = -1, colon = -1, open = 0, to = s.Length;
+			depth = 0;
+			for (int i = 0; i < s.Length; i++)
+			{
+				depth += "([".IndexOf(s[i]) >= 0 ? 1 : ")]".IndexOf(s[i]) >= 0 ? -1 : 0;
+				bool assign = s[i] == '=' && (i == 0 || "=!<>".IndexOf(s[i - 1]) < 0) && (i + 1 == s.Length || s[i + 1] != '=');
+				if (depth != 0) continue;
+				if (q < 0 && (s[i] == ',' || assign)) from = i + 1;
+				else if (s[i] == '?' && q < 0) q = i;
+				else if (s[i] == '?') open++;
+				else if (s[i] == ':' && q >= 0 && colon < 0 && open-- == 0) colon = i;
+				else if (s[i] == ',' && colon >= 0) { to = i; break; }
+			}
+			if (colon < 0) return s;
+			string cond = s.Substring(from, q - from).Trim(), whenTrue = s.Substring(q + 1, colon - q - 1).Trim();
+			return s.Substring(0, from) + (from > 0 ? " " : "") + "If(" + cond + ", " + whenTrue + ", "
+				+ Conditional(s.Substring(colon + 1, to - colon - 1)).Trim() + ")" + Conditional(s.Substring(to));
 		}
 
 		// The body of a C# string (or char) literal as a VB literal: escapes become "" and vbCrLf etc.

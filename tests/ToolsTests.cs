@@ -85,22 +85,24 @@ namespace DbToCode.Tests
 		[Fact]
 		public void ConversionTurnsGeneratedModelIntoVB()
 		{
-			string cs = "using System;\r\nnamespace LTP.Model\r\n{\r\n\t/// <summary>\r\n\t/// 实体类Users\r\n\t/// </summary>\r\n\tpublic class Users\r\n\t{\r\n"
-				+ "\t\tpublic Users()\r\n\t\t{}\r\n\t\tprivate int _id;\r\n\t\tprivate string _name;\r\n"
+			string cs = "using System;\r\nnamespace LTP.Model\r\n{\r\n\t/// <summary>\r\n\t/// 实体类Users\r\n\t/// </summary>\r\n\tpublic class Users : IUsers\r\n\t{\r\n"
+				+ "\t\tpublic Users()\r\n\t\t{}\r\n\t\tprivate int _id;\r\n\t\tprivate string _name;\r\n\t\tprivate int? _age;\r\n"
 				+ "\t\tpublic int ID\r\n\t\t{\r\n\t\t\tset{ _id=value;}\r\n\t\t\tget{return _id;}\r\n\t\t}\r\n"
 				+ "\t\tpublic string Name\r\n\t\t{\r\n\t\t\tset{ _name=value;}\r\n\t\t\tget{return _name;}\r\n\t\t}\r\n"
+				+ "\t\tpublic int? Age\r\n\t\t{\r\n\t\t\tset{ _age=value;}\r\n\t\t\tget{return _age;}\r\n\t\t}\r\n"
 				+ "\t\tpublic string Show(int n)\r\n\t\t{\r\n\t\t\tfor (int i = 0; i < n; i++)\r\n\t\t\t{\r\n\t\t\t\t_id += i;\r\n\t\t\t}\r\n\t\t\tif(this._name==null)\r\n\t\t\t{\r\n\t\t\t\treturn \"\";\r\n\t\t\t}\r\n"
-				+ "\t\t\telse\r\n\t\t\t\treturn \"ID=\"+_id+\"\\r\\n\";\r\n\t\t}\r\n\t}\r\n}\r\n";
+				+ "\t\t\telse\r\n\t\t\t\treturn \"ID=\"+_id+\",Age=\"+(_age==null?\"null\":\"\"+_age.Value+\"\")+\"\\r\\n\";\r\n\t\t}\r\n\t}\r\n}\r\n";
 			ConvCode.CodeConvert frm = new ConvCode.CodeConvert();
 			Ui.Get<Control>(frm, "txtCS").Text = cs;
 			Ui.Click(frm, "btnConvert_Click");
 			string[] vb = Ui.Get<Control>(frm, "txtVB").Text.Split(new[] { "\r\n" }, StringSplitOptions.None).Select(l => l.Trim()).ToArray();
 			string[] expected = { "Imports System", "Namespace LTP.Model", "''' <summary>", "''' 实体类Users", "''' </summary>",
-				"Public Class Users", "Public Sub New()", "End Sub", "Private _id As Integer", "Private _name As String",
+				"Public Class Users", "Implements IUsers", "Public Sub New()", "End Sub", "Private _id As Integer", "Private _name As String", "Private _age As Integer?",
 				"Public Property ID() As Integer", "Set(ByVal Value As Integer)", "_id=value", "End Set", "Get", "Return _id", "End Get", "End Property",
 				"Public Property Name() As String", "Set(ByVal Value As String)", "_name=value", "End Set", "Get", "Return _name", "End Get", "End Property",
-				"Public Function Show(ByVal n As Integer) As String", "For i As Integer = 0 To n - 1", "_id += i", "Next", "If Me._name Is Nothing Then", "Return \"\"",
-				"Else", "Return \"ID=\" & _id & vbCrLf", "End If", "End Function", "End Class", "End Namespace", "" };
+				"Public Property Age() As Integer?", "Set(ByVal Value As Integer?)", "_age=value", "End Set", "Get", "Return _age", "End Get", "End Property",
+				"Public Function Show(ByVal n As Integer) As String Implements IUsers.Show", "For i As Integer = 0 To n - 1", "_id += i", "Next", "If Me._name Is Nothing Then", "Return \"\"",
+				"Else", "Return \"ID=\" & _id & \",Age=\" & (If(_age Is Nothing, \"null\", \"\" & _age.Value & \"\")) & vbCrLf", "End If", "End Function", "End Class", "End Namespace", "" };
 			Assert.Equal(expected, vb);
 			frm.Dispose();
 		}
