@@ -318,7 +318,14 @@ namespace DbToCode
                     }
                 }
 
-                this.CreatTree();
+                try
+                {
+                    this.CreatTree();
+                }
+                catch (Exception excp)//某个库打不开时，提示后继续
+                {
+                    MessageBox.Show(this, excp.Message, "提示", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                }
 
                 //衍动SQLConnection连接
                 connect.ConnectionString = constr;
@@ -396,6 +403,7 @@ namespace DbToCode
                 }
                 reader.Close();
             }
+            sqlConn.Close();
         }
 		//数据库选择改变
 		private void comboBox1_SelectedValueChanged(object sender, System.EventArgs e)
@@ -500,9 +508,13 @@ namespace DbToCode
                 {
                     case "varchar": _dataType = "string"; break;
                     case "char": _dataType = "string"; break;
+                    case "nvarchar": case "nchar": case "text": case "ntext": _dataType = "string"; break;
                     case "datetime": _dataType = "DateTime"; break;
                     case "smalldatetime": _dataType = "DateTime"; break;
                     case "smallint": _dataType = "int"; break;
+                    case "bit": _dataType = "bool"; break;
+                    case "numeric": _dataType = "decimal"; break;
+                    case "float": _dataType = "double"; break;
                     default: break;
                 }
                 fieldSb.Append("\tprivate " + _dataType + " _" + columnName.ToLower() + ";\r\n");
@@ -597,6 +609,7 @@ namespace DbToCode
             StringBuilder SBad = new StringBuilder();
             StringBuilder SKtxt = new StringBuilder();
             StringBuilder SZtxt = new StringBuilder();
+            StringBuilder SPtxt = new StringBuilder();
             SBad.Append("\r\n");
             SBad.Append("public int Add(ModelClass model)\r\n");
             SBad.Append("{\r\n");
@@ -606,32 +619,25 @@ namespace DbToCode
             while (dr.Read())
             {
                 string columnName = dr.GetString(0);
-                string _dataType = dr.GetString(1);
                 SKtxt.Append(columnName + ",");
-                switch (_dataType.Trim())
-                {
-                    case "varchar":
-                    case "char":
-                    case "text":
-                    case "datetime":
-                    case "smalldatetime":
-                        SZtxt.Append("\tstrSql.Append(\"'\"+model." + columnName + "+\"',\");\r\n");
-                        break;
-                    default:
-                        SZtxt.Append("\tstrSql.Append(\"\"+model." + columnName + "+\",\");\r\n");
-                        break;
-                }
+                SZtxt.Append("\tstrSql.Append(\"@" + columnName + ",\");\r\n");
+                SPtxt.Append("\t\tnew SqlParameter(\"@" + columnName + "\", model." + columnName + "),\r\n");
             }
             dr.Close();
             SKtxt.Remove(SKtxt.Length - 1, 1);
-            SZtxt.Remove(SZtxt.Length - 6, 1);
+            if (SZtxt.Length > 0)//表没有列时不去逗号
+            {
+                SZtxt.Remove(SZtxt.Length - 6, 1);
+                SPtxt.Remove(SPtxt.Length - 3, 1);
+            }
             SKtxt.Append("\");\r\n");
             SBad.Append(SKtxt.ToString());//添加前半部分字段0
             SBad.Append("\tstrSql.Append(\")\");\r\n");
             SBad.Append("\tstrSql.Append(\" values (\");\r\n");
             SBad.Append(SZtxt.ToString());//添加后半部分变量0
             SBad.Append("\tstrSql.Append(\")\");\r\n");
-            SBad.Append("\tDbManagerSQL.ExecuteSql(strSql.ToString());\r\n");
+            SBad.Append("\tSqlParameter[] parameters = {\r\n" + SPtxt.ToString() + "\t};\r\n");
+            SBad.Append("\tDbManagerSQL.ExecuteSql(strSql.ToString(),parameters);\r\n");
             SBad.Append("\treturn model.ID;\r\n");
             SBad.Append("}");
             return SBad.ToString();
@@ -653,6 +659,7 @@ namespace DbToCode
             cmd.Parameters.AddWithValue("@TabName", TabName);
             SqlDataReader dr = cmd.ExecuteReader();
             StringBuilder SBa = new StringBuilder();
+            StringBuilder SPtxt = new StringBuilder();
             SBa.Append("\r\n");
             SBa.Append("public void Update(ModelClass model)\r\n");
             SBa.Append("{\r\n");
@@ -661,25 +668,16 @@ namespace DbToCode
             while (dr.Read())
             {
                 string columnName = dr.GetString(0);
-                string _dataType = dr.GetString(1);
-                switch (_dataType.Trim())
-                {
-                    case "varchar":
-                    case "char":
-                    case "text":
-                    case "datetime":
-                    case "smalldatetime":
-                        SBa.Append("\tstrSql.Append(\"" + columnName + "='\"+model." + columnName + "+\"',\");\r\n");
-                        break;
-                    default:
-                        SBa.Append("\tstrSql.Append(\"" + columnName + "=\"+model." + columnName + "+\",\");\r\n");
-                        break;
-                }
+                SBa.Append("\tstrSql.Append(\"" + columnName + "=@" + columnName + ",\");\r\n");
+                SPtxt.Append("\t\tnew SqlParameter(\"@" + columnName + "\", model." + columnName + "),\r\n");
             }
             dr.Close();
             SBa.Remove(SBa.Length - 6, 1);
+            if (SPtxt.Length > 0)
+                SPtxt.Remove(SPtxt.Length - 3, 1);
             SBa.Append("\tstrSql.Append(\" where ID=\"+model.ID+\"\");\r\n");
-            SBa.Append("\tDbManagerSQL.ExecuteSql(strSql.ToString());\r\n");
+            SBa.Append("\tSqlParameter[] parameters = {\r\n" + SPtxt.ToString() + "\t};\r\n");
+            SBa.Append("\tDbManagerSQL.ExecuteSql(strSql.ToString(),parameters);\r\n");
             SBa.Append("}");
             return SBa.ToString();
         }
@@ -744,12 +742,16 @@ namespace DbToCode
                     case "smalldatetime":
                         SBd.Append("\t\tif(ds.Tables[0].Rows[0][\"" + columnName + "\"].ToString()!=\"\")\r\n");
                         SBd.Append("\t\t{\r\n");
-                        SBd.Append("\t\t\tmodel." + columnName + "=" + _dataType + ".Parse(ds.Tables[0].Rows[0][\"" + columnName + "\"].ToString());\r\n");
+                        string csType = _dataType == "float" ? "double" : _dataType == "numeric" ? "decimal" : _dataType.EndsWith("datetime") ? "DateTime" : _dataType;
+                        SBd.Append("\t\t\tmodel." + columnName + "=" + csType + ".Parse(ds.Tables[0].Rows[0][\"" + columnName + "\"].ToString());\r\n");
                         SBd.Append("\t\t}\r\n");
                         break;
                     case "varchar":
                     case "char":
                     case "text":
+                    case "nvarchar":
+                    case "nchar":
+                    case "ntext":
                         SBd.Append("\t\tmodel." + columnName + "=ds.Tables[0].Rows[0][\"" + columnName + "\"].ToString();\r\n");
                         break;
                     default:
@@ -815,6 +817,11 @@ namespace DbToCode
             groupBox4.Text = "Model代码";
             string dbname = comboBox1.Text;
             string tablename = comboBox2.Text;
+            if (dbname == "")
+            {
+                MessageBox.Show(this, "请选择数据库！", "系统提示", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                return;
+            }
             richTextBox1.Text = this.CreatModel(dbname, tablename);
             SqlCheckFormat();
         }
@@ -824,6 +831,11 @@ namespace DbToCode
             groupBox4.Text = "数据访问层代码";
             string dbname = comboBox1.Text;
             string tablename = comboBox2.Text;
+            if (dbname == "")
+            {
+                MessageBox.Show(this, "请选择数据库！", "系统提示", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                return;
+            }
             StringBuilder sb = new StringBuilder();
             sb.Append(this.CreatGetMaxIDSQL(tablename) + "\r\n");//最大ID
             sb.Append(this.CreatIsHasSQL(tablename) + "\r\n");//存在方法

@@ -279,6 +279,11 @@ namespace DbToCode
 			catch (Exception excp)
 			{
 				string m_err = excp.Message;
+				//关闭出错时未关的连接和读取器，再连回master，供生成代码使用
+				connect.Close();
+				connect.ConnectionString = Sysbase.constr + "master";
+				connect.Open();
+				MessageBox.Show(this, m_err, "提示", MessageBoxButtons.OK, MessageBoxIcon.Error);
 			}
 		}
 
@@ -401,9 +406,14 @@ namespace DbToCode
 			{
 				string cName = reader.GetString(0);
 				string cType = reader.GetString(1);
-				if ((cType.Trim() == "varchar") || (cType.Trim() == "char"))
+				switch (cType.Trim())
 				{
-					cType = "string";
+					case "varchar": case "char": case "nvarchar": case "nchar": case "text": case "ntext": cType = "string"; break;
+					case "datetime": case "smalldatetime": cType = "DateTime"; break;
+					case "smallint": cType = "int"; break;
+					case "bit": cType = "bool"; break;
+					case "numeric": cType = "decimal"; break;
+					case "float": cType = "double"; break;
 				}
                 
 				memvList.Append("	private " + cType + " _" + cName.ToLower() + ";\r\n");
@@ -502,6 +512,7 @@ namespace DbToCode
 			StringBuilder strAdd = new StringBuilder();
 			StringBuilder strField = new StringBuilder();
 			StringBuilder strTemp = new StringBuilder();
+			StringBuilder strParam = new StringBuilder();
 			strAdd.Append("\r\n");
 			strAdd.Append("public int Add(ModelClass model)\r\n");
 			strAdd.Append("{\r\n");
@@ -511,27 +522,25 @@ namespace DbToCode
 			while (reader.Read())
 			{
 				string cName = reader.GetString(0);
-				string cType = reader.GetString(1);
 				strField.Append(cName + ",");
-				if ((cType.Trim() == "varchar") || (cType.Trim() == "char"))
-				{
-					strTemp.Append("	strSql.Append(\"'\"+model." + cName + "+\"',\");\r\n");
-				}
-				else
-				{
-					strTemp.Append("	strSql.Append(\"\"+model." + cName + "+\",\");\r\n");
-				}
+				strTemp.Append("	strSql.Append(\"@" + cName + ",\");\r\n");
+				strParam.Append("		new SqlParameter(\"@" + cName + "\", model." + cName + "),\r\n");
 			}
 			reader.Close();
 			strField.Remove(strField.Length - 1, 1);
-			strTemp.Remove(strTemp.Length - 6, 1);
+			if (strTemp.Length > 0)//表没有列时不去逗号
+			{
+				strTemp.Remove(strTemp.Length - 6, 1);
+				strParam.Remove(strParam.Length - 3, 1);
+			}
 			strField.Append("\");\r\n");
 			strAdd.Append(strField.ToString());
 			strAdd.Append("	strSql.Append(\")\");\r\n");
             strAdd.Append("	strSql.Append(\" values (\");\r\n");
 			strAdd.Append(strTemp.ToString());
 			strAdd.Append("	strSql.Append(\")\");\r\n");
-			strAdd.Append("	DbManagerSQL.ExecuteSql(strSql.ToString());\r\n");
+			strAdd.Append("	SqlParameter[] parameters = {\r\n" + strParam.ToString() + "	};\r\n");
+			strAdd.Append("	DbManagerSQL.ExecuteSql(strSql.ToString(),parameters);\r\n");
 			strAdd.Append("	return model.ID;\r\n");
 			strAdd.Append("}");
 			return strAdd.ToString();
@@ -555,6 +564,7 @@ namespace DbToCode
 			sqlcom.Parameters.AddWithValue("@TabName", TabName ?? "");
 			OdbcDataReader reader = sqlcom.ExecuteReader();
 			StringBuilder strUpdate = new StringBuilder();
+			StringBuilder strParam = new StringBuilder();
 			strUpdate.Append("\r\n");
 			strUpdate.Append("public void Update(ModelClass model)\r\n");
 			strUpdate.Append("{\r\n");
@@ -563,20 +573,16 @@ namespace DbToCode
 			while (reader.Read())
 			{
 				string cName = reader.GetString(0);
-				string cType = reader.GetString(1);
-				if ((cType.Trim() == "varchar") || (cType.Trim() == "char"))
-				{
-					strUpdate.Append("	strSql.Append(\"" + cName + "='\"+model." + cName + "+\"',\");\r\n");
-				}
-				else
-				{
-					strUpdate.Append("	strSql.Append(\"" + cName + "=\"+model." + cName + "+\",\");\r\n");
-				}
+				strUpdate.Append("	strSql.Append(\"" + cName + "=@" + cName + ",\");\r\n");
+				strParam.Append("		new SqlParameter(\"@" + cName + "\", model." + cName + "),\r\n");
 			}
 			reader.Close();
 			strUpdate.Remove(strUpdate.Length - 6, 1);
+			if (strParam.Length > 0)
+				strParam.Remove(strParam.Length - 3, 1);
 			strUpdate.Append("	strSql.Append(\" where ID=\"+model.ID+\"\");\r\n");
-			strUpdate.Append("	DbManagerSQL.ExecuteSql(strSql.ToString());\r\n");
+			strUpdate.Append("	SqlParameter[] parameters = {\r\n" + strParam.ToString() + "	};\r\n");
+			strUpdate.Append("	DbManagerSQL.ExecuteSql(strSql.ToString(),parameters);\r\n");
 			strUpdate.Append("}");
 			return strUpdate.ToString();
 		}
@@ -643,11 +649,16 @@ namespace DbToCode
 					case "smalldatetime":
 						strGetModel.Append("		if(ds.Tables[0].Rows[0][\"" + cName + "\"].ToString()!=\"\")\r\n");
 						strGetModel.Append("		{\r\n");
-						strGetModel.Append("			model." + cName + "=" + cType + ".Parse(ds.Tables[0].Rows[0][\"" + cName + "\"].ToString());\r\n");
+						string csType = cType == "float" ? "double" : cType == "numeric" ? "decimal" : cType.EndsWith("datetime") ? "DateTime" : cType;
+						strGetModel.Append("			model." + cName + "=" + csType + ".Parse(ds.Tables[0].Rows[0][\"" + cName + "\"].ToString());\r\n");
 						strGetModel.Append("		}\r\n");
 						break;
 					case "varchar":
 					case "char":
+					case "nvarchar":
+					case "nchar":
+					case "text":
+					case "ntext":
 						strGetModel.Append("		model." + cName + "=ds.Tables[0].Rows[0][\"" + cName + "\"].ToString();\r\n");
 						break;
 				}
@@ -691,6 +702,11 @@ namespace DbToCode
 			this.groupBox4.Text = "Model代码";
 			String dbName = this.comboBox1.Text;
 			String tabName = this.comboBox2.Text;
+			if (dbName == "")
+			{
+				MessageBox.Show(this, "请选择数据库！", "系统提示", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+				return;
+			}
 
 			richTextBox1.Text = CreatModel(dbName, tabName);
 			SqlCheckFormat();
@@ -707,6 +723,11 @@ namespace DbToCode
 			groupBox4.Text = "数据访问层代码";
 			String strDBName = comboBox1.Text;
 			String strTabName = comboBox2.Text;
+			if (strDBName == "")
+			{
+				MessageBox.Show(this, "请选择数据库！", "系统提示", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+				return;
+			}
 			StringBuilder strSQL = new StringBuilder();
 			strSQL.Append(CreatGetMaxIDSQL(strTabName) + "\r\n");
 			strSQL.Append(CreatIsHasSQL(strTabName) + "\r\n");
