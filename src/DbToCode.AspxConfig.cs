@@ -18,9 +18,8 @@ namespace DbToCode
                 // Relative to the current directory, so a changed working directory reads or
                 // writes a different file.
                 string file = "AspxConfig.config";
-                FileStream fs = new FileStream(file, System.IO.FileMode.Open);
-                Settings = (AspxSettings)Serializer.Deserialize(fs);
-                fs.Close();
+                using (FileStream fs = new FileStream(file, System.IO.FileMode.Open))
+                    Settings = (AspxSettings)Serializer.Deserialize(fs);
 			}
 			catch
 			{				

@@ -25,9 +25,8 @@ namespace DbToCode
                // Resolved from the executable's folder, so the current directory does not matter.
                string path = Application.StartupPath;
                 string file = path + "\\config.config";
-                FileStream fs = new FileStream(file, FileMode.Open);
-                Settings = (ModuleSettings)Serializer.Deserialize(fs);
-                fs.Close();
+                using (FileStream fs = new FileStream(file, FileMode.Open))
+                    Settings = (ModuleSettings)Serializer.Deserialize(fs);
 			}
 			catch
 			{				

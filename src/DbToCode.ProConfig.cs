@@ -18,9 +18,8 @@ namespace DbToCode
                 // Relative path, resolved against the current directory rather than the startup
                 // folder that ModuleConfig uses.
                 string file = "ProConfig.config";
-                FileStream fs = new FileStream(file, System.IO.FileMode.Open);
-                Settings = (ProSettings)Serializer.Deserialize(fs);
-                fs.Close();
+                using (FileStream fs = new FileStream(file, System.IO.FileMode.Open))
+                    Settings = (ProSettings)Serializer.Deserialize(fs);
 			}
 			catch
 			{				

@@ -106,9 +106,9 @@ namespace DbToCode
 		private void about_Paint(object sender, System.Windows.Forms.PaintEventArgs e)
 		{
 			Graphics g=e.Graphics ;		
-			// Loaded relative to the current directory on every repaint.
-			Bitmap b = new Bitmap(System.IO.Path.Combine("img", "i.bmp"));
-			g.DrawImage(b,0,0,b.Width,b.Height ); 		
+			// Loaded relative to the current directory on every repaint, and released after drawing.
+			using (Bitmap b = new Bitmap(System.IO.Path.Combine("img", "i.bmp")))
+				g.DrawImage(b,0,0,b.Width,b.Height ); 		
 		}
 
 		private void drawimg()
@@ -132,6 +132,8 @@ namespace DbToCode
 				}
 			}
 			this.Region = new Region(GP);
+			b.Dispose();
+			GP.Dispose();
 		}
 
 		private void about_MouseMove(object sender, System.Windows.Forms.MouseEventArgs e)

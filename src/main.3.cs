@@ -447,6 +447,7 @@ namespace DbToCode
 				string workDir="BaseClass/UP_GetRecordByPage.txt";
 				StreamReader sr=new StreamReader(workDir,System.Text.Encoding.Default);
 				CommonProc=sr.ReadToEnd();
+				sr.Close();
 
 			}
 			catch{}

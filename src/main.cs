@@ -436,7 +436,7 @@ namespace DbToCode
 			if (bi.mutex != null)
 			{
 				//以下是主程序,本例里只有一个窗体		
-				Application.Run(new main());
+				Application.Run(bi);
 			}
 			else
 			{

@@ -113,7 +113,10 @@ namespace DbToCode.Tests
 			RichTextBox box = new RichTextBox();
 			box.Text = "public class Default\n{\n\t// a class note\n\tint count;\n}";
 			string dir = AppDomain.CurrentDomain.BaseDirectory;
-			new DbToCode.Components.Assistant().KeyWordFormat(box, "CSHARP", dir);
+			// A folder without the keyword file is no error, and the next call colours as usual.
+			DbToCode.Components.Assistant assistant = new DbToCode.Components.Assistant();
+			assistant.KeyWordFormat(box, "CSHARP", Path.Combine(dir, "missing"));
+			assistant.KeyWordFormat(box, "CSHARP", dir);
 			Func<string, Color> colour = word => { box.Select(box.Text.IndexOf(word), word.Length); return box.SelectionColor; };
 			Assert.Equal(Color.Blue, colour("public"));
 			Assert.Equal(Color.Blue, colour("int"));

@@ -54,23 +54,23 @@ namespace DbToCode.Components
 			        break;
 	        }
 
-            // Load errors are swallowed. On an early failure, keywords keeps the previous call's
-            // list, which is null on the first call.
+            // Load errors are swallowed. When the file cannot be read, the list stays empty.
+            keywords = new ArrayList();
             try
             {
 				Stream stream=new StreamReader(apppath+"\\"+xmlFileName,System.Text.Encoding.Default).BaseStream;
-				StreamReader textreader = new StreamReader(stream);
 				xd=new System.Xml.XmlDocument();
 				xd.XmlResolver = null;
-				xd.Load(textreader);
-				keywords = new ArrayList();
+				using (StreamReader textreader = new StreamReader(stream))
+					xd.Load(textreader);
 				XmlElement element = xd.DocumentElement;
 				// Each word element's first child value is one keyword. An empty word element
-				// throws and ends loading.
+				// is skipped.
 				XmlNodeList xnl = element.SelectNodes("/definition/word");
 				for (int i = 0; i< xnl.Count; i++)
 				{
-					keywords.Add(xnl[i].ChildNodes[0].Value );
+					if (xnl[i].HasChildNodes)
+						keywords.Add(xnl[i].ChildNodes[0].Value );
 				}
                 // Overrides the SQL default set above.
                 caseSensitive = bool.Parse(element.Attributes["caseSensitive"].Value);
