@@ -515,6 +515,12 @@ namespace DbToCode
                     case "bit": _dataType = "bool"; break;
                     case "numeric": _dataType = "decimal"; break;
                     case "float": _dataType = "double"; break;
+                    case "bigint": _dataType = "long"; break;
+                    case "tinyint": _dataType = "int"; break;
+                    case "money": case "smallmoney": _dataType = "decimal"; break;
+                    case "real": _dataType = "float"; break;
+                    case "uniqueidentifier": _dataType = "Guid"; break;
+                    case "image": case "binary": case "varbinary": case "timestamp": _dataType = "byte[]"; break;
                     default: break;
                 }
                 fieldSb.Append("\tprivate " + _dataType + " _" + columnName.ToLower() + ";\r\n");

@@ -414,6 +414,12 @@ namespace DbToCode
 					case "bit": cType = "bool"; break;
 					case "numeric": cType = "decimal"; break;
 					case "float": cType = "double"; break;
+					case "bigint": cType = "long"; break;
+					case "tinyint": cType = "int"; break;
+					case "money": case "smallmoney": cType = "decimal"; break;
+					case "real": cType = "float"; break;
+					case "uniqueidentifier": cType = "Guid"; break;
+					case "image": case "binary": case "varbinary": case "timestamp": cType = "byte[]"; break;
 				}
                 
 				memvList.Append("	private " + cType + " _" + cName.ToLower() + ";\r\n");

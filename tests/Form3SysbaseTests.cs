@@ -18,7 +18,7 @@ namespace DbToCode.Tests
 		void Seed(string db)
 		{
 			standIn.Exec("master", "CREATE DATABASE " + db);
-			standIn.Exec(db, "create table Goods (ID int not null, Name nvarchar(50), Price numeric(18,2), Added datetime, Weight float)");
+			standIn.Exec(db, "create table Goods (ID int not null, Name nvarchar(50), Price numeric(18,2), Added datetime, Weight float, Stock bigint, Cost money)");
 		}
 
 		// Picks the database node, then the table node, in the window's tree; checks the combos follow.
@@ -48,7 +48,7 @@ namespace DbToCode.Tests
 			Assert.Contains("private string _name;", model);
 			Assert.Contains("public decimal Price", model);
 			Ui.Get<Button>(form, "btnCreaSQL").PerformClick();
-			Assert.Contains("strSql.Append(\"ID,Name,Price,Added,Weight\");", code.Text);
+			Assert.Contains("strSql.Append(\"ID,Name,Price,Added,Weight,Stock,Cost\");", code.Text);
 			Assert.Contains("public DataSet GetList(string strWhere)", code.Text);
 			string helper = "public class ModelClass : Goods {}\npublic static class DbManagerSQL {\npublic static string Conn;\n"
 				+ "static SqlCommand Command(string sql) { SqlConnection c = new SqlConnection(Conn); c.Open(); return new SqlCommand(sql, c); }\n"
