@@ -355,10 +355,10 @@ namespace DbToCode
             this.treeView1.Nodes.Clear();
 
             //添加"服务器"父节点
-            TreeNode treenode1 = new TreeNode(ServerAddress);
-            this.treeView1.Nodes.Add(treenode1);
-            treenode1.ImageIndex = 0;
-            treenode1.SelectedImageIndex = 0;
+            TreeNode servernode = new TreeNode(ServerAddress);
+            this.treeView1.Nodes.Add(servernode);
+            servernode.ImageIndex = 0;
+            servernode.SelectedImageIndex = 0;
 
             //衍动SQLConnection连接
             SqlConnection sqlConn = new SqlConnection(constr);
@@ -371,19 +371,19 @@ namespace DbToCode
             while (sqldatareader.Read())
             {
                 string dbname = sqldatareader.GetString(0);
-                TreeNode treenode2 = new TreeNode(dbname);//创建数据库树节点
-                treenode2.ImageIndex = 1;
-                treenode2.SelectedImageIndex = 1;//选中前后图片一样
+                TreeNode dbnode = new TreeNode(dbname);//创建数据库树节点
+                dbnode.ImageIndex = 1;
+                dbnode.SelectedImageIndex = 1;//选中前后图片一样
 
-                treenode1.Nodes.Add(treenode2);
+                servernode.Nodes.Add(dbnode);
             }
             sqldatareader.Close();//关闭该SQLDataReader对象
 
-            treenode1.ExpandAll();
+            servernode.ExpandAll();
             //再查询出每个数据库里有哪些表，当做子节点（遍历）    
-            foreach (TreeNode trenode in treenode1.Nodes)
+            foreach (TreeNode dbnode in servernode.Nodes)
             {
-                string dbname = trenode.Text;
+                string dbname = dbnode.Text;
 
                 //查询出该数据库的表（此处需使用SqlCommand对象的use 数据库名）
                 SqlCommand cmd = new SqlCommand();
@@ -396,10 +396,10 @@ namespace DbToCode
                 while (reader.Read())
                 {
                     string tablename = reader.GetString(0);
-                    TreeNode treenode3 = new TreeNode(tablename);
-                    treenode3.ImageIndex = 2;
-                    treenode3.SelectedImageIndex = 2;
-                    trenode.Nodes.Add(treenode3);
+                    TreeNode tablenode = new TreeNode(tablename);
+                    tablenode.ImageIndex = 2;
+                    tablenode.SelectedImageIndex = 2;
+                    dbnode.Nodes.Add(tablenode);
                 }
                 reader.Close();
             }
@@ -443,7 +443,7 @@ namespace DbToCode
         public void SqlCheckFormat()
         {
             richTextBox1.ForeColor = Color.Black;
-            for (int i = 0; i < 18; i++)
+            for (int i = 0; i < keywords.Length; i++)
             {
                 int index = 0;
                 while ((index = richTextBox1.Find(keywords[i], index, RichTextBoxFinds.WholeWord)) >= 0)

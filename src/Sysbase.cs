@@ -37,7 +37,7 @@ namespace DbToCode
 
 		public static string constr = "DRIVER={Sybase System 11};SRVR=dbhost.example;Uid=sa;Pwd=;database=";
 		public static OdbcConnection connect = new OdbcConnection();
-		private string ip = "根";
+		private string rootText = "根";
 		private string[] keywords = new string[]{"public", "class", "private", "int", "string", "decimal", "set", "get", "value", "return", "null", "new", "void", "this", "if", "else", "object", "bool"};
 
 		public Sysbase()
@@ -291,7 +291,7 @@ namespace DbToCode
 		{
 			treeView1.Nodes.Clear();
 			//连接根
-			TreeNode root = new TreeNode(ip);
+			TreeNode root = new TreeNode(rootText);
 			this.treeView1.Nodes.Add(root);
 			root.ImageIndex = 0;
 			root.SelectedImageIndex = 0;
@@ -302,10 +302,10 @@ namespace DbToCode
 			while (reader.Read())
 			{
 				string dbname = reader.GetString(0);
-				TreeNode aa = new TreeNode(dbname);
-				aa.ImageIndex = 1;
-				aa.SelectedImageIndex = 1;
-				root.Nodes.Add(aa);
+				TreeNode dbnode = new TreeNode(dbname);
+				dbnode.ImageIndex = 1;
+				dbnode.SelectedImageIndex = 1;
+				root.Nodes.Add(dbnode);
 			}
 			reader.Close();
 			connect.Close();
@@ -313,8 +313,8 @@ namespace DbToCode
 			//连接字符串
 			foreach (TreeNode dbnode in root.Nodes)
 			{
-				string strselect = dbnode.Text;
-				connect.ConnectionString = Sysbase.constr + strselect;
+				string dbname = dbnode.Text;
+				connect.ConnectionString = Sysbase.constr + dbname;
 				OdbcCommand sqlcom2 = new OdbcCommand();
 				connect.Open();
 				sqlcom2.Connection = connect;
@@ -323,10 +323,10 @@ namespace DbToCode
 				while (reader2.Read())
 				{
 					string tbname = reader2.GetString(0);
-					TreeNode bb = new TreeNode(tbname);
-					bb.ImageIndex = 2;
-					bb.SelectedImageIndex = 2;
-					dbnode.Nodes.Add(bb);
+					TreeNode tbnode = new TreeNode(tbname);
+					tbnode.ImageIndex = 2;
+					tbnode.SelectedImageIndex = 2;
+					dbnode.Nodes.Add(tbnode);
 				}
 				reader2.Close();
 				connect.Close();
@@ -337,13 +337,13 @@ namespace DbToCode
 		public void SqlCheckFormat()
 		{
 			this.richTextBox1.ForeColor = Color.Black;
-			int kiddies = 0;
-			for (int m = 0; m < 18; m++)
+			int index = 0;
+			for (int m = 0; m < this.keywords.Length; m++)
 			{
-				kiddies = 0;
-				while ((kiddies = this.richTextBox1.Find(this.keywords[m], kiddies, RichTextBoxFinds.WholeWord)) >= 0)
+				index = 0;
+				while ((index = this.richTextBox1.Find(this.keywords[m], index, RichTextBoxFinds.WholeWord)) >= 0)
 				{
-					kiddies = kiddies + 1;
+					index = index + 1;
 					this.richTextBox1.SelectionColor = Color.Blue;
 				}
 			}
@@ -356,22 +356,22 @@ namespace DbToCode
 			//判断是否第三层
 			int count = treeView1.SelectedNode.Nodes.Count;
 			//判断是第几层
-			string parenttext = treeView1.SelectedNode.ToString();
-			parenttext = parenttext.Remove(0, 10); //使用Remove去掉前10个字符
+			string nodetext = treeView1.SelectedNode.ToString();
+			nodetext = nodetext.Remove(0, 10); //使用Remove去掉前10个字符
 
-			if (parenttext == ip)
+			if (nodetext == rootText)
 			{
 				return;
 			}
 
-			if (count != 0 || treeView1.SelectedNode.Parent.Text == ip)
+			if (count != 0 || treeView1.SelectedNode.Parent.Text == rootText)
 			{
 				this.comboBox2.Text = "";
-				this.comboBox1.Text = parenttext;
+				this.comboBox1.Text = nodetext;
 				return;
 			}
 			this.comboBox1.Text = treeView1.SelectedNode.Parent.Text;
-			this.comboBox2.Text = parenttext;
+			this.comboBox2.Text = nodetext;
 		}
 
         /// <summary>
