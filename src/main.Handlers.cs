@@ -69,8 +69,8 @@ namespace DbToCode
 							// A table node sits two levels below its database node, with a folder
 							// node in between, so Parent.Parent is the database and Remove(0,10)
 							// strips the "TreeNode: " prefix.
-							string procDbName=TreeClickNode.Parent.Parent.ToString().ToString().Remove(0,10);
-							string tableName=TreeClickNode.ToString().ToString().Remove(0,10);
+							string procDbName=TreeClickNode.Parent.Parent.ToString().Remove(0,10);
+							string tableName=TreeClickNode.ToString().Remove(0,10);
 							strSql=dsb.GetPROCCode(procDbName, tableName);
 							//写文件
 							string filename=sfd1.FileName;
@@ -306,10 +306,10 @@ namespace DbToCode
 		private void dataGrid1_CurrentCellChanged(object sender, System.EventArgs e)
 		{
 			//行
-			string col=dataGrid1.CurrentCell.RowNumber.ToString();
+			string row=dataGrid1.CurrentCell.RowNumber.ToString();
 			//列
-			string row=dataGrid1.CurrentCell.ColumnNumber.ToString();
-			querybarpositionPanel5.Text="行"+col+", 列"+row;
+			string col=dataGrid1.CurrentCell.ColumnNumber.ToString();
+			querybarpositionPanel5.Text="行"+row+", 列"+col;
 		}
 		#endregion
 
@@ -444,8 +444,8 @@ namespace DbToCode
 				// This is a relative path, so it depends on the current working directory. Any
 				// read failure is swallowed, and the procedure text is then output without the
 				// common paging procedure.
-				string workDir="BaseClass/UP_GetRecordByPage.txt";
-				StreamReader sr=new StreamReader(workDir,System.Text.Encoding.Default);
+				string procFile="BaseClass/UP_GetRecordByPage.txt";
+				StreamReader sr=new StreamReader(procFile,System.Text.Encoding.Default);
 				CommonProc=sr.ReadToEnd();
 				sr.Close();
 
@@ -830,11 +830,11 @@ namespace DbToCode
             // The table listing is always requested and cannot be switched off from the UI.
             bool chkGetTable = true;
 
-            string sql = cb.GetWebHtmlCode(chkKeys, chkAdd, chkShow, chkGetTable); 
+            string strHtmlCode = cb.GetWebHtmlCode(chkKeys, chkAdd, chkShow, chkGetTable); 
 
             #endregion
 
-            this.richTextBoxHtml.Text = sql;
+            this.richTextBoxHtml.Text = strHtmlCode;
 		}
 		#endregion
 
@@ -856,10 +856,10 @@ namespace DbToCode
             bool chkShow = this.chkpageShow.Checked;
             bool chkGetTable = true;
 
-            string sql = cb.GetWebCode(chkKeys, chkAdd, chkUpdate, chkShow, chkGetTable); 
+            string strWebCode = cb.GetWebCode(chkKeys, chkAdd, chkUpdate, chkShow, chkGetTable); 
 
             #endregion
-            this.richTextWebcs.Text = sql;
+            this.richTextWebcs.Text = strWebCode;
 		}
 		#endregion
 	
@@ -962,8 +962,8 @@ namespace DbToCode
                             DialogResult dr = System.Windows.Forms.MessageBox.Show(this, "你确认要整个库进行操作吗？\r\n如果该库的数据量很大，建议对单表进行操作！", "系统提示", MessageBoxButtons.OKCancel, MessageBoxIcon.Question);
                             if (dr == DialogResult.OK)
                             {
-                                string tabName = listViewTreeNode;
-                                string strSql = dsb.CreateDBTabScript(tabName);
+                                string dbName = listViewTreeNode;
+                                string strSql = dsb.CreateDBTabScript(dbName);
                                 this.richTextSql.Text = strSql;
                                 LoadDbQuery();
                             }
@@ -976,7 +976,7 @@ namespace DbToCode
                             // For a table or view listed directly under the selected node, the
                             // database is two levels up, and Remove(0,10) strips the "TreeNode: "
                             // prefix that ToString() adds.
-                            string proceduredb = mainNode.Parent.Parent.ToString().ToString().Remove(0, 10);
+                            string proceduredb = mainNode.Parent.Parent.ToString().Remove(0, 10);
                             string tableName = listViewTreeNode;
                             string strSql = dsb.CreateTabScript(proceduredb, tableName);
                             this.richTextSql.Text = strSql;
@@ -992,7 +992,7 @@ namespace DbToCode
                                 // The subnode's grandparent is used as the database because the
                                 // subnode sits under a table or view folder node, which in turn
                                 // sits under the database node.
-                                string proceduredb = subNode.Parent.Parent.ToString().ToString().Remove(0, 10);
+                                string proceduredb = subNode.Parent.Parent.ToString().Remove(0, 10);
                                 string tableName = listViewTreeNode;
                                 string strSql = dsb.CreateTabScript(proceduredb, tableName);
                                 this.richTextSql.Text = strSql;
@@ -1044,7 +1044,7 @@ namespace DbToCode
                     case "view":
                         if (mainNode.Text == listViewTreeNode)
                         {
-                            string proceduredb = mainNode.Parent.Parent.ToString().ToString().Remove(0, 10);
+                            string proceduredb = mainNode.Parent.Parent.ToString().Remove(0, 10);
                             string tableName = listViewTreeNode;
                             string strSql = dsb.GetPROCCode(proceduredb, tableName);
                             this.richTextSql.Text = strSql;
@@ -1057,7 +1057,7 @@ namespace DbToCode
                         {
                             if (subNode.Text == listViewTreeNode)
                             {
-                                string proceduredb = subNode.Parent.Parent.ToString().ToString().Remove(0, 10);
+                                string proceduredb = subNode.Parent.Parent.ToString().Remove(0, 10);
                                 string tableName = listViewTreeNode;
                                 string strSql = dsb.GetPROCCode(proceduredb, tableName);
                                 this.richTextSql.Text = strSql;
@@ -1115,26 +1115,26 @@ namespace DbToCode
 			switch (setting.DbType)
 			{
 				case "Oracle":
-					if (logoOra.ShowDialog(this) != DialogResult.OK)
+					if (loginOra.ShowDialog(this) != DialogResult.OK)
 						return;
-					ip = logoOra.txtServer.Text;
-					constr = "Data Source=" + ip + ";User ID=" + logoOra.txtUser.Text + ";Password=" + logoOra.txtPass.Text;
+					ip = loginOra.txtServer.Text;
+					constr = "Data Source=" + ip + ";User ID=" + loginOra.txtUser.Text + ";Password=" + loginOra.txtPass.Text;
 					dbobj = new DbObjectOra(constr);
 					connect = new SqlConnection();	//存储过程执行、备份和恢复只对 SQL Server
 					break;
 				case "OleDb":
-					if (logoOledb.ShowDialog(this) != DialogResult.OK)
+					if (loginOledb.ShowDialog(this) != DialogResult.OK)
 						return;
-					constr = logoOledb.txtConstr.Text;
-					ip = logoOledb.txtFile.Text != "" ? logoOledb.txtFile.Text : constr;
+					constr = loginOledb.txtConstr.Text;
+					ip = loginOledb.txtFile.Text != "" ? loginOledb.txtFile.Text : constr;
 					dbobj = new DbObjectOleDb(constr);
 					connect = new SqlConnection();	//存储过程执行、备份和恢复只对 SQL Server
 					break;
 				default:
-					if (logo.ShowDialog(this) != DialogResult.OK)
+					if (login.ShowDialog(this) != DialogResult.OK)
 						return;
-					ip = logo.txtServer.Text;
-					if (logo.radioButton1.Checked)//Windows身份验证
+					ip = login.txtServer.Text;
+					if (login.radioButton1.Checked)//Windows身份验证
 					{
 						constr = "Integrated Security=SSPI;"
 							+ "Data Source=" + ip + ";"
@@ -1142,8 +1142,8 @@ namespace DbToCode
 					}
 					else//Microsoft SQL Server身份验证
 					{
-						string user = logo.txtUser.Text;
-						string pass = logo.txtPass.Text;
+						string user = login.txtUser.Text;
+						string pass = login.txtPass.Text;
 						if (pass == "")
 						{
 							constr = "user id=" + user + ";initial catalog=master;data source=" + ip + ";Connect Timeout=30";

@@ -275,11 +275,10 @@ namespace DbToCode
 
 		protected override void WndProc(ref Message m)
 		{
-			int nMsg = m.Msg;
 			// WM_HOTKEY arrives only for keys registered with RegisterHotKey on this window's
 			// handle. Any registered id brings the window back and hides the tray icon. The
 			// message is still passed to the base handler so normal processing goes on.
-			if (nMsg ==  DbToCode.Components.NativeWIN32.WM_HOTKEY  )
+			if (m.Msg ==  DbToCode.Components.NativeWIN32.WM_HOTKEY  )
 			{
 				this.Show();
 				notifyIcon1.Visible = false;
@@ -445,7 +444,7 @@ namespace DbToCode
 				MessageBox.Show(bi,"程序已经有一个实例在运行！", "系统提示",MessageBoxButtons.OK,MessageBoxIcon.Information);
 			}
 		}
-		private DbToCode.Components.Assistant ass=new DbToCode.Components.Assistant();
+		private DbToCode.Components.Assistant assistant=new DbToCode.Components.Assistant();
 		
 		/// <summary>
 		/// The startup path of the executable is taken once, when the form is constructed.
@@ -457,9 +456,9 @@ namespace DbToCode
 		/// The login forms are created along with the main form and reused, so each keeps its field
 		/// values between openings.
 		/// </summary>
-		LoginForm logo = new LoginForm();
-		LoginOra logoOra = new LoginOra();
-		LoginOledb logoOledb = new LoginOledb();
+		LoginForm login = new LoginForm();
+		LoginOra loginOra = new LoginOra();
+		LoginOledb loginOledb = new LoginOledb();
 
 		private FormState mainState=FormState.DBManage;
 		private bool m_bLayoutCalled = false;
