@@ -58,10 +58,9 @@ namespace DbToCode.Components
             keywords = new ArrayList();
             try
             {
-				Stream stream=new StreamReader(apppath+"\\"+xmlFileName,System.Text.Encoding.Default).BaseStream;
 				xd=new System.Xml.XmlDocument();
 				xd.XmlResolver = null;
-				using (StreamReader textreader = new StreamReader(stream))
+				using (StreamReader textreader = new StreamReader(apppath+"\\"+xmlFileName))
 					xd.Load(textreader);
 				XmlElement element = xd.DocumentElement;
 				// Each word element's first child value is one keyword. An empty word element
@@ -103,7 +102,6 @@ namespace DbToCode.Components
 		        case "CSHARP":
 					String[] lines;
 					linecount=richtextbox.Lines.Length;
-					lines = new String[linecount]; 
 					lines = richtextbox.Lines;
 
 					int start=0,end=0,index;
@@ -146,8 +144,7 @@ namespace DbToCode.Components
                         else
 						if(commentIndex==0||commentIndex>0)
 						{
-							string val="";
-							val=liTemp.Substring(commentIndex);
+							string val=liTemp.Substring(commentIndex);
 							Find(richtextbox, val, start, end);
 							richtextbox.SelectionColor=Color.Green;
 						}
@@ -168,7 +165,6 @@ namespace DbToCode.Components
 				case "VB":
 					String[] linesvb;
 					linecount=richtextbox.Lines.Length;
-					linesvb = new String[linecount]; 
 					linesvb = richtextbox.Lines;
 
 					int startvb=0,endvb=0,indexvb;
@@ -185,8 +181,7 @@ namespace DbToCode.Components
 					
 						if(commentIndex==0||commentIndex>0)
 						{
-							string val="";
-							val=liTemp.Substring(commentIndex);
+							string val=liTemp.Substring(commentIndex);
 							Find(richtextbox, val, startvb, endvb);
 							richtextbox.SelectionColor=Color.Green;
 						}
