@@ -128,13 +128,13 @@ namespace DbToCode
 		/// </summary>
 		private void menuQuery_Open_Click(object sender, System.EventArgs e)
 		{
-			OpenFileDialog sfd=new OpenFileDialog();
-			sfd.Title = "打开sql脚本文件";
-			sfd.Filter="sql files (*.sql)|*.sql|All files (*.*)|*.*";
-			DialogResult dr = sfd.ShowDialog(this);
+			OpenFileDialog ofd=new OpenFileDialog();
+			ofd.Title = "打开sql脚本文件";
+			ofd.Filter="sql files (*.sql)|*.sql|All files (*.*)|*.*";
+			DialogResult dr = ofd.ShowDialog(this);
 			if(dr == DialogResult.OK)
 			{
-				string FilePath=sfd.FileName;
+				string FilePath=ofd.FileName;
 
 				//打开文件
 				this.richTextSql.LoadFile(FilePath, true);
